@@ -1,0 +1,113 @@
+using System;
+using System.Windows;
+using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Threading;
+
+namespace TeltaTro.MelsaNex.Controllers
+{
+    /// <summary>
+    /// Holds the tiling state for one window visual at a time, shared through a single lazily
+    /// created instance.
+    /// </summary>
+    public class WpfBitmapTileManager
+    {
+        #region private cstr and properties
+        private Visual _visual;
+        private int _win;
+        private int _winType;
+        private ValueType _portRct;
+        private ValueType _portRctClip;
+        private double _hRes;
+        private double _vRes;
+        private double _zoom;
+        private Int32 _tilesizeWidth;
+        private Int32 _tilesizeHeight;
+        private Int32 _currX;
+        private Int32 _currY;
+        private Int32 _startDrawX;
+        private Int32 _startDrawY;
+        private Int32 _stopDrawX;
+        private Int32 _stopDrawY;        
+        private ValueType _fullBitmapRect;
+        private ValueType _drawBitmapRect;
+        private static WpfBitmapTileManager s_pWpfBitmapTileManager = null; // static instance
+        /// <summary>
+        /// The first call creates the instance; every later call returns that same object.
+        /// </summary>
+        public static WpfBitmapTileManager GetInstance()
+        {
+            if (s_pWpfBitmapTileManager == null)
+            {
+                s_pWpfBitmapTileManager = new WpfBitmapTileManager();
+            }
+            return s_pWpfBitmapTileManager;
+        }
+        #endregion
+
+        #region Public Methods
+
+        public void EndTiling()
+        {
+            switch (_winType)
+            {
+                case 33: // Datagrid
+                    Module1.DataGridEndTiling(_visual);
+                    break;
+                case 35: // Legend designer
+                    Module1.LegendDesignerEndTiling(_visual);
+                    break;
+            }
+            // ensure wpf visual is disposed
+            IDisposable idisposebale = _visual as IDisposable;
+            if (idisposebale != null)
+                idisposebale.Dispose();
+            _visual = null;
+        }
+        #endregion
+
+        #region Private Methods
+        /// <summary>
+        /// Advances row by row: start 0, stop 300, tile width 128 gives X 0, 128, 256, then wraps
+        /// to 0 with Y moved down one tile height.
+        /// </summary>
+        private void ComputeNextTilePosition()
+        {
+            _currX += _tilesizeWidth;
+            if (_currX >= _stopDrawX)
+            {
+                _currX = _startDrawX;
+                _currY += _tilesizeHeight;
+            }
+
+        }
+        #endregion
+
+        #region Instance cstr
+        /// <summary>
+        /// Private so instances come only from GetInstance. Zoom starts at 1, every other number at
+        /// 0.
+        /// </summary>
+        private WpfBitmapTileManager()
+        {
+            _visual = null;
+            _win = 0;
+            _winType = 0;
+            _portRct = null;
+            _portRctClip = null;
+            _hRes = 0;
+            _vRes = 0;
+            _zoom = 1;
+            _tilesizeWidth = 0;
+            _tilesizeHeight = 0;
+            _currX = 0;
+            _currY = 0;
+            _startDrawX = 0;
+            _startDrawY = 0;
+            _stopDrawX = 0;
+            _stopDrawY = 0;
+            _fullBitmapRect = null;
+        }
+        #endregion
+    }
+}

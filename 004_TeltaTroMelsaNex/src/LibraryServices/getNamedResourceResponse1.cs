@@ -1,0 +1,29 @@
+using System.ServiceModel;
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.Xml.Serialization;
+using System.ComponentModel;
+using TeltaTro.MelsaNex.LibraryServices;
+
+
+namespace TeltaTro.MelsaNex.LibraryServices
+{
+    [MessageContractAttribute(IsWrapped=false)]
+    [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
+    [GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [DebuggerStepThroughAttribute()]
+    public class getNamedResourceResponse1
+    {        
+        [MessageBodyMemberAttribute(Namespace="http://www.vendor.example/mimgr/library/v1", Order=0)]
+        public TeltaTro.MelsaNex.LibraryServices.GetNamedResourceResponse GetNamedResourceResponse;
+        
+        public getNamedResourceResponse1()
+        {
+        }
+        
+        public getNamedResourceResponse1(TeltaTro.MelsaNex.LibraryServices.GetNamedResourceResponse GetNamedResourceResponse)
+        {
+            this.GetNamedResourceResponse = GetNamedResourceResponse;
+        }
+    }
+}

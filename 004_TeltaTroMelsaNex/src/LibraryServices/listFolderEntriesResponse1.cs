@@ -1,0 +1,30 @@
+using System.ServiceModel;
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.Xml.Serialization;
+using System.ComponentModel;
+using TeltaTro.MelsaNex.LibraryServices;
+
+
+namespace TeltaTro.MelsaNex.LibraryServices
+{    
+    [MessageContractAttribute(IsWrapped=false)]
+    [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
+    [DebuggerStepThroughAttribute()]
+    [GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public class listFolderEntriesResponse1
+    {
+        
+        [MessageBodyMemberAttribute(Namespace="http://www.vendor.example/mimgr/library/v1", Order=0)]
+        public TeltaTro.MelsaNex.LibraryServices.ListFolderEntriesResponse ListFolderEntriesResponse;
+        
+        public listFolderEntriesResponse1()
+        {
+        }
+        
+        public listFolderEntriesResponse1(TeltaTro.MelsaNex.LibraryServices.ListFolderEntriesResponse ListFolderEntriesResponse)
+        {
+            this.ListFolderEntriesResponse = ListFolderEntriesResponse;
+        }
+    }
+}

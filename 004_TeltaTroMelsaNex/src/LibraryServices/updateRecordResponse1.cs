@@ -1,0 +1,30 @@
+using System.ServiceModel;
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.Xml.Serialization;
+using System.ComponentModel;
+using TeltaTro.MelsaNex.LibraryServices;
+
+
+namespace TeltaTro.MelsaNex.LibraryServices
+{
+    [MessageContractAttribute(IsWrapped=false)]
+    [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
+    [DebuggerStepThroughAttribute()]
+    [GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public class updateRecordResponse1
+    {
+        
+        [MessageBodyMemberAttribute(Namespace="http://www.vendor.example/mimgr/library/v1", Order=0)]
+        public TeltaTro.MelsaNex.LibraryServices.UpdateRecordResponse UpdateRecordResponse;
+        
+        public updateRecordResponse1()
+        {
+        }
+        
+        public updateRecordResponse1(TeltaTro.MelsaNex.LibraryServices.UpdateRecordResponse UpdateRecordResponse)
+        {
+            this.UpdateRecordResponse = UpdateRecordResponse;
+        }
+    }
+}
