@@ -1,4 +1,5 @@
 using System;
+using MIErrorConstants = TeltaTro.MelsaNex.Interop.DockErrors;
 
 namespace TeltaTro.MelsaNex.Interop
 {

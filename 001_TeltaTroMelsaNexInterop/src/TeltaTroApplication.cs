@@ -184,7 +184,7 @@ namespace TeltaTro.MelsaNex.Interop
                 _teltatroCallback = new TeltaTroCallBack() { TeltaTroApplication = this };
                 // This pointer is kept and reused for every later SetCallbackEvents and
                 // UnregisterCallback call.
-                _teltatroCallbackIDisp = Marshal.GetIDispatchForObjectInContext(_teltatroCallback);
+                _teltatroCallbackIDisp = Marshal.GetIDispatchForObject(_teltatroCallback);
                 _teltatro.RegisterCallback(_teltatroCallbackIDisp);
             }
 

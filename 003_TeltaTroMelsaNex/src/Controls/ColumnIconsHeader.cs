@@ -4,12 +4,9 @@ using System.Windows;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using TeltaTro.MelsaNex.InternalControls.Properties;
 using SWC = System.Windows.Controls;
 using System.Windows.Automation;
 
-using TeltaTro.Windows.Controls;
-using TeltaTro.Windows.Utilities;
 
 
 namespace TeltaTro.MelsaNex.Controls

@@ -13,7 +13,6 @@ using System.Windows.Threading;
 using System.Threading;
 using System.Windows.Documents;
 using TeltaTro.MelsaNex.DataAccess;
-using TeltaTro.MelsaNex.Markup;
 using System.Linq;
 using System.Timers;
 using System.Media;
@@ -2081,7 +2080,7 @@ namespace TeltaTro.MelsaNex.Controls
 
             var dataGridTemplateColumn = new DataGridTemplateColumn
             {
-                Header = new ColumnIconsHeader(attributeName),
+                Header = new ColumnIconsHeader(attributeName, 0),
                 CellTemplate = cellDataTemplate,
                 CellEditingTemplate = cellEditingTemplate,
                 IsReadOnly = readyOnly

@@ -13,6 +13,7 @@ namespace TeltaTro.MelsaNex.DataAccess
 		/// <summary>
 		/// Cells in a HotLink column are shown as links.
 		/// </summary>
-		HotLink
+		HotLink,
+		Left
 	};
 }

@@ -315,7 +315,7 @@ namespace TeltaTro.MelsaNex.DataAccess
 
 		public bool Contains(T item)
 		{
-			return (IndexOf(item) < Count);
+			return (IndexOf(item) >= 0);
 		}
 
 		public void Clear()

@@ -1,0 +1,165 @@
+// The plain stand-in of the native host: its application object (ITeltaTro3), which the program
+// reaches through the IDispatch pointer the host hands to ProAppDomainManager.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using TeltaTro.MelsaNex.Interop;
+
+namespace MelsaNexHost
+{
+    [ComVisible(true)]
+    [ClassInterface(ClassInterfaceType.None)]
+    public class HostApplication : ITeltaTro3
+    {
+        private readonly Dictionary<IntPtr, int> _callbacks = new Dictionary<IntPtr, int>();
+        private readonly Dictionary<int, HostDockWindow> _dockWindows = new Dictionary<int, HostDockWindow>();
+        private int _lastDockWindowId;
+
+        /// <summary>
+        /// Every command the program sent through Do or RunCommand, in order.
+        /// </summary>
+        public List<string> Commands { get; } = new List<string>();
+
+        /// <summary>
+        /// The expressions Eval answers from the host's own state; an unknown one is an error.
+        /// </summary>
+        public Dictionary<string, Func<string>> Expressions { get; } = new Dictionary<string, Func<string>>(StringComparer.OrdinalIgnoreCase);
+
+        public object Application { get { return this; } }
+        public object Parent { get { return this; } }
+        public string Name { get { return "MelsaNex Host"; } }
+        public string FullName { get { return typeof(HostApplication).Assembly.Location; } }
+        public string Version { get { return "1200"; } }
+        public bool Visible { get; set; } = true;
+        public int LastErrorCode { get; set; }
+        public string LastErrorMessage { get; private set; } = "";
+        public object MBApplications { get { return null; } }
+        public int ProductLevel { get { return 1200; } }
+        public object MIMapGen { get { return null; } }
+
+        public void Do(string command)
+        {
+            Record("Do", command);
+        }
+
+        public void RunCommand(string command)
+        {
+            Record("RunCommand", command);
+        }
+
+        public void RunMenuCommand(int id)
+        {
+            Record("RunMenuCommand", id.ToString());
+        }
+
+        public string Eval(string expression)
+        {
+            Func<string> answer;
+            if (expression != null && Expressions.TryGetValue(expression.Trim(), out answer))
+            {
+                SetError(0, "");
+                return answer();
+            }
+            SetError(1, "Unknown expression: " + expression);
+            return "";
+        }
+
+        public object DataObject(int windowID)
+        {
+            return null;
+        }
+
+        public void SetCallback(object callbackobject)
+        {
+            RegisterCallback(Marshal.GetIUnknownForObject(callbackobject));
+            SetCallbackEvents(Marshal.GetIUnknownForObject(callbackobject), 7);
+        }
+
+        public void RegisterCallback(IntPtr callbackobject)
+        {
+            _callbacks[callbackobject] = 0;
+        }
+
+        public void SetCallbackEvents(IntPtr callbackobject, int eventFlags)
+        {
+            _callbacks[callbackobject] = eventFlags;
+        }
+
+        public void UnregisterCallback(IntPtr callbackobject)
+        {
+            _callbacks.Remove(callbackobject);
+        }
+
+        /// <summary>
+        /// The event mask a registered callback asked for, or null when it isn't registered.
+        /// </summary>
+        public int? CallbackEvents(IntPtr callbackobject)
+        {
+            int events;
+            return _callbacks.TryGetValue(callbackobject, out events) ? events : (int?)null;
+        }
+
+        public int CallbackCount { get { return _callbacks.Count; } }
+
+        public object RegisterDockWindow(int hwnd, int domainid)
+        {
+            HostDockWindow window = new HostDockWindow(++_lastDockWindowId, hwnd, domainid);
+            _dockWindows.Add(window.id, window);
+            Console.WriteLine("host: RegisterDockWindow hwnd={0} domain={1} -> id {2}", hwnd, domainid, window.id);
+            return window;
+        }
+
+        public void UnregisterDockWindow(object dockWindow)
+        {
+            HostDockWindow window = dockWindow as HostDockWindow;
+            if (window != null && _dockWindows.Remove(window.id))
+            {
+                window.Registered = false;
+                Console.WriteLine("host: UnregisterDockWindow id {0}", window.id);
+            }
+        }
+
+        public IEnumerable<HostDockWindow> DockWindows { get { return _dockWindows.Values; } }
+
+        // Host events, sent to each registered callback whose mask asks for them.
+
+        public void RaiseMenuItem(uint id)
+        {
+            Raise(1, callback => callback.MenuItemHandler(id.ToString()));
+        }
+
+        public void RaiseWindowContentsChanged(uint windowId)
+        {
+            Raise(2, callback => callback.WindowContentsChanged(windowId));
+        }
+
+        public void RaiseStatusText(string text)
+        {
+            Raise(4, callback => callback.SetStatusText(text));
+        }
+
+        private void Raise(int eventFlag, Action<ITeltaTroCallback> send)
+        {
+            foreach (KeyValuePair<IntPtr, int> callback in new List<KeyValuePair<IntPtr, int>>(_callbacks))
+            {
+                if ((callback.Value & eventFlag) != 0)
+                {
+                    send((ITeltaTroCallback)Marshal.GetObjectForIUnknown(callback.Key));
+                }
+            }
+        }
+
+        private void Record(string kind, string command)
+        {
+            Commands.Add(command);
+            SetError(0, "");
+            Console.WriteLine("host: {0} {1}", kind, command);
+        }
+
+        private void SetError(int code, string message)
+        {
+            LastErrorCode = code;
+            LastErrorMessage = message;
+        }
+    }
+}
