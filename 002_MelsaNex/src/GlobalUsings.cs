@@ -1,0 +1,1 @@
+// One concept under several names: the other names as aliases (shared/DESIGN.md).
