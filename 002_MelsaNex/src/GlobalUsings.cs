@@ -1,1 +1,3 @@
 // One concept under several names: the other names as aliases (shared/DESIGN.md).
+global using ALLTYPE = TeltaTro.Engine.ALLTYPE;
+global using ALLTYPE_TYPE = TeltaTro.Engine.ALLTYPE_TYPE;

@@ -1,0 +1,11 @@
+using System;
+
+namespace TeltaTro.MelsaNex.Interop
+{
+    /// <summary>
+    /// The program's managed wrapper over the host's native functions.
+    /// </summary>
+    internal static partial class InteropUtility
+    {
+    }
+}
