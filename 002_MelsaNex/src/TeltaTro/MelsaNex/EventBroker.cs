@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Microsoft.Win32.SafeHandles;
-using TeltaTro.MelsaNex.Utilities;
 using TeltaTro.MelsaNex.Interop;
 
 namespace TeltaTro.MelsaNex

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TeltaTro.Runtime;
 using System.Runtime.InteropServices;
 
 namespace TeltaTro.MelsaNex

@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void ApplicationQuitEventHandler(object sender, bool interactive);
+}

@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void CommandEventHandler(object sender, CommandEventArgs e);
+}

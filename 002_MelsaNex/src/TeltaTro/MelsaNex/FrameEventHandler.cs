@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void FrameEventHandler(object sender, FrameEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void LayerEventHandler(object sender, LayerEventArgs e);
+}

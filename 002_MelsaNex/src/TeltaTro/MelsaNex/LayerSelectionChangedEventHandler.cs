@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void LayerSelectionChangedEventHandler(object sender, LayerSelectionChangedEventArgs e);
+}

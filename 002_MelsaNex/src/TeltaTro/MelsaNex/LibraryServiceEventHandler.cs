@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void LibraryServiceEventHandler(object sender, LibraryServiceEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void MapDrawEventHandler(object sender, MapDrawEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void MultipleTablesEventHandler(object sender, MultipleTableEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void MultipleTablesSavedEventHandler(object sender, MultipleTablesSavedEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void MultipleWindowEventHandler(object sender, MultipleWindowEventArgs e);
+}

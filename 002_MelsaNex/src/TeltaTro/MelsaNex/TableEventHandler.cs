@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void TableEventHandler(object sender, TableEventArgs e);
+}

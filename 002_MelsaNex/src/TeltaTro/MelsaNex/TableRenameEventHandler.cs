@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void TableRenameEventHandler(object sender, TableRenameEventArgs e);
+}

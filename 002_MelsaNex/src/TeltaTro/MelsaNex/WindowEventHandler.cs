@@ -1,0 +1,4 @@
+namespace TeltaTro.MelsaNex
+{
+    public delegate void WindowEventHandler(object sender, WindowEventArgs e);
+}

@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using System.Linq;
+using TeltaTro.MelsaNex;
+using Xunit;
+
+namespace MelsaNex.Tests
+{
+    /// <summary>
+    /// The broker is one instance for the whole program, so its tests run one at a time.
+    /// </summary>
+    [Collection("EventBroker")]
+    public class EventBrokerTests
+    {
+        private readonly EventBroker _broker = EventBroker.GetEventBroker();
+
+        [Fact]
+        public unsafe void HostNotificationsReachSubscribersWithTheirArguments()
+        {
+            int mapBasicId = Module1.HostOpenWindow(7001);
+            object sender = null;
+            LayerEventArgs added = null;
+            LayerEventHandler onAdded = (s, e) => { sender = s; added = e; };
+            CommandEventHandler onCommand = (s, e) => e.Handled = e.CommandID == 305;
+            _broker.LayerAdded += onAdded;
+            _broker.CommandExecuted += onCommand;
+            bool handled305 = false, handled306 = true;
+            try
+            {
+                _broker.OnLayerAdded(7001, 3);
+                _broker.OnCommandExecuted(305, &handled305);
+                _broker.OnCommandExecuted(306, &handled306);
+            }
+            finally
+            {
+                _broker.LayerAdded -= onAdded;
+                _broker.CommandExecuted -= onCommand;
+            }
+
+            Assert.Same(_broker, sender);
+            Assert.Equal(7001, added.GetMapWindowID());
+            Assert.Equal(3, added.GetLayerID());
+            Assert.Equal(LayerEventTypes.Added, added.GetLayerEventType());
+            Assert.False(added.GetIdIsGroup());
+            Assert.Equal(mapBasicId, added.MapBasicWindowID);
+            Assert.True(handled305);
+            Assert.False(handled306);
+        }
+
+        [Fact]
+        public void SuspensionsNestAndAnUnmatchedResumeIsIgnored()
+        {
+            _broker.SuspendEvents();
+            _broker.SuspendEvents();
+            _broker.ResumeEvents();
+            Assert.True(_broker.EventsSuspended);
+            _broker.ResumeEvents();
+            Assert.False(_broker.EventsSuspended);
+
+            _broker.ResumeEvents();
+            _broker.SuspendEvents();
+            Assert.True(_broker.EventsSuspended);
+            _broker.ResumeEvents();
+            Assert.False(_broker.EventsSuspended);
+        }
+
+        [Fact]
+        public void TableOpenedAndClosedOnlyForTablesTheHostHasOpen()
+        {
+            Module1.HostOpenTable("Cities");
+            List<TableEventArgs> raised = new List<TableEventArgs>();
+            TableEventHandler handler = (s, e) => raised.Add(e);
+            _broker.TableOpened += handler;
+            _broker.TableClosed += handler;
+            _broker.TableTypeChanged += handler;
+            try
+            {
+                _broker.OnTableOpened("cities");
+                _broker.OnTableOpened("NotOpen");
+                _broker.OnTableOpened(null);
+                Module1.HostSelectionTable = 0;
+                _broker.OnTableClosed("Selection");
+                Module1.HostSelectionTable = Module1.HostOpenTable("Query1");
+                _broker.OnTableClosed("SELECTION");
+                _broker.OnTableTypeChanged("NotOpen");
+            }
+            finally
+            {
+                Module1.HostSelectionTable = 0;
+                _broker.TableOpened -= handler;
+                _broker.TableClosed -= handler;
+                _broker.TableTypeChanged -= handler;
+            }
+
+            Assert.Equal(new[] { "cities", "SELECTION", "NotOpen" }, raised.Select(e => e.GetTableAlias()));
+            Assert.False(((TableExternalEventArgs)raised[0]).RaiseExternalEvent());
+            Assert.IsNotType<TableExternalEventArgs>(raised[2]);
+        }
+    }
+}
