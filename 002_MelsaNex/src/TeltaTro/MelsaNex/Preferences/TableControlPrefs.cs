@@ -1,4 +1,3 @@
-using TeltaTro.MelsaNex.Collections;
 using TeltaTro.MelsaNex.Interop;
 
 namespace TeltaTro.MelsaNex.Preferences
