@@ -10,7 +10,7 @@ namespace TeltaTro.MelsaNex.Registry
         public static bool GetBooleanCommonValue(string SubKey, string Value, ref bool Data)
         {
             int intData = 0;
-            if (GetIntCommonValue(Value, SubKey, ref intData))
+            if (GetIntCommonValue(SubKey, Value, ref intData))
             {
                 Data = intData != 0;
                 return true;
@@ -21,7 +21,7 @@ namespace TeltaTro.MelsaNex.Registry
         public static bool GetBooleanCommonValue(string Value, ref bool Data)
         {
             int intData = 0;
-            if (GetIntCommonValue(Value, null, ref intData))
+            if (GetIntCommonValue(null, Value, ref intData))
             {
                 Data = intData != 0;
                 return true;
@@ -32,7 +32,7 @@ namespace TeltaTro.MelsaNex.Registry
         public static bool GetBooleanVersionValue(string SubKey, string Value, ref bool Data)
         {
             int intData = 0;
-            if (GetIntVersionValue(Value, SubKey, ref intData))
+            if (GetIntVersionValue(SubKey, Value, ref intData))
             {
                 Data = intData != 0;
                 return true;
@@ -43,7 +43,7 @@ namespace TeltaTro.MelsaNex.Registry
         public static bool GetBooleanVersionValue(string Value, ref bool Data)
         {
             int intData = 0;
-            if (GetIntVersionValue(Value, null, ref intData))
+            if (GetIntVersionValue(null, Value, ref intData))
             {
                 Data = intData != 0;
                 return true;
