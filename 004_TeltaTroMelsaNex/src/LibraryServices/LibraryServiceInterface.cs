@@ -3,7 +3,7 @@ namespace TeltaTro.MelsaNex.LibraryServices {
 [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.lanvario.com/mimgr/library/ws/v1", ConfigurationName="TeltaTro.MelsaNex.Library" +
     "Services.LibraryServiceInterface")]
 public interface LibraryServiceInterface {
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -15,7 +15,7 @@ public interface LibraryServiceInterface {
     
     getCapabilitiesResponse1 EndgetCapabilities(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -27,7 +27,7 @@ public interface LibraryServiceInterface {
     
     insertRecordResponse1 EndinsertRecord(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -39,7 +39,7 @@ public interface LibraryServiceInterface {
     
     updateRecordResponse1 EndupdateRecord(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -51,7 +51,7 @@ public interface LibraryServiceInterface {
     
     updateRecordByIdResponse1 EndupdateRecordById(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -63,7 +63,7 @@ public interface LibraryServiceInterface {
     
     isManagedResponse1 EndisManaged(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -75,7 +75,7 @@ public interface LibraryServiceInterface {
     
     getCatalogsResponse1 EndgetCatalogs(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -87,7 +87,7 @@ public interface LibraryServiceInterface {
     
     getRecordResponse1 EndgetRecord(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -99,7 +99,7 @@ public interface LibraryServiceInterface {
     
     listFolderEntriesResponse1 EndlistFolderEntries(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -111,7 +111,7 @@ public interface LibraryServiceInterface {
     
     getNamedResourceResponse1 EndgetNamedResource(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -123,7 +123,7 @@ public interface LibraryServiceInterface {
     
     getNamedResourceResponse1 EndgetNamedResourceById(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -135,7 +135,7 @@ public interface LibraryServiceInterface {
     
     uploadDataResponse EnduploadData(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -147,7 +147,7 @@ public interface LibraryServiceInterface {
     
     isDataSourceLocationReadOnlyResponse1 EndisDataSourceLocationReadOnly(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]
@@ -159,7 +159,7 @@ public interface LibraryServiceInterface {
     
     canEditMetadataResponse1 EndcanEditMetadata(System.IAsyncResult result);
     
-    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.lanvario.com/mimgr/library/v1")]
+    [System.ServiceModel.FaultContractAttribute(typeof(TeltaTroManagerException), Action="", Name="TeltaTroManagerException", Namespace="http://www.vendor.example/mimgr/library/v1")]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Response))]
     [System.ServiceModel.ServiceKnownTypeAttribute(typeof(Request))]
     [System.ServiceModel.XmlSerializerFormatAttribute()]

@@ -362,7 +362,7 @@ namespace TeltaTro.MelsaNex.LibraryServices {
             return base.Channel.uploadData(request);
         }
         
-        public bool uploadData(string UploadDataLocation, System.IO.Stream Data, out int InsertedRecords, out int UpdatedRecords, out int SkippedRecords) {
+        public bool uploadData(string UploadDataLocation, byte[] Data, out int InsertedRecords, out int UpdatedRecords, out int SkippedRecords) {
             TeltaTro.MelsaNex.LibraryServices.uploadDataRequest inValue = new TeltaTro.MelsaNex.LibraryServices.uploadDataRequest();
             inValue.UploadDataLocation = UploadDataLocation;
             inValue.Data = Data;
@@ -378,7 +378,7 @@ namespace TeltaTro.MelsaNex.LibraryServices {
             return base.Channel.BeginuploadData(request, callback, asyncState);
         }
         
-        public System.IAsyncResult BeginuploadData(string UploadDataLocation, System.IO.Stream Data, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginuploadData(string UploadDataLocation, byte[] Data, System.AsyncCallback callback, object asyncState) {
             TeltaTro.MelsaNex.LibraryServices.uploadDataRequest inValue = new TeltaTro.MelsaNex.LibraryServices.uploadDataRequest();
             inValue.UploadDataLocation = UploadDataLocation;
             inValue.Data = Data;

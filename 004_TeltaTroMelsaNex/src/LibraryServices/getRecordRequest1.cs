@@ -16,6 +16,7 @@ namespace TeltaTro.MelsaNex.LibraryServices
     {
         
         [MessageBodyMemberAttribute(Namespace="http://www.vendor.example/mimgr/library/v1", Order=0)]
+        [XmlElementAttribute(Namespace="http://www.vendor.example/mimgr/library/v1")]
         public TeltaTro.MelsaNex.LibraryServices.GetRecordRequest GetRecordRequest;
         
         public getRecordRequest1()

@@ -15,6 +15,7 @@ namespace TeltaTro.MelsaNex.LibraryServices
     public class insertRecordResponse1
     {
         [MessageBodyMemberAttribute(Namespace="http://www.vendor.example/mimgr/library/v1", Order=0)]
+        [XmlElementAttribute(Namespace="http://www.vendor.example/mimgr/library/v1")]
         public TeltaTro.MelsaNex.LibraryServices.InsertRecordResponse InsertRecordResponse;
         public insertRecordResponse1()
         {

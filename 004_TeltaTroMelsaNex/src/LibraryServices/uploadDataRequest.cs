@@ -19,13 +19,13 @@ namespace TeltaTro.MelsaNex.LibraryServices
         public string UploadDataLocation;
         
         [MessageBodyMemberAttribute(Namespace="http://www.vendor.example/mimgr/library/v1", Order=0)]
-        public System.IO.Stream Data;
+        public byte[] Data;
         
         public uploadDataRequest()
         {
         }
         
-        public uploadDataRequest(string UploadDataLocation, System.IO.Stream Data)
+        public uploadDataRequest(string UploadDataLocation, byte[] Data)
         {
             this.UploadDataLocation = UploadDataLocation;
             this.Data = Data;

@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace TeltaTro.MelsaNex.LibraryServices
+{
+    [XmlType(Namespace = "http://www.vendor.example/mimgr/library/v1")]
+    public class GetCatalogsResponse : Response
+    {
+        [XmlElement("Catalog", Order = 0)]
+        public Catalog[] Catalogs { get; set; }
+    }
+}

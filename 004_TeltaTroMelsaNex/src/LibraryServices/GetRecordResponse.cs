@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace TeltaTro.MelsaNex.LibraryServices
+{
+    [XmlType(Namespace = "http://www.vendor.example/mimgr/library/v1")]
+    public class GetRecordResponse : Response
+    {
+        [XmlElement(Order = 0)]
+        public Record Record { get; set; }
+    }
+}

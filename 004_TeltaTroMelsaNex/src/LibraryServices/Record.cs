@@ -1,0 +1,14 @@
+using System.Xml.Serialization;
+
+namespace TeltaTro.MelsaNex.LibraryServices
+{
+    [XmlType(Namespace = "http://www.vendor.example/mimgr/library/v1")]
+    public class Record
+    {
+        [XmlElement(Order = 0)]
+        public string GUID { get; set; }
+
+        [XmlElement(Order = 1)]
+        public string Metadata { get; set; }
+    }
+}

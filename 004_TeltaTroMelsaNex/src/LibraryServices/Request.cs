@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace TeltaTro.MelsaNex.LibraryServices
+{
+    [XmlType(Namespace = "http://www.vendor.example/mimgr/library/v1")]
+    public abstract class Request
+    {
+    }
+}
