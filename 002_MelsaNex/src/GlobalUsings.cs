@@ -1,3 +1,4 @@
 // One concept under several names: the other names as aliases (shared/DESIGN.md).
 global using ALLTYPE = TeltaTro.Engine.ALLTYPE;
 global using ALLTYPE_TYPE = TeltaTro.Engine.ALLTYPE_TYPE;
+global using e_win_type = TeltaTro.Engine.e_win_type;

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace TeltaTro
 {
-    public static class Engine
+    public static partial class Engine
     {
         /// <summary>
         /// The kind of value an ALLTYPE holds. The short names are the same kinds as the column
