@@ -56,7 +56,7 @@ namespace TeltaTro.MelsaNex.Dialogs
             }
             if (Max == int.MaxValue && intValue < Min)
             {
-                return new ValidationResult(false, string.Format(MB_VALUE_GREATER + Min));
+                return new ValidationResult(false, string.Format(MB_VALUE_GREATER, Min));
             }
 
             if (intValue < Min || intValue > Max)

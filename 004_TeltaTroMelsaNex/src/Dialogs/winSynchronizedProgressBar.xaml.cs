@@ -6,7 +6,7 @@ using System.Windows.Interop;
 namespace TeltaTro.MelsaNex.Dialogs
 {
     /// <summary>
-    /// Work run off the UI thread by winProgressBar; the return value becomes
+    /// Work run off the UI thread by winSynchronizedProgressBar; the return value becomes
     /// OperationCompletedSuccessfully.
     /// </summary>
     public interface IBackgroundWork
@@ -14,7 +14,7 @@ namespace TeltaTro.MelsaNex.Dialogs
         bool DoWork();
     }
 
-    public partial class winProgressBar : Window
+    public partial class winSynchronizedProgressBar : Window
     {
         private const int GWL_STYLE = -16;
         private const int WS_SYSMENU = 0x80000;
@@ -29,7 +29,7 @@ namespace TeltaTro.MelsaNex.Dialogs
         }
         
         BackgroundWorker m_BackgroundWorkerThread = new BackgroundWorker();
-        public winProgressBar(IBackgroundWork IBackgroundWork)
+        public winSynchronizedProgressBar(IBackgroundWork IBackgroundWork)
         {
             InitializeComponent();
             m_IBackgroundWork = IBackgroundWork;
@@ -65,7 +65,22 @@ namespace TeltaTro.MelsaNex.Dialogs
         private void winProgressBar_Loaded(object sender, RoutedEventArgs e)
         {
             // Work starts only after the window is shown.
+            StartWork();
+        }
+
+        protected virtual void StartWork()
+        {
             m_BackgroundWorkerThread.RunWorkerAsync();
+        }
+
+        protected IBackgroundWork BackgroundWork
+        {
+            get { return m_IBackgroundWork; }
+        }
+
+        protected virtual bool CanClose
+        {
+            get { return m_bBackgroundProcessCompleted; }
         }
 
         private void m_BackgroundWorkerThread_DoWork(object sender, DoWorkEventArgs e)
@@ -95,7 +110,7 @@ namespace TeltaTro.MelsaNex.Dialogs
         /// </summary>
         private void winProgressBar_Closing(object sender, CancelEventArgs e)
         {
-            if (!m_bBackgroundProcessCompleted)
+            if (!CanClose)
             {
                 e.Cancel = true;
             }
