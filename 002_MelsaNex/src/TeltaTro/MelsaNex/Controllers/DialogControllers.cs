@@ -9,11 +9,13 @@ namespace TeltaTro.MelsaNex.Controllers
         public static bool bLcStarted = false;
         public static bool bTlvStarted = false;
         public static bool bBgStarted = false;
+#if PANE_CONTROLLERS
         public static LcController LcController;
         public static LcController WorkspaceExplorerLcController;
         public static TlvController TlvController;
         public static TlvController WorkspaceExploreTlvController;
         public static BgController BgController;
+#endif
         public static LibraryServiceController LibraryServiceController;
     }
 }

@@ -36,6 +36,31 @@ namespace TeltaTro.MelsaNex.Controllers
             LoadLibSrvcPreferences();
         }
 
+        public LibraryServices.LibraryServiceInfo LibServiceInfo
+        {
+            get { return _LibraryServiceInfo; }
+        }
+
+        /// <summary>
+        /// The reverse of SaveLibSrvcPreferences: the service info takes the program's library
+        /// service preferences, and its failed calls are reported to SetServiceStatus.
+        /// </summary>
+        public virtual void LoadLibSrvcPreferences()
+        {
+            _LibraryServiceInfo = new LibraryServices.LibraryServiceInfo();
+            DelegateOnException = new LibraryServices.callback_OnException(SetServiceStatus);
+            _LibraryServiceInfo.OnException += DelegateOnException;
+            if (null != TeltaTro.MelsaNex.Preferences.ProPrefs.LibService)
+            {
+                _LibraryServiceInfo.DefLibServiceURL = TeltaTro.MelsaNex.Preferences.ProPrefs.LibService.LibSvcDefaultURL;
+                _LibraryServiceInfo.LibraryServicePrefs.LibSvcAuthenticationTimeOut = TeltaTro.MelsaNex.Preferences.ProPrefs.LibService.LibSvcAuthenticationTimeOut;
+                _LibraryServiceInfo.LibraryServicePrefs.LibSvcGetCapabilitiesTimeOut = TeltaTro.MelsaNex.Preferences.ProPrefs.LibService.LibSvcGetCapabilitiesTimeOut;
+                _LibraryServiceInfo.LibraryServicePrefs.LibSvcRequestTimeOut = TeltaTro.MelsaNex.Preferences.ProPrefs.LibService.LibSvcRequestTimeOut;
+                _LibraryServiceInfo.LibraryServicePrefs.ViewMetadataOfManagedTable = TeltaTro.MelsaNex.Preferences.ProPrefs.LibService.ViewMetadataOfManagedTable;
+                _LibraryServiceInfo.LibraryServicePrefs.OpenManagedTable = TeltaTro.MelsaNex.Preferences.ProPrefs.LibService.OpenManagedTable;
+            }
+        }
+
         public virtual void SaveLibSrvcPreferences()
         {
            // The preferences are copied only when the service info, its preference block and the
@@ -173,15 +198,32 @@ namespace TeltaTro.MelsaNex.Controllers
             }
         }
 
+        /// <summary>
+        /// Tells the listeners how the host now works with the library service.
+        /// </summary>
+        public void OnLibraryServiceChanged()
+        {
+            raise_LibraryServiceChanged(this, new LibraryServiceEventArgs(global::Module1.GetLibraryServiceInteractionMode()));
+        }
+
+        /// <summary>
+        /// Add to Library: the user picks a library folder and the first table is uploaded into it.
+        /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        public bool GetManagedTablePath(string TableGuid)
+        public bool AddToLibrary(List<TlvTableDefinition> tableCollection)
+        {
+            LibraryViewController libraryViewController = new LibraryViewController(LibServiceInfo, InteropUtility.ObtainDialogOwner(e_win_type.win_type_client));
+            return libraryViewController.AddToLibrary(tableCollection);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetManagedTablePath(ref string TableGuid)
         {
             bool bResult = false;
 
             if (null != LibServiceInfo)
             {
-                // TableGuid is passed by reference, but the updated value is not returned to this
-                // method's caller.
+                // The GUID is replaced by the managed table's path.
                 bResult = LibServiceInfo.GetManagedResPath(ref TableGuid);
             }
             return bResult;
@@ -222,8 +264,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 winSynchronizedProgressBar winPgBar = new winSynchronizedProgressBar(new MetadataUpdateWork(this, tableUpdateInfo));
                 tableUpdateInfo.WinProgressBar = winPgBar;
                 nint topDialogHandle = InteropUtility.ObtainDialogOwner(e_win_type.win_type_client);
-                // This call blocks until the progress window closes. The async callback closes it
-                // with SC_CLOSE once every record update returns or one fails.
+                // This call blocks until the progress window closes, when the update work returns.
                 winPgBar.ShowModalDialog(topDialogHandle, true, 524288, 0);
 
 
@@ -257,6 +298,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 bReturnValue = false;
             }
 
+            tableUpdateInfo.OperationCompletedSuccessfully = bReturnValue;
             return bReturnValue;
         }
 
@@ -265,6 +307,53 @@ namespace TeltaTro.MelsaNex.Controllers
         {
             _eventBroker.TableSaved += new TableEventHandler(EventBroker_TableSaved);
             _eventBroker.MultipleTablesSaved += new MultipleTablesSavedEventHandler(EventBroker_MultipleTablesSaved);
+        }
+
+        /// <summary>
+        /// A table saved on its own: the library record of a managed table is renewed from it.
+        /// </summary>
+        private void EventBroker_TableSaved(object sender, TableEventArgs e)
+        {
+            string tableGuid = InteropUtility.GetTableLibraryGuid(e.GetTableAlias());
+            if (IsServiceSet() && tableGuid != string.Empty)
+            {
+                SaveManagedTableMetadata(tableGuid);
+            }
+        }
+
+        private void EventBroker_MultipleTablesSaved(object sender, MultipleTablesSavedEventArgs e)
+        {
+            UpdateRecordsForAllTables(e.TableList, 0);
+        }
+
+        /// <summary>
+        /// Puts the saved tables that the library manages into TableIDs (GUID and alias); false
+        /// when there is none, or no service to update them.
+        /// </summary>
+        private bool BeforeAutomaticMetadataUpdate(TableUpdateInfo tableUpdateInfo, uint hTableList)
+        {
+            if (!IsServiceSet())
+            {
+                return false;
+            }
+            foreach (string alias in InteropUtility.GetTableListAliases(hTableList))
+            {
+                string tableGuid = InteropUtility.GetTableLibraryGuid(alias);
+                if (tableGuid != string.Empty)
+                {
+                    tableUpdateInfo.TableIDs[tableGuid] = alias;
+                }
+            }
+            return tableUpdateInfo.TableIDs.Count > 0;
+        }
+
+        /// <summary>
+        /// A service address is set and the service is not turned off.
+        /// </summary>
+        private bool IsServiceSet()
+        {
+            return (null != LibServiceInfo) && (LibServiceInfo.DefLibServiceURL != string.Empty) &&
+                (LibServiceInfo.LibraryServicePrefs.LibSvcAvailabilityMode != AvailabilityMode.Never);
         }
 
         private void UnSubscribeEvents()

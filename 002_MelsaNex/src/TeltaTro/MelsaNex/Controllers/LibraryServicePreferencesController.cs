@@ -9,6 +9,11 @@ namespace TeltaTro.MelsaNex.Controllers
    public class LibraryServicePreferencesController : ModalDialogController,
                                                    ILibraryServicePreferencesController
    {
+      public LibraryServicePreferencesController(LibraryServiceInfo libServiceInfo)
+      {
+         _libServiceInfo = libServiceInfo;
+      }
+
       public virtual LibraryServicePrefs LibraryServicePreferences
       {
          // Throws if the service info holds no preferences; the getters below guard with a null
@@ -207,6 +212,25 @@ namespace TeltaTro.MelsaNex.Controllers
       }
 
       /// <summary>
+      /// Checks the preferences kept (the host's Validate): the URL's form, then whether the
+      /// service answers there; the availability follows the answer.
+      /// </summary>
+      public bool ValidatePreferences()
+      {
+         string errorMessage = string.Empty;
+         if (_libServiceInfo.ValidateLibURL(LibServiceURL, ref errorMessage) == false)
+         {
+            InteropUtility.ShowMessage(errorMessage);
+            return false;
+         }
+
+         InteropUtility.ShowWaitCursor();
+         bool available = _libServiceInfo.CheckGetCapabilities();
+         LibraryServicePreferences.LibSvcAvailabilityMode = available ? AvailabilityMode.AllGood : AvailabilityMode.Off;
+         return available;
+      }
+
+      /// <summary>
       /// Opens the dialog associated help
       /// </summary>
       public virtual void ShowHelp()
@@ -240,10 +264,12 @@ namespace TeltaTro.MelsaNex.Controllers
             }
             avMode = LibraryServicePreferences.LibSvcAvailabilityMode;
 
+#if MODULE1_EXPORTS
             if (LibraryServicePreferences.LibSvcAvailabilityMode == AvailabilityMode.AllGood)
             {
                Module1.RaiseLibraryServiceEvent();
             }
+#endif
          }
 
          // A new view each time so no values from an earlier showing remain.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -17,6 +18,12 @@ namespace TeltaTro.MelsaNex.Controllers
     {
         private const uint WM_SYSCOMMAND = 0x0112;
         private const uint SC_CLOSE = 0xF060;
+
+        public LibraryViewController(LibraryServices.LibraryServiceInfo libraryServiceInfo, IntPtr hWndParent)
+        {
+            _libraryServiceInfo = libraryServiceInfo;
+            m_hWndParent = hWndParent;
+        }
 
         /// <summary>
         /// This blocks until the library view closes. The view sets _bOK through OnCancel or its
@@ -158,6 +165,46 @@ namespace TeltaTro.MelsaNex.Controllers
             return success;
         }
 
+        /// <summary>
+        /// Copies the table's files (its table file and those beside it of the same name) into a
+        /// new temporary folder, which the upload zips.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool BeforeUploadOperation(TableUploadInfo tableUploadInfo)
+        {
+            string tablePath = tableUploadInfo.TlvTableDefinition.Path;
+            string tempDataFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(tempDataFolder);
+            tableUploadInfo.TempDataFolder = tempDataFolder;
+            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(tablePath), Path.GetFileNameWithoutExtension(tablePath) + ".*"))
+            {
+                File.Copy(file, Path.Combine(tempDataFolder, Path.GetFileName(file)));
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Removes the temporary copy and its zip, and tells the user why the service failed.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool AfterUploadOperation(TableUploadInfo tableUploadInfo)
+        {
+            if (tableUploadInfo.ZipFileCreated)
+            {
+                File.Delete(tableUploadInfo.TempDataFolder + ".zip");
+            }
+            if (tableUploadInfo.TempDataFolder != null)
+            {
+                Directory.Delete(tableUploadInfo.TempDataFolder, true);
+            }
+            if (!tableUploadInfo.OperationCompletedSuccessfully && _libraryServiceInfo.Exception != null)
+            {
+                ShowMessage(_libraryServiceInfo.Exception.Message);
+            }
+            m_tableCollection = null;
+            return true;
+        }
+
         public virtual LibraryServices.LibraryServiceInfo LibServiceInfo
         {
             get
@@ -195,6 +242,19 @@ namespace TeltaTro.MelsaNex.Controllers
         public virtual void OnCancel()
         {
             _bOK = false;
+        }
+
+        /// <summary>
+        /// Keeps the chosen folder, where the upload reads it, and the options ticked for the
+        /// next time.
+        /// </summary>
+        public virtual bool OnOK()
+        {
+            st_strLastSelectedFolder = m_objWinLibraryView.GetSelectedFolderPath();
+            _libraryServiceInfo.LibraryServicePrefs.ViewMetadataOfManagedTable = m_objWinLibraryView.ViewMetadataOfManagedTable;
+            _libraryServiceInfo.LibraryServicePrefs.OpenManagedTable = m_objWinLibraryView.OpenManagedTable;
+            _bOK = true;
+            return true;
         }
 
         public virtual void ShowHelp()

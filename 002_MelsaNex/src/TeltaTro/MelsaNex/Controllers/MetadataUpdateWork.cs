@@ -9,6 +9,12 @@ namespace TeltaTro.MelsaNex.Controllers
 {
     public partial class MetadataUpdateWork : ModalDialogController, IBackgroundWork
     {
+        public MetadataUpdateWork(LibraryServiceController libraryServiceController, TableUpdateInfo tableUpdateInfo)
+        {
+            m_libraryServiceController = libraryServiceController;
+            m_TableUpdateInfo = tableUpdateInfo;
+        }
+
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public virtual bool DoWork()
         {

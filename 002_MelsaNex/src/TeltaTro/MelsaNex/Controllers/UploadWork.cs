@@ -9,6 +9,12 @@ namespace TeltaTro.MelsaNex.Controllers
 {
     public partial class UploadWork : ModalDialogController, IBackgroundWork
     {
+        public UploadWork(LibraryViewController libraryViewController, TableUploadInfo tableUploadInfo)
+        {
+            m_libraryViewController = libraryViewController;
+            m_TableUploadInfo = tableUploadInfo;
+        }
+
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public virtual bool DoWork()
         {

@@ -1,3 +1,4 @@
+using System.Net;
 using System.Runtime.InteropServices;
 
 
@@ -19,6 +20,16 @@ namespace TeltaTro.MelsaNex.Interop
 		/// </summary>
 		public InteropWebServices()
 		{
+		}
+
+		/// <summary>
+		/// The proxy the program's web requests go through: the system's, with the user's credentials.
+		/// </summary>
+		public static IWebProxy GetProxySettings()
+		{
+			IWebProxy proxy = WebRequest.GetSystemWebProxy();
+			proxy.Credentials = CredentialCache.DefaultCredentials;
+			return proxy;
 		}
 	}
 
