@@ -106,9 +106,8 @@ internal partial class Module1
 
 
     /// <summary>
-    /// Hosts a new DataGridControl in an HwndSource under the native parent window of win. A
-    /// controller is created and registered only when bRedistricter is false, so a redistricter
-    /// window gets a view with no registered controller.
+    /// Hosts a new DataGridControl in an HwndSource under the native parent window of win, with a
+    /// browser or redistricter controller registered for win.
     /// </summary>
     internal static unsafe void OnDataGridWindowCreate(int win, [MarshalAs(UnmanagedType.U1)] bool bRedistricter, [MarshalAs(UnmanagedType.U1)] bool bShowToolbar)
     {
@@ -118,10 +117,14 @@ internal partial class Module1
 
         IDataGridProvider<TeltaTroRow> dataProvider = GetDataGridProvider(win);
 
-        BrowserController controller = null;
+        DataGridController controller = null;
         if (!bRedistricter)
         {
             controller = new BrowserController(hWin, (IDataGridView)hWin.RootVisual, dataProvider);
+        }
+        else
+        {
+            controller = new RedistricterController(hWin, (IDataGridView)hWin.RootVisual, dataProvider);
         }
 
         if (controller != null)
@@ -855,7 +858,7 @@ internal partial class Module1
     {
         try
         {
-            DataGridMedia.EndTiling(visual);
+            DataGridMedia.EndTiling((DataGridControl)visual);
         }
         catch (Exception e)
         {

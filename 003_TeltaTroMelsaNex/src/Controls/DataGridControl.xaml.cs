@@ -2160,6 +2160,45 @@ namespace TeltaTro.MelsaNex.Controls
             }
         }
 
+        public bool ShowToolBar
+        {
+            get { return toolBar.Visibility == Visibility.Visible; }
+            set { toolBar.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
+        }
+
+        public bool ShowScrollBars
+        {
+            get
+            {
+                return dataGrid.VerticalScrollBarVisibility != ScrollBarVisibility.Hidden;
+            }
+            set
+            {
+                dataGrid.HorizontalScrollBarVisibility = value ? ScrollBarVisibility.Auto : ScrollBarVisibility.Hidden;
+                dataGrid.VerticalScrollBarVisibility = value ? ScrollBarVisibility.Auto : ScrollBarVisibility.Hidden;
+            }
+        }
+
+        public bool ShowRowHeaders
+        {
+            get { return (dataGrid.HeadersVisibility & DataGridHeadersVisibility.Row) != 0; }
+            set { dataGrid.HeadersVisibility = value ? DataGridHeadersVisibility.All : DataGridHeadersVisibility.Column; }
+        }
+
+        public bool IsNewRowEnabled
+        {
+            get { return newRowButton.IsEnabled; }
+            set { newRowButton.IsEnabled = value; }
+        }
+
+        /// <summary>
+        /// A read-only grid takes no edits; ResetReadOnly sets the columns again.
+        /// </summary>
+        public void SetReadOnly(bool readOnly)
+        {
+            dataGrid.IsReadOnly = readOnly;
+        }
+
         /// <summary>
         /// If the view is scrolled fully right, it is kept there after a change that can alter
         /// column widths, and later vertical scrolls keep it there too.

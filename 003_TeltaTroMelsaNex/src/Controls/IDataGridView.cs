@@ -37,6 +37,14 @@ namespace TeltaTro.MelsaNex.Controls
 		// GridLines
 		bool ShowGridLines { get; set; }
 
+		bool ShowToolBar { get; set; }
+		bool ShowScrollBars { get; set; }
+		bool ShowRowHeaders { get; set; }
+		/// <summary>
+		/// Enables the toolbar's command for a new row.
+		/// </summary>
+		bool IsNewRowEnabled { get; set; }
+
 		//Scrolling
 		int LeftmostColumn { get; set; }
 		/// <summary>

@@ -6,8 +6,6 @@ namespace TeltaTro.MelsaNex.Controllers
 {
    using TeltaTro.MelsaNex.Controls;
    using TeltaTro.MelsaNex.Interop;
-   using TeltaTro.MelsaNex.Interop.ApplicationService;
-   using TeltaTro.MelsaNex.Mws;
 
    public class RedistricterController : DataGridController
    {

@@ -168,6 +168,38 @@ namespace TeltaTro.MelsaNex.Controls
             }
         }
 
+        /// <summary>
+        /// Lays out numCols columns named A, B, ... and numRows rows numbered from 1, each cell
+        /// cellWidth by cellHeight, the size of an entry in the bitmap. False for an empty grid.
+        /// </summary>
+        protected virtual bool InitDimensions(int cellWidth, int cellHeight, int numCols, int numRows)
+        {
+            this.m_width = cellWidth;
+            this.m_height = cellHeight;
+            base.Rows.Clear();
+            base.Columns.Clear();
+            if ((numCols <= 0) || (numRows <= 0))
+            {
+                return false;
+            }
+            for (int j = 0; j < numCols; j++)
+            {
+                string name = string.Empty;
+                for (int n = j + 1; n > 0; n = (n - 1) / 26)
+                {
+                    name = (char)('A' + ((n - 1) % 26)) + name;
+                }
+                base.Columns[base.Columns.Add(name, name)].Width = cellWidth;
+            }
+            base.Rows.Add(numRows);
+            for (int i = 0; i < numRows; i++)
+            {
+                base.Rows[i].Height = cellHeight;
+                base.Rows[i].HeaderCell.Value = (i + 1).ToString();
+            }
+            return true;
+        }
+
         protected virtual unsafe bool InitBitmap(HBITMAP__* hBMP, int numItems, int margin, int highlight)
         {
             this.m_numItems = numItems;
