@@ -52,13 +52,6 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The stand-in has no cursor to show.
-    /// </summary>
-    internal static void wait_cursor2()
-    {
-    }
-
-    /// <summary>
     /// The text of a keyword of the host's command language; null for an unknown token.
     /// </summary>
     internal static unsafe sbyte* token_text(int token)

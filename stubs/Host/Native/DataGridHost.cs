@@ -64,6 +64,7 @@ internal static unsafe class DataGridHost
         DataGridHostDoc doc = new DataGridHostDoc(win, table, native, info);
         _docs[doc.Handle] = doc;
         _windows[win] = doc;
+        Module1.HostOpenWindow(win);
         FrontWindow = win;
         return doc;
     }

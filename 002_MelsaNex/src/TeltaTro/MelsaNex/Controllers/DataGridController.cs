@@ -188,7 +188,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
         protected void MakeFront()
         {
-            InteropUtility.RunMapBasicCommand(string.Format("Set Window {0} Front", _win), false, false);
+            InteropUtility.RunMapBasicCommand(string.Format("Set Window {0} Front", InteropUtility.MapBasicWindowIDFromWindow(_win)), false, false);
         }
 
         /// <summary>
@@ -365,7 +365,7 @@ namespace TeltaTro.MelsaNex.Controllers
         {
             if (useMbCommand)
             {
-                InteropUtility.RunMapBasicCommand(string.Format("Set Browse Window {0} Custom View {1}", _win, bOn ? "On" : "Off"), true, false);
+                InteropUtility.RunMapBasicCommand(string.Format("Set Browse Window {0} Custom View {1}", InteropUtility.MapBasicWindowIDFromWindow(_win), bOn ? "On" : "Off"), true, false);
             }
             else
             {
@@ -474,7 +474,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
         public string GeneratePublicUnsortCommand()
         {
-            return string.Format("Set Browse Window {0} Sort Off", _win);
+            return string.Format("Set Browse Window {0} Sort Off", InteropUtility.MapBasicWindowIDFromWindow(_win));
         }
 
         /// <summary>
@@ -591,7 +591,7 @@ namespace TeltaTro.MelsaNex.Controllers
         /// </summary>
         private bool Apply(bool useMbCommand, bool toggleOff)
         {
-            _lastSortFilterCommand = string.Format("Set Browse Window {0} Sort {1} Filter {2}", _win,
+            _lastSortFilterCommand = string.Format("Set Browse Window {0} Sort {1} Filter {2}", InteropUtility.MapBasicWindowIDFromWindow(_win),
                 _sortColumns.Count > 0 ? "Order By " + OrderBy() : "Off", _filterColumns.Count > 0 ? "Where " + Where() : "Off");
             if (useMbCommand)
             {
