@@ -104,8 +104,8 @@ namespace MelsaNex.Tests
             Assert.Equal("unchanged", urls);
             Assert.Equal(AvailabilityMode.FAILURE, _controller.LibServiceInfo.LibraryServicePrefs.LibSvcAvailabilityMode);
             Assert.Equal(new List<eLibServiceMode> { Module1.GetLibraryServiceInteractionMode() }, changes);
-            Assert.Equal((int)e_mb_error_other_resource_id.mb_strid_wfs_no_getcapabilities, Module1.s_mbErrorCode);
-            Assert.Equal(_controller.LibServiceInfo.Exception.Message, Module1.s_mbErrorText);
+            Assert.Contains(string.Format("{0}/{1}: {2}", (int)e_mb_error.mb_e_general_error,
+                (int)e_mb_error_other_resource_id.mb_strid_wfs_no_getcapabilities, _controller.LibServiceInfo.Exception.Message), DataGridHost.Errors);
         }
     }
 }

@@ -1,6 +1,6 @@
 // The plain stand-in of the native host: what the library service's controllers ask of it (whether
 // it runs as a server, how it works with the library service, its question box, its string
-// resources, its MapBasic error, the tables of a saved-tables list and the library GUID of a
+// resources, the tables of a saved-tables list and the library GUID of a
 // managed table) and the Win32 message the progress windows are closed with. The stand-in has no
 // real windows or string table: it prints what the host would show and answers from the settings
 // and lists below.
@@ -31,13 +31,6 @@ internal partial class Module1
     /// The button the user answers the host's questions with: 0 the first, 1 the second.
     /// </summary>
     internal static int s_askAnswer;
-
-    /// <summary>
-    /// The MapBasic error set last: its subsystem, code and the text its message names.
-    /// </summary>
-    internal static int s_mbErrorSubsystem;
-    internal static int s_mbErrorCode;
-    internal static string s_mbErrorText;
 
     internal static eLibServiceMode GetLibraryServiceInteractionMode()
     {
@@ -74,14 +67,6 @@ internal partial class Module1
     {
         Console.WriteLine("host: message 0x{0:x} (0x{1:x}) to window {2}", msg, wParam, (long)hWnd);
         return 0;
-    }
-
-    internal static unsafe void set_mb_error(int subsystem, int code, sbyte* arg1, sbyte* arg2)
-    {
-        s_mbErrorSubsystem = subsystem;
-        s_mbErrorCode = code;
-        s_mbErrorText = arg1 == null ? null : new string(arg1);
-        Console.WriteLine("host: error {0}/{1} \"{2}\"", subsystem, code, s_mbErrorText);
     }
 
     /// <summary>

@@ -1,29 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 
 namespace TeltaTro.MelsaNex.Interop
 {
     internal static partial class InteropUtility
     {
-        /// <summary>
-        /// Sets the host's MapBasic error (subsystem and code); the strings fill in its message.
-        /// </summary>
-        public static unsafe void SetMIMBError(int subsystem, int code, string arg1, string arg2)
-        {
-            IntPtr text1 = Marshal.StringToHGlobalAnsi(arg1);
-            IntPtr text2 = Marshal.StringToHGlobalAnsi(arg2);
-            try
-            {
-                Module1.set_mb_error(subsystem, code, (sbyte*)text1, (sbyte*)text2);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(text1);
-                Marshal.FreeHGlobal(text2);
-            }
-        }
-
         /// <summary>
         /// The folder of the program's files, ending in a separator.
         /// </summary>
