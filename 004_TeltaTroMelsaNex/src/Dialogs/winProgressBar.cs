@@ -1,3 +1,6 @@
+using System;
+using System.Windows;
+
 namespace TeltaTro.MelsaNex.Dialogs
 {
     /// <summary>
@@ -16,7 +19,17 @@ namespace TeltaTro.MelsaNex.Dialogs
 
         protected override void StartWork()
         {
-            if (!BackgroundWork.DoWork() && !TaskCompleted)
+            bool started = false;
+            try
+            {
+                started = BackgroundWork.DoWork();
+            }
+            catch (Exception ex)
+            {
+                // Shown as the synchronized window shows a failure of its work.
+                MessageBox.Show(ex.Message);
+            }
+            if (!started && !TaskCompleted)
             {
                 TaskCompleted = true;
                 Close();
