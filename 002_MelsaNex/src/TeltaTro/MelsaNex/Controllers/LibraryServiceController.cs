@@ -446,9 +446,7 @@ namespace TeltaTro.MelsaNex.Controllers
         private LibraryServices.LibraryServiceInfo _LibraryServiceInfo;
         private TeltaTro.MelsaNex.EventBroker _eventBroker;
         private LibraryServicePreferencesController _libServPrefCtlr;
-#if UNUSED_WPF_FIELD
         private winProgressBar _winProgressBar;
-#endif
         private LibraryServices.callback_OnException DelegateOnException;
     }
 }
