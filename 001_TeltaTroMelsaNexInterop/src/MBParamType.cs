@@ -14,5 +14,18 @@ namespace TeltaTro.MelsaNex.Interop
     StringFixed = 5,
     Struct = 6,
     Array = 7,
+    SingleParam = 8,
+    IntPtrParam = 9,
+    LargeIntParam = 10,
+    ThisParam = 11,
+    RefPtrParam = 12,
+    VariantParam = 13,
+
+    // The newer names (MbParamType) of the kinds above.
+    IntParam = SmallInt,
+    LongParam = Integer,
+    DoubleParam = Float,
+    StringParam = String,
+    BooleanParam = Logical,
   }
 }

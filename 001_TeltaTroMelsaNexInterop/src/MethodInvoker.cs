@@ -49,6 +49,10 @@ namespace TeltaTro.MelsaNex.Interop
                         case MBParamType.SmallInt:
                         case MBParamType.String:
                         case MBParamType.StringFixed:
+                        case MBParamType.SingleParam:
+                        case MBParamType.IntPtrParam:
+                        case MBParamType.LargeIntParam:
+                        case MBParamType.VariantParam:
                             if (Arg.ParamTypeMatchesTypeString(args[i].ParamType, false,
                                                             args[i].ByRef, pType.FullName))
                             {
@@ -328,10 +332,11 @@ namespace TeltaTro.MelsaNex.Interop
         }
 
         /// <summary>
-        /// Invokes a public static method of t, chosen by name and argument kinds. The name
-        /// comparison is case-sensitive, and instance methods are never picked.
+        /// Invokes a public method of t, chosen by name and argument kinds: a static one when
+        /// instance is null, else an instance method on instance. The name comparison is
+        /// case-sensitive.
         /// </summary>
-        public static void CallMethod(Type t, string methodName, Arg[] args, SimpleArg returnArg)
+        public static void CallMethod(Type t, string methodName, Arg[] args, SimpleArg returnArg, object instance = null)
         {
             // value to return
             object resultObj = null;
@@ -359,7 +364,7 @@ namespace TeltaTro.MelsaNex.Interop
                 // if the name and the params match
                 if ((reflectedParams.Length == argsLength) &&
                     (reflectedMethodName == methodName) &&
-                    (reflectedMethods[i].IsStatic))
+                    (reflectedMethods[i].IsStatic == (instance == null)))
                 {
                     ParametersMatch match = ArgsMatch(args, reflectedParams);
 
@@ -420,7 +425,7 @@ namespace TeltaTro.MelsaNex.Interop
             {
                 // invoke the method.  
                 //pass null as instance value for static methods
-                resultObj = reflectedMethod.Invoke(null, parameters);
+                resultObj = reflectedMethod.Invoke(instance, parameters);
 
                 // save the result
                 if (returnArg != null)

@@ -79,6 +79,18 @@ namespace TeltaTro.MelsaNex.Interop
                 case MBParamType.StringFixed:
                     firstTypeToCheckAgainst = "System.String";
                     break;
+                case MBParamType.SingleParam:
+                    firstTypeToCheckAgainst = "System.Single";
+                    break;
+                case MBParamType.IntPtrParam:
+                    firstTypeToCheckAgainst = "System.IntPtr";
+                    break;
+                case MBParamType.LargeIntParam:
+                    firstTypeToCheckAgainst = "System.Int64";
+                    break;
+                case MBParamType.VariantParam:
+                    firstTypeToCheckAgainst = "System.Object";
+                    break;
             }
             if (!String.IsNullOrEmpty(firstTypeToCheckAgainst))
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
@@ -29,6 +30,11 @@ namespace TeltaTro.MelsaNex.Interop
         private IUnmanagedHost _unmanagedHost;
         private IntPtr _proDispatch;
         private int _ownerDomainId;
+        /// <summary>
+        /// The managed objects the host holds in this domain, by the ids it was given for them.
+        /// </summary>
+        private readonly Dictionary<int, object> _objects = new Dictionary<int, object>();
+        private int _lastObjectId;
 
         private static TraceSource _domainTraceSource;
 
@@ -73,7 +79,18 @@ namespace TeltaTro.MelsaNex.Interop
             // assemblies at this assembly's version, key token and folder.
             appDomainInfo.SetConfigurationBytes(GetConfigBytes(assemblyNames, version, assemblyCodebase, publickeyToken));
 
-            AppDomain domain = base.CreateDomain(friendlyName, securityInfo, appDomainInfo);
+            // What base.CreateDomain does on the .NET Framework (Mono's also initializes this
+            // domain again and needs a HostSecurityManager).
+            AppDomain domain = CreateDomainHelper(friendlyName, securityInfo, appDomainInfo);
+            // Mono ignores the AppDomainManager settings and leaves the new domain without one:
+            // this type is installed there and handed the host's callbacks and IDispatch, as the
+            // runtime and the native host do on the .NET Framework.
+            if (domain.DomainManager == null)
+            {
+                domain.DoCallBack(InstallInCurrentDomain);
+                ((IManagedHost)domain.DomainManager).SetUnmanagedHost(_unmanagedHost);
+                ((IManagedHost)domain.DomainManager).SetIDispatch(_proDispatch);
+            }
             // Assumes every new domain also runs this domain manager; any other domain manager
             // makes this cast throw InvalidCastException.
             ProAppDomainManager proDomainManager = (ProAppDomainManager)domain.DomainManager;
@@ -152,7 +169,11 @@ namespace TeltaTro.MelsaNex.Interop
 
         #region API exposed to unmanaged world
 
-        public void CallMethod(string assemblyName, string className, string methodName, Arg[] args, SimpleArg returnArg)
+        /// <summary>
+        /// Calls the method on the object that thisPtr names, or a static one when it names none.
+        /// A returned object stays in this domain and the host gets its id.
+        /// </summary>
+        public void CallMethod(string assemblyName, string className, string methodName, Arg[] args, SimpleArg returnArg, SimpleArg thisPtr = null)
         {
             Assembly assem = null;
 
@@ -180,7 +201,53 @@ namespace TeltaTro.MelsaNex.Interop
                 throw new MIClassNotFoundException(className, ex);
             }
 
-            MethodInvoker.CallMethod(objType, methodName, args, returnArg);
+            object instance = thisPtr == null || thisPtr.Data == null ? null : _objects[(int)thisPtr.Data];
+            SimpleArg result = new SimpleArg();
+            MethodInvoker.CallMethod(objType, methodName, args, result, instance);
+            if (returnArg != null)
+            {
+                object value = result.Data;
+                if (value != null && !(value is string) && !value.GetType().IsValueType)
+                {
+                    value = AddObjectInstance(value);
+                }
+                returnArg.Data = value;
+            }
+        }
+
+        /// <summary>
+        /// The id under which the host holds this domain's application object.
+        /// </summary>
+        public int GetTeltaTroApplicationInstance()
+        {
+            return AddObjectInstance(InteropServices.TeltaTroApplication);
+        }
+
+        /// <summary>
+        /// Releases the object the host held under the id, disposing it when asked.
+        /// </summary>
+        public void DestroyObjectInstance(int objectId, bool dispose)
+        {
+            object instance;
+            if (_objects.TryGetValue(objectId, out instance))
+            {
+                _objects.Remove(objectId);
+                if (dispose && instance is IDisposable)
+                {
+                    ((IDisposable)instance).Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Releases every object the host still holds in this domain.
+        /// </summary>
+        public void CleanUp()
+        {
+            foreach (int objectId in new List<int>(_objects.Keys))
+            {
+                DestroyObjectInstance(objectId, true);
+            }
         }
 
         #endregion
@@ -208,6 +275,28 @@ namespace TeltaTro.MelsaNex.Interop
         #endregion
 
         #region Utility code
+
+        private int AddObjectInstance(object instance)
+        {
+            _objects.Add(++_lastObjectId, instance);
+            return _lastObjectId;
+        }
+
+        /// <summary>
+        /// Makes a new ProAppDomainManager the current domain's manager, where the runtime made
+        /// none (Mono ignores the AppDomainManager settings).
+        /// </summary>
+        internal static void InstallInCurrentDomain()
+        {
+            // Mono builds a domain's evidence (read when it creates a domain) through the manager's
+            // HostSecurityManager, which this one leaves null: it is built before.
+            Evidence evidence = AppDomain.CurrentDomain.Evidence;
+            ProAppDomainManager manager = new ProAppDomainManager();
+            FieldInfo field = typeof(AppDomain).GetField("_domain_manager", BindingFlags.NonPublic | BindingFlags.Instance)
+                ?? typeof(AppDomain).GetField("_domainManager", BindingFlags.NonPublic | BindingFlags.Instance);
+            field.SetValue(AppDomain.CurrentDomain, manager);
+            manager.InitializeNewDomain(AppDomain.CurrentDomain.SetupInformation);
+        }
 
         private Assembly LoadAssembly(string assemblyName)
         {

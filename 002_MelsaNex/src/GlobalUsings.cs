@@ -1,3 +1,5 @@
 // One concept under several names: the other names as aliases (shared/DESIGN.md).
 global using ALLTYPE = TeltaTro.Engine.ALLTYPE;
 global using ALLTYPE_TYPE = TeltaTro.Engine.ALLTYPE_TYPE;
+global using Engine = TeltaTro.Engine;
+global using MbParamType = TeltaTro.MelsaNex.Interop.MBParamType;

@@ -2,6 +2,7 @@
 // reaches through the IDispatch pointer the host hands to ProAppDomainManager.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using TeltaTro.MelsaNex.Interop;
 
@@ -55,13 +56,18 @@ namespace MelsaNexHost
         public string Eval(string expression)
         {
             Func<string> answer;
+            string value = "";
             if (expression != null && Expressions.TryGetValue(expression.Trim(), out answer))
             {
                 SetError(0, "");
-                return answer();
+                value = answer();
             }
-            SetError(1, "Unknown expression: " + expression);
-            return "";
+            else
+            {
+                SetError(1, "Unknown expression: " + expression);
+            }
+            Console.WriteLine("host: Eval {0} -> \"{1}\"", expression, value);
+            return value;
         }
 
         public object DataObject(int windowID)
@@ -121,30 +127,54 @@ namespace MelsaNexHost
 
         public IEnumerable<HostDockWindow> DockWindows { get { return _dockWindows.Values; } }
 
-        // Host events, sent to each registered callback whose mask asks for them.
+        // Host events, sent to each registered callback whose mask asks for them, through the
+        // callback's ITeltaTroCallback vtable as the native host calls it: so the call runs in the
+        // callback's own AppDomain (Mono turns a COM pointer back into the raw object of another
+        // domain).
+
+        [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+        private delegate int MenuItemHandlerCall(IntPtr callback, [MarshalAs(UnmanagedType.BStr)] string commandInfo);
+
+        [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+        private delegate int WindowContentsChangedCall(IntPtr callback, uint windowId, out int result);
+
+        [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+        private delegate int SetStatusTextCall(IntPtr callback, [MarshalAs(UnmanagedType.BStr)] string text, out int result);
 
         public void RaiseMenuItem(uint id)
         {
-            Raise(1, callback => callback.MenuItemHandler(id.ToString()));
+            Raise(1, "MenuItemHandler", typeof(MenuItemHandlerCall), id.ToString());
         }
 
         public void RaiseWindowContentsChanged(uint windowId)
         {
-            Raise(2, callback => callback.WindowContentsChanged(windowId));
+            Raise(2, "WindowContentsChanged", typeof(WindowContentsChangedCall), windowId, 0);
         }
 
         public void RaiseStatusText(string text)
         {
-            Raise(4, callback => callback.SetStatusText(text));
+            Raise(4, "SetStatusText", typeof(SetStatusTextCall), text, 0);
         }
 
-        private void Raise(int eventFlag, Action<ITeltaTroCallback> send)
+        private void Raise(int eventFlag, string method, Type call, params object[] args)
         {
+            Guid iid = typeof(ITeltaTroCallback).GUID;
+            int slot = Marshal.GetComSlotForMethodInfo(typeof(ITeltaTroCallback).GetMethod(method));
             foreach (KeyValuePair<IntPtr, int> callback in new List<KeyValuePair<IntPtr, int>>(_callbacks))
             {
                 if ((callback.Value & eventFlag) != 0)
                 {
-                    send((ITeltaTroCallback)Marshal.GetObjectForIUnknown(callback.Key));
+                    IntPtr itf;
+                    Marshal.ThrowExceptionForHR(Marshal.QueryInterface(callback.Key, ref iid, out itf));
+                    try
+                    {
+                        Delegate send = Marshal.GetDelegateForFunctionPointer(Marshal.ReadIntPtr(Marshal.ReadIntPtr(itf), slot * IntPtr.Size), call);
+                        Marshal.ThrowExceptionForHR((int)send.DynamicInvoke(new object[] { itf }.Concat(args).ToArray()));
+                    }
+                    finally
+                    {
+                        Marshal.Release(itf);
+                    }
                 }
             }
         }

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 using TeltaTro.MelsaNex.Interop;
 
 namespace MelsaNexHost
@@ -33,7 +34,12 @@ namespace MelsaNexHost
                     continue;
                 }
                 Console.WriteLine("> " + line);
-                Run(line);
+                // Each call on a thread of its own: under Mono, making or querying the COM pointer
+                // of an object of an add-in's domain leaves a reference on the calling thread that
+                // aborts Mono when that domain is unloaded while the thread lives.
+                Thread call = new Thread(() => Run(line));
+                call.Start();
+                call.Join();
             }
             return 0;
         }
@@ -50,15 +56,13 @@ namespace MelsaNexHost
             }
             Application = new HostApplication();
             UnmanagedHost = new UnmanagedHost();
-            DomainManager = AppDomain.CurrentDomain.DomainManager as ProAppDomainManager;
-            if (DomainManager == null)
+            if (AppDomain.CurrentDomain.DomainManager == null)
             {
-                DomainManager = new ProAppDomainManager();
-                FieldInfo field = typeof(AppDomain).GetField("_domain_manager", BindingFlags.NonPublic | BindingFlags.Instance)
-                    ?? typeof(AppDomain).GetField("_domainManager", BindingFlags.NonPublic | BindingFlags.Instance);
-                field.SetValue(AppDomain.CurrentDomain, DomainManager);
-                DomainManager.InitializeNewDomain(AppDomain.CurrentDomain.SetupInformation);
+                ProAppDomainManager.InstallInCurrentDomain();
             }
+            DomainManager = (ProAppDomainManager)AppDomain.CurrentDomain.DomainManager;
+            Module1.DomainUnloaded = id => UnmanagedHost.Domains.Remove(id);
+            Application.Expressions["ApplicationVersion()"] = () => Application.Version;
             IManagedHost managedHost = DomainManager;
             managedHost.SetUnmanagedHost(UnmanagedHost);
             managedHost.SetIDispatch(Marshal.GetIUnknownForObject(Application));
@@ -66,8 +70,8 @@ namespace MelsaNexHost
 
         /// <summary>
         /// One host call: "event menu|status|window VALUE" sends a host event to the registered
-        /// callbacks; anything else names a host export ("Module1.Name", "ProAppDomainManager.Name"
-        /// or a bare Module1 name) followed by its arguments.
+        /// callbacks; anything else names a host export ("Module1.Name", "ProAppDomainManager.Name",
+        /// "AddInManager.Name" or a bare Module1 name) followed by its arguments.
         /// </summary>
         public static void Run(string line)
         {
@@ -131,6 +135,11 @@ namespace MelsaNexHost
             {
                 target = DomainManager;
                 type = typeof(ProAppDomainManager);
+            }
+            else if (typeName == "AddInManager")
+            {
+                target = AddInManager.Instance;
+                type = typeof(AddInManager);
             }
             else
             {
@@ -232,9 +241,9 @@ namespace MelsaNexHost
                 if (type == typeof(SimpleArg))
                 {
                     SimpleArg slot = new SimpleArg();
-                    if (next < tokens.Count && tokens[next].StartsWith("this:"))
+                    if (parameters[i].Name == "thisPtr" && next < tokens.Count && tokens[next].StartsWith("this:"))
                     {
-                        slot.ParamType = MBParamType.Integer;
+                        slot.ParamType = MBParamType.ThisParam;
                         slot.Data = int.Parse(tokens[next++].Substring(5), CultureInfo.InvariantCulture);
                     }
                     values[i] = slot;

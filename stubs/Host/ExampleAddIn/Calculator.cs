@@ -1,4 +1,5 @@
-// An example add-in: the host calls its static methods through ProAppDomainManager.CallMethod.
+// An example add-in: the host calls its static methods through ProAppDomainManager.CallMethod, or
+// through AddInManager in the add-in's own AppDomain.
 namespace ExampleAddIn
 {
     public static class Calculator

@@ -19,7 +19,9 @@ namespace TeltaTro.MelsaNex.Interop
         {
             AppDomainSetup ads = new AppDomainSetup();
             ads.ApplicationBase = _appBase;
-            AppDomain appDomain = AppDomain.CreateDomain(_fullName, null, ads);
+            // Through this domain's manager, as AppDomain.CreateDomain does on the .NET Framework
+            // (Mono skips the manager).
+            AppDomain appDomain = AppDomain.CurrentDomain.DomainManager.CreateDomain(_fullName, null, ads);
             _appDomain = appDomain;
             _appDomainManager = appDomain.DomainManager as ProAppDomainManager;            
         }

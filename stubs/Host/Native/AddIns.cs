@@ -1,0 +1,73 @@
+// The plain stand-in of the native host: the native functions the add-in glue calls (its heap of
+// handle-numbered blocks, strncpy, and its records of the program's AppDomains).
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+internal partial class Module1
+{
+    /// <summary>
+    /// The blocks falloc2 handed out, by handle; the handles fit in 32 bits.
+    /// </summary>
+    internal static readonly Dictionary<uint, IntPtr> HostMemory = new Dictionary<uint, IntPtr>();
+    private static uint _lastMemoryHandle;
+
+    /// <summary>
+    /// The stand-in program's part of the host's records of the program's domains, told of each
+    /// domain the program unloaded.
+    /// </summary>
+    internal static Action<int> DomainUnloaded;
+
+    /// <summary>
+    /// Allocates size bytes on the host's heap: the block in *ppMem, its handle in *pHandle.
+    /// Returns 1 (TRUE).
+    /// </summary>
+    internal static unsafe short falloc2(uint size, uint* pHandle, void** ppMem)
+    {
+        IntPtr block = Marshal.AllocHGlobal((int)Math.Max(size, 1u));
+        HostMemory.Add(++_lastMemoryHandle, block);
+        *pHandle = _lastMemoryHandle;
+        *ppMem = (void*)block;
+        return 1;
+    }
+
+    internal static void free(uint handle)
+    {
+        IntPtr block;
+        if (HostMemory.TryGetValue(handle, out block))
+        {
+            HostMemory.Remove(handle);
+            Marshal.FreeHGlobal(block);
+        }
+    }
+
+    /// <summary>
+    /// The C library's strncpy: copies at most count bytes of src, up to its terminating zero, and
+    /// fills the rest of the count with zeros.
+    /// </summary>
+    internal static unsafe sbyte* strncpy(sbyte* dest, sbyte* src, uint count)
+    {
+        uint i = 0;
+        for (; i < count && src[i] != 0; i++)
+        {
+            dest[i] = src[i];
+        }
+        for (; i < count; i++)
+        {
+            dest[i] = 0;
+        }
+        return dest;
+    }
+
+    /// <summary>
+    /// The program unloaded one of its domains: the host drops what it kept for it.
+    /// </summary>
+    internal static void UnloadDomains(int domainId)
+    {
+        Console.WriteLine("host: UnloadDomains {0}", domainId);
+        if (DomainUnloaded != null)
+        {
+            DomainUnloaded(domainId);
+        }
+    }
+}
