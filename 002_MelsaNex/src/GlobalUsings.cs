@@ -2,3 +2,5 @@
 global using ALLTYPE = TeltaTro.Engine.ALLTYPE;
 global using ALLTYPE_TYPE = TeltaTro.Engine.ALLTYPE_TYPE;
 global using e_win_type = TeltaTro.Engine.e_win_type;
+global using Engine = TeltaTro.Engine;
+global using MbParamType = TeltaTro.MelsaNex.Interop.MBParamType;
