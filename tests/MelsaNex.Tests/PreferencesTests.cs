@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using TeltaTro.MelsaNex.Docking;
 using TeltaTro.MelsaNex.Interop;
 using TeltaTro.MelsaNex.Preferences;
 using Xunit;
@@ -32,6 +33,29 @@ namespace MelsaNex.Tests
         private static string PreferencesFile()
         {
             return Path.Combine(InteropUtility.GetSpecialProFolder(SpecialFolders.myAppdata), "preferences.xml");
+        }
+
+        [Fact]
+        public void PreferenceControllerSavesAndLoadsPreferencesAndTheDockLayoutInTheUsersFolders()
+        {
+            PreferenceController controller = PreferenceController.GetPreferenceController();
+            DockingManager docking = DockingManager.GetDockingManager();
+            docking.CreatePane(301, true, 1);
+            docking.DockPane(301, DockState.Right, 150, 90);
+            ProPrefs.TableControl.SortingType = 3;
+            controller.Save();
+            controller.SaveDockState();
+            Assert.True(File.Exists(Path.Combine(_userDir, "AppData", "preferences.xml")));
+            Assert.True(File.Exists(Path.Combine(_userDir, "Documents", "MIDockingWindowsState.xml")));
+
+            typeof(ProPrefs).TypeInitializer.Invoke(null, null);
+            docking.DockPane(301, DockState.Top, 10, 10);
+            controller.Load();
+            controller.LoadDockState();
+
+            Assert.Equal(3, ProPrefs.TableControl.SortingType);
+            Assert.Equal(DockState.Right, docking.GetDockPosition(301));
+            Assert.Equal(150, docking.GetDockSizeCX(301));
         }
 
         [Fact]

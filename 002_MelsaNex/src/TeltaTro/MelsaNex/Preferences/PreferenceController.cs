@@ -1,13 +1,7 @@
 using System;
 using System.IO;
-using TeltaTro.Tools;
 using TeltaTro.MelsaNex.Interop;
 using TeltaTro.MelsaNex.Docking;
-using TeltaTro.MelsaNex.XmlUI;
-using TeltaTro.MelsaNex.RibbonUI;
-using TeltaTro.Wpf.Ribbon;
-using System.Windows.Threading;
-using TeltaTro.MelsaNex.Image.Layer;
 
 namespace TeltaTro.MelsaNex.Preferences
 {
@@ -61,7 +55,19 @@ namespace TeltaTro.MelsaNex.Preferences
         {
             string folder = TeltaTro.MelsaNex.Interop.InteropUtility.GetSpecialProFolder(TeltaTro.MelsaNex.Interop.SpecialFolders.myAppdata);
             ProPrefs.Load(Path.Combine(folder, PreferenceController.PREF_FILENAME));
+#if MODULE1_EXPORTS
             Module1.CredentialManagerUpdateProxySettings();
+#endif
+        }
+
+        /// <summary>
+        /// Reads back the dock layout that SaveDockState wrote. A missing or unreadable file throws;
+        /// the caller keeps the default layout then.
+        /// </summary>
+        public void LoadDockState()
+        {
+            string folder = InteropUtility.GetSpecialProFolder(SpecialFolders.myDocments);
+            DockingManager.GetDockingManager().LoadState(Path.Combine(folder, DOCK_STATE_FILENAME));
         }
 
         /// <summary>
