@@ -40,8 +40,8 @@ namespace MelsaNex.Tests
         {
             PreferenceController controller = PreferenceController.GetPreferenceController();
             DockingManager docking = DockingManager.GetDockingManager();
-            docking.CreatePane(401, true, 1);
-            docking.DockPane(401, DockState.Right, 150, 90);
+            docking.CreatePane(601, true, 1);
+            docking.DockPane(601, DockState.Right, 150, 90);
             ProPrefs.TableControl.SortingType = 3;
             controller.Save();
             controller.SaveDockState();
@@ -49,13 +49,13 @@ namespace MelsaNex.Tests
             Assert.True(File.Exists(Path.Combine(_userDir, "Documents", "MIDockingWindowsState.xml")));
 
             typeof(ProPrefs).TypeInitializer.Invoke(null, null);
-            docking.DockPane(401, DockState.Top, 10, 10);
+            docking.DockPane(601, DockState.Top, 10, 10);
             controller.Load();
             controller.LoadDockState();
 
             Assert.Equal(3, ProPrefs.TableControl.SortingType);
-            Assert.Equal(DockState.Right, docking.GetDockPosition(401));
-            Assert.Equal(150, docking.GetDockSizeCX(401));
+            Assert.Equal(DockState.Right, docking.GetDockPosition(601));
+            Assert.Equal(150, docking.GetDockSizeCX(601));
         }
 
         [Fact]
