@@ -4,3 +4,6 @@ global using ALLTYPE_TYPE = TeltaTro.Engine.ALLTYPE_TYPE;
 global using e_win_type = TeltaTro.Engine.e_win_type;
 global using Engine = TeltaTro.Engine;
 global using MbParamType = TeltaTro.MelsaNex.Interop.MBParamType;
+global using e_help_context = TeltaTro.MelsaNex.Interop.HelpContext;
+global using Methods = Module1;
+global using NativeMethods = Module1;

@@ -20,7 +20,7 @@ internal partial class Module1
     internal static unsafe wininfo* get_app_data(int win)
     {
         DataGridHostDoc doc = DataGridHost.Window(win);
-        return doc != null ? doc.Info : null;
+        return doc != null ? doc.Info : LayerControlHost.Info(win);
     }
 
     /// <summary>

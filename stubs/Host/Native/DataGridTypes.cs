@@ -12,6 +12,7 @@ public unsafe struct XFONT
     [FieldOffset(0)] public XFONT_STYLE b1s;
     [FieldOffset(10)] public fixed sbyte szFontName[32];
     [FieldOffset(42)] public short itsPointsHigh;
+    [FieldOffset(42)] public short sHeight;
     [FieldOffset(44)] public uint col;
 }
 
@@ -45,6 +46,7 @@ public struct wininfo
     [FieldOffset(0)] public int win;
     [FieldOffset(4)] public int type;
     [FieldOffset(36)] public int flags;
+    [FieldOffset(404)] public short bShowInLayerControl;
 }
 
 public static class WININFOOFFSET
@@ -54,7 +56,8 @@ public static class WININFOOFFSET
 
 public enum WIN_INFO_FLAGS
 {
-    WIN_INFO_BROWSE_NO_TOOLBAR = 0x1000
+    WIN_INFO_BROWSE_NO_TOOLBAR = 0x1000,
+    WIN_INFO_HIDDEN = 0x100
 }
 
 /// <summary>

@@ -9,6 +9,8 @@ namespace TeltaTro.MelsaNex.Interop
         LegendFrameProperties = 10031,
         LegendTextFrameProperties = 10032,
         LibraryServicesPreferences = 10033,
-        RSSNotificationsPreferences = 10034
+        RSSNotificationsPreferences = 10034,
+        IDH_LAYER_CONTROL = 10035,
+        IDH_THEMATICS_WINDOW = 10036
     }
 }
