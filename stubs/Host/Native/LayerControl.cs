@@ -71,6 +71,11 @@ internal partial class Module1
         return doc != null ? doc->labelSelection : (short)0;
     }
 
+    /// <summary>
+    /// The map window the host's map commands work on.
+    /// </summary>
+    internal static int _mapwin;
+
     internal static unsafe short MapHasCustomLabelOrder(int win)
     {
         VIEW_DOC* doc = LayerControlHost.ViewDoc(win);
@@ -245,6 +250,15 @@ internal partial class Module1
         return (short)(hostTable != null && hostTable.Mappable ? 1 : 0);
     }
 
+    /// <summary>
+    /// Whether the table's metadata can be written: not for a table opened read-only.
+    /// </summary>
+    internal static short TableMetadataWritable(uint hTable)
+    {
+        LayerControlHost.LcHostTable table = LayerControlHost.Table(hTable);
+        return (short)(table != null && !table.ReadOnly ? 1 : 0);
+    }
+
     internal static short StoreStyleMetadata(uint hViewLayer, uint hStyles, sbyte styleType)
     {
         Console.WriteLine("host: style metadata of layer {0:X} ({1})", hViewLayer, (char)styleType);
@@ -283,6 +297,11 @@ internal partial class Module1
         LayerControlHost.Hotlinks[hHotlinks].Add((IntPtr)hotlink);
     }
 
+    internal static void HotlinkWriteMetadata(uint hHotlinks)
+    {
+        Console.WriteLine("host: hotlinks {0} written into their table's metadata", hHotlinks);
+    }
+
     internal static void HotlinkDestroy(uint hHotlinks)
     {
         LayerControlHost.Hotlinks.Remove(hHotlinks);
@@ -305,6 +324,16 @@ internal partial class Module1
     internal static short GetPrefThemeWarning()
     {
         return LayerControlHost.ThemeWarning;
+    }
+
+    /// <summary>
+    /// The host's raster style window over a raster layer's styles; the stand-in prints it and
+    /// opens it (1).
+    /// </summary>
+    internal static unsafe short ShowRasterStyleWindow(uint hLayer, ImageStyles* styles, int owner, int shadowWindow, int layerId)
+    {
+        Console.WriteLine("host: raster style window of layer {0}", layerId);
+        return 1;
     }
 
     internal static int LcDialogOverrideCount()
@@ -330,6 +359,76 @@ internal partial class Module1
         }
         LayerControlHost.SetText(expression, size, LayerControlHost.ExpressionAnswer);
         return 1;
+    }
+
+    #endregion
+
+    #region Styles
+
+    /// <summary>
+    /// The host's style picker: prints its kind and answers LayerControlHost.StylePickerAnswer
+    /// (0 for Cancel), the styles chosen being LayerControlHost.StylePickerResult, of which the
+    /// attributes in LayerControlHost.StylePickerChangedTools were changed.
+    /// </summary>
+    internal static unsafe short StylePickerDialog(HWND__* owner, int styleType, TOOL_SETTINGS* tools, uint* changedTools, short penInterleaved, short showFontSize)
+    {
+        Console.WriteLine("host: style picker {0} -> {1}", styleType, LayerControlHost.StylePickerAnswer);
+        if (LayerControlHost.StylePickerAnswer == 0)
+        {
+            return 0;
+        }
+        *tools = LayerControlHost.StylePickerResult;
+        *changedTools = LayerControlHost.StylePickerChangedTools;
+        return 1;
+    }
+
+    /// <summary>
+    /// Each Change...Attributes copies its part of the styles when the changed-tools mask names
+    /// it (TOOL_NAME) and it differs; 1 when it did.
+    /// </summary>
+    internal static unsafe short ChangePenAttributes(s_cpen* target, s_cpen* source, uint toolName)
+    {
+        return ChangePart(target, source, sizeof(s_cpen), toolName, TOOL_NAME.TN_PEN);
+    }
+
+    internal static unsafe short ChangeBorderAttributes(s_cpen* target, s_cpen* source, uint toolName)
+    {
+        return ChangePart(target, source, sizeof(s_cpen), toolName, TOOL_NAME.TN_BORDER);
+    }
+
+    internal static unsafe short ChangeBrushAttributes(XBRUSH* target, XBRUSH* source, uint toolName)
+    {
+        return ChangePart(target, source, sizeof(XBRUSH), toolName, TOOL_NAME.TN_BRUSH);
+    }
+
+    internal static unsafe short ChangeSymbolAttributes(SYMBOL* target, SYMBOL* source, uint toolName)
+    {
+        return ChangePart(target, source, sizeof(SYMBOL), toolName, TOOL_NAME.TN_SYMBOL);
+    }
+
+    internal static unsafe short ChangeFontAttributes(XFONT* target, XFONT* source, uint toolName)
+    {
+        return ChangePart(target, source, sizeof(XFONT), toolName, TOOL_NAME.TN_FONT);
+    }
+
+    private static unsafe short ChangePart(void* target, void* source, int size, uint toolName, TOOL_NAME part)
+    {
+        if ((toolName & (uint)part) == 0)
+        {
+            return 0;
+        }
+        byte* to = (byte*)target;
+        byte* from = (byte*)source;
+        short changed = 0;
+        for (int i = 0; i < size; i++)
+        {
+            if (to[i] != from[i])
+            {
+                to[i] = from[i];
+                changed = 1;
+            }
+        }
+        return changed;
     }
 
     #endregion

@@ -26,6 +26,7 @@ internal static unsafe class LayerControlHost
         public List<string> Columns = new List<string>();
         public bool Mappable = true;
         public bool HasDefaultTheme;
+        public bool ReadOnly;
         public basetable* BaseTable;
         public TOOL_SETTINGS* DefaultStyles;
         public IntPtr AliasText;
@@ -65,6 +66,14 @@ internal static unsafe class LayerControlHost
     /// What the expression dialog answers: the expression, or null for Cancel.
     /// </summary>
     public static string ExpressionAnswer;
+
+    /// <summary>
+    /// What the style picker answers: 1 (OK) or 0 (Cancel), the styles chosen and which parts of
+    /// them were changed (TOOL_NAME bits).
+    /// </summary>
+    public static short StylePickerAnswer;
+    public static TOOL_SETTINGS StylePickerResult;
+    public static uint StylePickerChangedTools;
 
     public static IEnumerable<int> Maps
     {
@@ -149,6 +158,7 @@ internal static unsafe class LayerControlHost
         _maps.Insert(0, win);
         Module1.HostOpenWindow(win);
         DataGridHost.FrontWindow = win;
+        Module1._mapwin = win;
         return win;
     }
 

@@ -350,3 +350,15 @@ public enum LC_DIALOG_CONTROL
     LC_HOTLINKS,
     LC_HELP
 }
+
+/// <summary>
+/// The parts of the styles a style picker reports changed.
+/// </summary>
+public enum TOOL_NAME
+{
+    TN_PEN = 1,
+    TN_BORDER = 2,
+    TN_BRUSH = 4,
+    TN_FONT = 8,
+    TN_SYMBOL = 16
+}

@@ -1,16 +1,12 @@
 using System;
 using System.Windows;
-using TeltaTro.MelsaNex.Band1;
-using TeltaTro.MelsaNex.Core.Application;
 
 using TeltaTro.MelsaNex.Interop;
 using System.Windows.Interop;
 using TeltaTro.MelsaNex.Dialogs;
 using TeltaTro.MelsaNex.Base;
 using System.Collections.ObjectModel;
-using TeltaTro.MelsaNex.Core.Utilities;
 using System.Windows.Forms.Integration;
-using TeltaTro.MelsaNex.Layouts;
 using TeltaTro.MelsaNex.Controls;
 using System.Windows.Forms;
 
@@ -20,6 +16,28 @@ namespace TeltaTro.MelsaNex.Controllers
     {
         private bool _bOK = false;
         private MapDefinition _mapDef;
+
+        public LabelPriorityController(int win)
+        {
+            _mapDef = new MapDefinition(new UIntPtr((uint)win));
+            LcModelOps.UpdateMapDefinition(_mapDef);
+        }
+
+        /// <summary>
+        /// The map's vector layers, top to bottom, whose labels the priority orders.
+        /// </summary>
+        public ObservableCollection<LabeledLayer> GetLabeledLayers()
+        {
+            ObservableCollection<LabeledLayer> layers = new ObservableCollection<LabeledLayer>();
+            foreach (LayerDefinition layerDef in _mapDef.Layers)
+            {
+                if (layerDef.Type == LayerType.Vector && layerDef.Id > 0)
+                {
+                    layers.Add(new LabeledLayer(layerDef.Id, layerDef.FriendlyName.Value.Length > 0 ? layerDef.FriendlyName.Value : layerDef.TableName.Value));
+                }
+            }
+            return layers;
+        }
 
         public override unsafe bool InvokeView()
         {

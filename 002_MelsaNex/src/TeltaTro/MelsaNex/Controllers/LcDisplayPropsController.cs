@@ -79,6 +79,45 @@ namespace TeltaTro.MelsaNex.Controllers
 
 
         /// <summary>
+        /// Shows the dialog on the working copy, at tab nActiveTab (-1: the first); OK merges the
+        /// edits into the caller's list, Cancel puts back what a preview changed.
+        /// </summary>
+        public virtual bool InvokeView(IntPtr hWndParent, int nActiveTab)
+        {
+            _lcDisplayPropsView = new Dialogs.LcDisplayPropsView(this, nActiveTab);
+            bool bOK = _lcDisplayPropsView.ShowDialog(new WindowWrapper(hWndParent)) == DialogResult.OK;
+            if (bOK)
+            {
+                OnOK();
+            }
+            else
+            {
+                OnCancel();
+            }
+            _lcDisplayPropsView.Dispose();
+            return bOK;
+        }
+
+        /// <summary>
+        /// The label font picker (the callout line picker for ST_Callout) over the labels of the
+        /// working copy; true when it changed them.
+        /// </summary>
+        public virtual bool LabelStylePicker(int swatchType)
+        {
+            TeltaTro.MelsaNex.Interop.ToolSettingsWrapperList toolList = new TeltaTro.MelsaNex.Interop.ToolSettingsWrapperList();
+            PopulateLabelToolList(toolList, swatchType);
+            if (toolList.Count == 0)
+            {
+                return false;
+            }
+            if (swatchType == ST_Callout)
+            {
+                return StyleInterop.ShowLinePicker(toolList, null, true);
+            }
+            return StyleInterop.ShowFontPicker(toolList, null);
+        }
+
+        /// <summary>
         /// Only the two clones are disposed; the caller's list belongs to the caller.
         /// </summary>
         private void DisposeLists() 
@@ -299,7 +338,7 @@ namespace TeltaTro.MelsaNex.Controllers
         /// Example: two matching layers with 3 passes each give 6 entries and return 3. Layers with
         /// 2 and 3 passes show a note and return -1 with nothing added.
         /// </summary>
-        private int PopulateToolList(TeltaTro.MelsaNex.Interop.ToolSettingsWrapperList toolList, int swatchType)
+        private unsafe int PopulateToolList(TeltaTro.MelsaNex.Interop.ToolSettingsWrapperList toolList, int swatchType)
         {
             int iTSLicnt, i, k;
             TeltaTro.MelsaNex.Interop.ToolSettingsWrapper TSW;

@@ -20,6 +20,37 @@ namespace TeltaTro.MelsaNex.Controllers
         private TeltaTro.MelsaNex.Interop.StyleDialogType _styleType;
 
         /// <summary>
+        /// toolList holds passCount passes of each layer, layer by layer; the dialog edits a copy.
+        /// </summary>
+        public MultiPassStyleController(ToolSettingsWrapperList toolList, int passCount, TeltaTro.MelsaNex.Interop.StyleDialogType styleType)
+        {
+            this._toolListOrg = toolList;
+            this._toolListCopy = (ToolSettingsWrapperList) toolList.Clone();
+            this._passCount = passCount;
+            this._layerCount = toolList.Count / passCount;
+            this._styleType = styleType;
+        }
+
+        /// <summary>
+        /// Swaps two passes in every layer; nothing happens when either is not a pass.
+        /// </summary>
+        private void SwapStyles(int firstPass, int secondPass)
+        {
+            if (firstPass < 0 || secondPass < 0 || firstPass >= this._passCount || secondPass >= this._passCount)
+            {
+                return;
+            }
+            for (int layer = 0; layer < this._layerCount; layer++)
+            {
+                int first = layer * this._passCount + firstPass;
+                int second = layer * this._passCount + secondPass;
+                ToolSettingsWrapper wrapper = this._toolListCopy[first];
+                this._toolListCopy[first] = this._toolListCopy[second];
+                this._toolListCopy[second] = wrapper;
+            }
+        }
+
+        /// <summary>
         /// Disposes only the working lists. _toolListOrg is never disposed here, because InvokeView
         /// writes the results back into it.
         /// </summary>

@@ -4,7 +4,6 @@ using System.Windows;
 using TeltaTro.MelsaNex.Base;
 using TeltaTro.MelsaNex.Collections;
 using TeltaTro.MelsaNex.Controllers;
-using TeltaTro.MelsaNex.Core.Application;
 
 namespace TeltaTro.MelsaNex.Interop
 {
@@ -61,7 +60,7 @@ namespace TeltaTro.MelsaNex.Interop
             return ShowPickerDialog(toolList, previewHandler, StyleDialogType.BRUSHFOREGROUNDCOLORDIALOG, true, true);
         }
         #endregion BrushPicker
-        public static bool ShowMultiPassDialog(ToolSettingsWrapperList toolList, int passCount, StyleDialogType styleType)
+        public static unsafe bool ShowMultiPassDialog(ToolSettingsWrapperList toolList, int passCount, StyleDialogType styleType)
         {
             ToolSettingsWrapperList toolListCopy = (ToolSettingsWrapperList)toolList.Clone();
             // Tools are laid out as layerCount groups of passCount entries, so for 6 tools and 3

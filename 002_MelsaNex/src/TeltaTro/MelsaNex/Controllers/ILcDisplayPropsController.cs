@@ -1,0 +1,9 @@
+using System;
+
+namespace TeltaTro.MelsaNex.Controllers
+{
+    public interface ILcDisplayPropsController
+    {
+        bool InvokeView(IntPtr hWndParent, int nActiveTab);
+    }
+}
