@@ -1,9 +1,53 @@
+using System;
+using System.Windows.Interop;
+using TeltaTro.MelsaNex;
 using TeltaTro.MelsaNex.Collections;
+using TeltaTro.MelsaNex.Controllers;
 using TeltaTro.MelsaNex.Dialogs;
+using TeltaTro.MelsaNex.Docking;
 using TeltaTro.MelsaNex.Interop;
 
 internal partial class Module1
 {
+    /// <summary>
+    /// The dock window of the layer control.
+    /// </summary>
+    private const int LcPaneId = 31;
+
+    private const int WS_CHILD = 0x40000000;
+    private const int WS_CLIPCHILDREN = 0x02000000;
+
+    /// <summary>
+    /// Shows the layer control pane; the first call makes its view and controller and registers
+    /// the pane with the docking manager.
+    /// </summary>
+    internal static void ShowLcDialog(short bReparent)
+    {
+        if (!DialogControllers.bLcStarted)
+        {
+            InteropUtility.ShowWaitCursor();
+            if (0 == bReparent)
+            {
+                LcView view = new LcView();
+                HwndSourceParameters parameters = new HwndSourceParameters("Layer Control");
+                parameters.ParentWindow = (IntPtr)get_frame_hwnd();
+                parameters.WindowStyle = WS_CHILD | WS_CLIPCHILDREN;
+                HwndSource source = new HwndSource(parameters);
+                source.RootVisual = view;
+                LcController controller = new LcController(EventBroker.GetEventBroker(), source, view, true, ControllerIdentifier.LayerControl);
+#if PANE_CONTROLLERS
+                DialogControllers.LcController = controller;
+#endif
+                DockingManager dockManager = DockingManager.GetDockingManager();
+                dockManager.CreatePane(LcPaneId, true, 1);
+                dockManager.SetPaneContent(LcPaneId, source.Handle);
+                dockManager.SetPaneTitle(LcPaneId, "Layer Control");
+                DialogControllers.bLcStarted = true;
+            }
+        }
+        DockingManager.GetDockingManager().ActivatePane(LcPaneId);
+    }
+
     /// <summary>
     /// The last layer and group ids AddViewLayers gave; UpdateLayerList sets them to 0 first.
     /// </summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using TeltaTro.MelsaNex.Dialogs;
 using TeltaTro.MelsaNex.Docking;
-using TeltaTro.MelsaNex.DragDrop;
 using TeltaTro.MelsaNex.Interop;
 using TeltaTro.MelsaNex.Preferences;
 using System.Windows.Interop;
@@ -805,7 +804,9 @@ namespace TeltaTro.MelsaNex.Controllers
                         MapDefinition md = LcModelOps.GetMapDefinition(_viewInfo, (item.MapId).ToPointer());
                         if (md != null)
                         {
+#if MODULE1_EXPORTS
                             bDoWarning = Methods.bal(md, item.GroupId);
+#endif
                             if (bDoWarning)
                                 break;
                         }
@@ -1020,10 +1021,12 @@ namespace TeltaTro.MelsaNex.Controllers
             }
         }
 
+#if MODULE1_EXPORTS
         public virtual bool AreFriendlyNamesOn()
         {
             return Methods.IsShowFriendlyNamesForLayers();
         }
+#endif
 
         public virtual unsafe string GetParentLayoutName(MapDefinition mapDef)
         {
@@ -1769,8 +1772,10 @@ namespace TeltaTro.MelsaNex.Controllers
                         }
                     }
 
+#if PANE_CONTROLLERS
                     if (tableDefList.Count > 0)
                         DialogControllers.TlvController.Tlv_AddToLibrary(tableDefList);
+#endif
                 }
 
             }
@@ -1783,6 +1788,7 @@ namespace TeltaTro.MelsaNex.Controllers
         {
             try
             {
+#if MODULE1_EXPORTS
                 if (Methods.IsLibraryServiceEnabled() != 0)
                 {
                     LayerDefinition layerDef;
@@ -1805,10 +1811,12 @@ namespace TeltaTro.MelsaNex.Controllers
                                 if (layerDef.GIDBaseTableName != null)
                                 {
                                     uTableHandle = InteropUtility.TableAliasToHandle(layerDef.GIDBaseTableName);
+#if PANE_CONTROLLERS
                                     if (DialogControllers.TlvController != null)
                                     {
                                         DialogControllers.TlvController.Tlv_ViewMetaData(uTableHandle);
                                     }
+#endif
                                 }
                             }
                         }
@@ -1818,6 +1826,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 {
                     TeltaTro.MelsaNex.Interop.InteropUtility.ShowMessage(TeltaTro.MelsaNex.Interop.InteropUtility.GetResString((int)TeltaTro.MelsaNex.Interop.e_tablemgr_string.STRING_LIBSERVICE_DISABLED));
                 }
+#endif
             }
             catch (System.Exception) { }
 
@@ -1876,6 +1885,58 @@ namespace TeltaTro.MelsaNex.Controllers
         {
             return (UIntPtr)InteropUtility.GetFrontDocWindow();
         }
+
+        /// <summary>
+        /// The view's selection changed: the move buttons follow it, the status shows its count
+        /// when bShowCount, and the other layer views hear of it unless it came from them.
+        /// </summary>
+        public virtual void OnSelectionChanged(bool bShowCount)
+        {
+            List<ItemId> itemIdList = _lcView.SelectionCollection;
+            LcModelOps.UpdateUpDownButtons(_lcView, _viewInfo, itemIdList);
+            if (bShowCount)
+                ShowSelectionCount(-1);
+            if (!_synchronizingLayerSelections)
+            {
+                List<KeyValuePair<int, int>> layers = new List<KeyValuePair<int, int>>();
+                foreach (ItemId itemId in itemIdList)
+                {
+                    if (!itemId.IsMap && !itemId.IsGroup)
+                        layers.Add(new KeyValuePair<int, int>((int)(uint)itemId.MapId, itemId.LayerId));
+                }
+                _eventBroker.OnLayerSelectionChanged(layers);
+            }
+        }
+
+        /// <summary>
+        /// Opens the host's theme editor on the selected theme's map.
+        /// </summary>
+        public virtual void InvokeThemeOptionsView()
+        {
+            List<ItemId> itemIdList = _lcView.SelectionCollection;
+            if (itemIdList.Count == 1)
+            {
+                LcModelOps.ActivateWindow(itemIdList[0].MapId.ToPointer());
+                LcModelOps.RunMenuCommand((int)e_menucmd.M_MAP_MODIFY_THEMATIC);
+            }
+        }
+
+        /// <summary>
+        /// Makes every layer of the selected layers' maps but the selected ones not selectable.
+        /// </summary>
+        public virtual void MakeOtherLayersNonSelectable()
+        {
+            Dictionary<UIntPtr, ArrayList> hTable = new Dictionary<UIntPtr, ArrayList>();
+            GetDeSelectableLayers(hTable);
+            foreach (KeyValuePair<UIntPtr, ArrayList> entry in hTable)
+            {
+                string statement = "";
+                foreach (int layerId in entry.Value)
+                    statement += " Layer " + layerId + " Selectable Off";
+                if (statement.Length > 0)
+                    InteropUtility.RunMapBasicCommand(" Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(entry.Key.ToPointer()) + statement, false, false);
+            }
+        }
         #region Private Methods
 
         private bool ApplyChanges(LcViewInfo dialogInfo)
@@ -1894,6 +1955,48 @@ namespace TeltaTro.MelsaNex.Controllers
                 _lcView.IsAutomaticRedrawEnabled = true;
                 _lcView.ForceAutomaticRedrawOn();
             }
+        }
+
+        /// <summary>
+        /// A map window shown comes into the list, one hidden leaves it.
+        /// </summary>
+        private void EventBroker_WindowVisibilityChanged(object sender, WindowEventArgs e)
+        {
+            if (InteropUtility.GetWindowType(e.WindowID) == 1)
+            {
+                if (InteropUtility.IsWindowVisible(e.WindowID))
+                {
+                    if (AddMapItemForWindow(e.WindowID))
+                        SetActiveMapWindow(e.WindowID);
+                }
+                else
+                    RemoveMapItemForWindow(e.WindowID);
+            }
+        }
+
+        /// <summary>
+        /// The view marks the active map; adding layers and the label priority follow it.
+        /// </summary>
+        private unsafe void SetActiveMapWindow(int nWinID)
+        {
+            _lcView.ActiveWindowID = (UIntPtr)nWinID;
+            _lcView.IsAddLayerDialogEnabled = InteropUtility.IsValidDocumentWindowId(nWinID) && InteropUtility.GetWindowType(nWinID) == 1;
+            UpdateLabelPriorityButton();
+            InteropUtility.EnableMenu((int)e_menucmd.M_TABLE_LABEL_PRIORITY, (short)(_lcView.IsLabelPriorityEnabled ? 1 : 0));
+        }
+
+        private void LibraryServiceChanged(object sender, LibraryServiceEventArgs e)
+        {
+            _bIsLibraryServiceEnabled = (e.LibSrvcMode == eLibServiceMode.Connected);
+        }
+
+        /// <summary>
+        /// A name being edited is taken when the pane changes size, as its edit box would be left
+        /// in the wrong place.
+        /// </summary>
+        private void OnHwndSourceSize()
+        {
+            FinishPendingNameEdit(true);
         }
 
         private void EventBroker_MdiWindowClosed(object sender, WindowEventArgs e)
@@ -1938,7 +2041,9 @@ namespace TeltaTro.MelsaNex.Controllers
             MapDefinition mapDef = LcModelOps.GetMapDefinition(_viewInfo, nWinID);
             if (mapDef != null)
             {
+#if MODULE1_EXPORTS
                 Methods.bak(mapDef, layerID);
+#endif
 
                 mapDef.Reset();
             }
@@ -3617,10 +3722,12 @@ namespace TeltaTro.MelsaNex.Controllers
 
                         if (bFloating)
                         {
+#if PANE_CONTROLLERS
                             if (DialogControllers.LcController != null)
                             {
                                 DialogControllers.LcController.Suspend();
                             }
+#endif
                             dockingManager.ClosePane(paneId);
                         }
                     }
