@@ -87,4 +87,20 @@ internal partial class Module1
             }
         }
     }
+
+#if MODULE1_EXPORTS
+    /// <summary>
+    /// HasModifiedLayers and UpdateGroupLayerDefinition2 (module1.7.cs) under the names
+    /// LcController calls them by.
+    /// </summary>
+    internal static bool bal(MapDefinition mapDef, int groupId)
+    {
+        return HasModifiedLayers(mapDef, groupId);
+    }
+
+    internal static void bak(MapDefinition mapDef, int groupId)
+    {
+        UpdateGroupLayerDefinition2(mapDef, groupId);
+    }
+#endif
 }

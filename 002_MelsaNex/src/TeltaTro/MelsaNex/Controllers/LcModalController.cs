@@ -40,6 +40,42 @@ namespace TeltaTro.MelsaNex.Controllers
 
         private int _nextNewLayerId;
 
+        public LcModalController()
+        {
+            _nextNewLayerId = -1;
+        }
+
+        /// <summary>
+        /// Makes the dialog and its layer control view over the active map.
+        /// </summary>
+        unsafe public void CreateLcView(HWND__* hParent)
+        {
+            _lcModalControl = new LcModalDialog(this);
+            _lcView = _lcModalControl.LcView;
+            _lcView.LcController = this;
+            _lcView.ActiveWindowID = (UIntPtr)InteropUtility.GetActiveMapWindow(Win_Types.WIN_MAPPER);
+            _lcView.UpdateList();
+            LcModelOps.UpdateUpDownButtons(_lcView, ViewInfo, _lcView.SelectionCollection);
+        }
+
+        public virtual void OnSelectionChanged([MarshalAs(UnmanagedType.U1)] bool bShowCount)
+        {
+            LcModelOps.UpdateUpDownButtons(_lcView, _viewInfo, _lcView.SelectionCollection);
+        }
+
+        /// <summary>
+        /// Opens the host's theme editor on the selected theme's map.
+        /// </summary>
+        unsafe public virtual void InvokeThemeOptionsView()
+        {
+            List<ItemId> selectionList = _lcView.SelectionCollection;
+            if (selectionList.Count == 1)
+            {
+                LcModelOps.ActivateWindow(selectionList[0].MapId.ToPointer());
+                LcModelOps.RunMenuCommand((int)e_menucmd.M_MAP_MODIFY_THEMATIC);
+            }
+        }
+
         #region Public properties
 
         /// <summary>
@@ -503,7 +539,9 @@ namespace TeltaTro.MelsaNex.Controllers
         public virtual void InvokeLabelPriorityView()
         {
             // To invoke the Label Priority dialog, we need a key to the map or thematic layer to show props for.
+#if MODULE1_EXPORTS
             Module1.ShowLabelPriorityDialog(InteropUtility.GetActiveMapWindow(Win_Types.WIN_MAPPER));
+#endif
         }
 
         unsafe public virtual void RemoveSelectedLayers()
@@ -620,11 +658,13 @@ namespace TeltaTro.MelsaNex.Controllers
             }
         }
 
+#if MODULE1_EXPORTS
         [return:MarshalAs(UnmanagedType.U1)]
         public virtual bool AreFriendlyNamesOn()
         {
             return Module1.IsShowFriendlyNamesForLayers();
         }
+#endif
 
         #endregion
 
