@@ -18,7 +18,5 @@ namespace TeltaTro.MelsaNex.Controllers
         void ProcessDialogOverrides();
 
         void OnOK();
-
-        void OnCancel();
     }
 }

@@ -1937,6 +1937,7 @@ namespace TeltaTro.MelsaNex.Controllers
                     InteropUtility.RunMapBasicCommand(" Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(entry.Key.ToPointer()) + statement, false, false);
             }
         }
+
         #region Private Methods
 
         private bool ApplyChanges(LcViewInfo dialogInfo)

@@ -5,7 +5,8 @@ using TeltaTro.MelsaNex.Controllers;
 namespace TeltaTro.MelsaNex.Dialogs
 {
     /// <summary>
-    /// The layer control as a modal dialog: its changes reach the maps only on OK.
+    /// The layer control as a modal dialog: its changes reach the maps only on OK; Cancel closes
+    /// it without them.
     /// </summary>
     public partial class LcModalDialog : WpfModalDialog
     {
@@ -25,11 +26,6 @@ namespace TeltaTro.MelsaNex.Dialogs
         private void OK_Click(object sender, RoutedEventArgs e)
         {
             _controller.OnOK();
-        }
-
-        private void Cancel_Click(object sender, RoutedEventArgs e)
-        {
-            _controller.OnCancel();
         }
     }
 }
