@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Globalization;
 using TeltaTro.MelsaNex.Collections;
 using TeltaTro.MelsaNex.Dialogs;
 
