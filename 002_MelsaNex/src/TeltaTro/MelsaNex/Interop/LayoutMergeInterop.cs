@@ -1,4 +1,3 @@
-using TeltaTro.MelsaNex.Core.Application;
 using System.Windows.Interop;
 using System.Collections.Generic;
 using System;

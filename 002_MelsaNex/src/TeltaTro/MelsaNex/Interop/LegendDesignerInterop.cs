@@ -38,6 +38,24 @@ namespace TeltaTro.MelsaNex.Interop
       }
 
       /// <summary>
+      /// Fills the font symbol attributes from a native symbol: its font, size in points, style,
+      /// colours and angle.
+      /// </summary>
+      public static unsafe void ConvertToFontSymbolInfo(global::SYMBOL* symbol, FontSymbolInfo info)
+      {
+         info.fontFamily = new string(symbol->fontName);
+         info.size = symbol->pointSize;
+         info.bold = (symbol->style & (int)SYMBOL_STYLE.SYM_BOLD) != 0;
+         info.italic = (symbol->style & (int)SYMBOL_STYLE.SYM_ITALIC) != 0;
+         info.fillColor = InteropUtility.NativeToClrColor(symbol->color);
+         info.angle = symbol->angle;
+         info.halo = (symbol->style & (int)SYMBOL_STYLE.SYM_HALO) != 0;
+         info.haloColor = InteropUtility.NativeToClrColor(symbol->haloColor);
+         info.shadow = (symbol->style & (int)SYMBOL_STYLE.SYM_SHADOW) != 0;
+         info.shadowColor = InteropUtility.NativeToClrColor(symbol->shadowColor);
+      }
+
+      /// <summary>
       /// Converts "In Row Value" to "In Range Value" for Themes, SingleValue has no "other" entry,
       /// string/Numeric/Bucket have "other". 
       /// </summary>

@@ -1,0 +1,12 @@
+namespace TeltaTro.MelsaNex.Controls
+{
+    /// <summary>
+    /// What a legend swatch shows of a style.
+    /// </summary>
+    public enum StyleSwatchType
+    {
+        Region = 1,
+        Line,
+        Symbol
+    }
+}

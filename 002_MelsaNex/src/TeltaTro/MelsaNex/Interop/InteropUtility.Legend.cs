@@ -1,0 +1,21 @@
+namespace TeltaTro.MelsaNex.Interop
+{
+    internal static partial class InteropUtility
+    {
+        /// <summary>
+        /// The host's string resource of this id.
+        /// </summary>
+        public static unsafe string GetResString(int id)
+        {
+            return new string(Module1.strres(id));
+        }
+
+        /// <summary>
+        /// A WPF colour as a host colour (0x00BBGGRR); its alpha is dropped.
+        /// </summary>
+        public static uint ClrToNativeColor(System.Windows.Media.Color color)
+        {
+            return (uint)(color.R | (color.G << 8) | (color.B << 16));
+        }
+    }
+}
