@@ -5,7 +5,8 @@ using Xunit;
 namespace MelsaNex.Tests
 {
     /// <summary>
-    /// The legend parts that run without WPF, over the host stand-in's legend documents.
+    /// The legend parts that run without WPF: the legend provider and the frame dialogs' controllers
+    /// can't load under Mono (their legend entries and frame properties hold WPF types).
     /// </summary>
     public class LegendTests
     {

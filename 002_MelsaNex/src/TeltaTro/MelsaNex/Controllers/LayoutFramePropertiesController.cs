@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Media;
 using TeltaTro.MelsaNex.Controls;
 using TeltaTro.MelsaNex.Dialogs;
 using TeltaTro.MelsaNex.Interop;
@@ -62,6 +63,61 @@ namespace TeltaTro.MelsaNex.Controllers
       public unsafe virtual bool ShowLineStylePickerDialog( LayoutFrameProperties FrameProperties)
       {
          return ShowLineStylePickerDialog(FrameProperties, 0, null);
+      }
+
+      /// <summary>
+      /// Show the host's region style picker on the frame's fill and border
+      /// </summary>
+      /// <param name="FrameProperties">A LayoutFrameProperties  object; takes the picked style on OK</param>
+      /// <param name="mixedTools">Tools that differ between the objects being styled</param>
+      /// <param name="changedTools">Receives the tools the user changed (may be null)</param>
+      /// <returns>True if user presses okay else false</returns>
+      public unsafe virtual bool ShowRegionStylePickerDialog( LayoutFrameProperties FrameProperties, uint mixedTools, uint* changedTools )
+      {
+         TOOL_SETTINGS tools = ToToolSettings(FrameProperties);
+         if (Module1.RegionStyleDialog(&tools, mixedTools, changedTools) == 0)
+         {
+            return false;
+         }
+         FrameProperties.BackgroundColor = new SolidColorBrush(InteropUtility.NativeToClrColor(tools.brush.forecolor));
+         FrameProperties.BorderColor = new SolidColorBrush(InteropUtility.NativeToClrColor(tools.border.color));
+         FrameProperties.BorderPenWidth = tools.border.penwidth;
+         return true;
+      }
+
+      /// <summary>
+      /// Show the host's line style picker on the frame's border
+      /// </summary>
+      /// <param name="FrameProperties">A LayoutFrameProperties  object; takes the picked style on OK</param>
+      /// <param name="mixedTools">Tools that differ between the objects being styled</param>
+      /// <param name="changedTools">Receives the tools the user changed (may be null)</param>
+      /// <returns>True if user presses okay else false</returns>
+      public unsafe virtual bool ShowLineStylePickerDialog( LayoutFrameProperties FrameProperties, uint mixedTools, uint* changedTools )
+      {
+         TOOL_SETTINGS tools = ToToolSettings(FrameProperties);
+         if (Module1.LineStyleDialog(&tools, mixedTools, changedTools) == 0)
+         {
+            return false;
+         }
+         FrameProperties.BorderColor = new SolidColorBrush(InteropUtility.NativeToClrColor(tools.pen.color));
+         FrameProperties.BorderPenWidth = tools.pen.penwidth;
+         return true;
+      }
+
+      /// <summary>
+      /// The frame's style as the host's pickers take it: its fill, and its border as both pen and
+      /// border (a colour that is no solid colour counts as white).
+      /// </summary>
+      private static TOOL_SETTINGS ToToolSettings( LayoutFrameProperties FrameProperties )
+      {
+         SolidColorBrush fill = FrameProperties.BackgroundColor as SolidColorBrush;
+         SolidColorBrush border = FrameProperties.BorderColor as SolidColorBrush;
+         TOOL_SETTINGS tools = new TOOL_SETTINGS();
+         tools.brush.forecolor = InteropUtility.ClrToNativeColor(fill != null ? fill.Color : Colors.White);
+         tools.border.color = InteropUtility.ClrToNativeColor(border != null ? border.Color : Colors.White);
+         tools.border.penwidth = (int)FrameProperties.BorderPenWidth;
+         tools.pen = tools.border;
+         return tools;
       }
 
       /// <summary>

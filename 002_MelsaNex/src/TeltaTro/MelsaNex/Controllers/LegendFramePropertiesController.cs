@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using TeltaTro.MelsaNex.Controls;
 using TeltaTro.MelsaNex.Dialogs;
 using TeltaTro.MelsaNex.Interop;
@@ -123,6 +124,27 @@ namespace TeltaTro.MelsaNex.Controllers
       {
          /* show help for this dialog */           
          InteropUtility.OpenHelpContext((uint)TeltaTro.MelsaNex.Interop.HelpContext.LegendFrameProperties);
+      }
+
+      /// <summary>
+      /// Writes the legend's title, subtitle and row order into the theme (_hThematic); true when
+      /// the theme took them.
+      /// </summary>
+      private unsafe bool UpdateThematicHandle(LegendFrameProperties legendFrameProperties)
+      {
+         LegendOrder order = LegendOrder.Individual;
+         LegendDesignerInterop.ConvertLDOrderToLegendOrder(legendFrameProperties.Order, &order);
+         IntPtr title = Marshal.StringToHGlobalAnsi(legendFrameProperties.Title);
+         IntPtr subtitle = Marshal.StringToHGlobalAnsi(legendFrameProperties.Subtitle);
+         try
+         {
+            return Module1.Theme_SetLegendProperties(_hThematic, (sbyte*)title, (sbyte*)subtitle, order) != 0;
+         }
+         finally
+         {
+            Marshal.FreeHGlobal(title);
+            Marshal.FreeHGlobal(subtitle);
+         }
       }
    }
 }

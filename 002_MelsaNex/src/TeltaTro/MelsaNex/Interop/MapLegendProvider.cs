@@ -36,6 +36,35 @@ namespace TeltaTro.MelsaNex.Interop
         private readonly List<TextFrameInfo> _textFrameInfo;
         private readonly List<string> _stringErrors;
 
+        /// <summary>
+        /// The provider of the legends of a legend designer document, their swatches drawn at the
+        /// resolution given (pixels per inch). Throws when the document can't be used (InitProvider).
+        /// </summary>
+        public unsafe MapLegendProvider(uint hLegendDoc, double hres, double vres)
+        {
+            this._hLegendDoc = hLegendDoc;
+            this._hres = hres;
+            this._vres = vres;
+            this._legendInfoList = new List<LegendInfo>();
+            this._textFrameInfo = new List<TextFrameInfo>();
+            this._stringErrors = new List<string>();
+            this.InitProvider();
+            LEGEND_DESIGNER_DOC* doc = (LEGEND_DESIGNER_DOC*) hLegendDoc;
+            this._winLegendDesigner = doc->win;
+            this._bAlignAcrossLegends = doc->bAlignAcrossLegends == 1;
+            this._regionSampleWidth = doc->regionWidth;
+            this._regionSampleHeight = doc->regionHeight;
+            this._lineSampleWidth = doc->regionWidth;
+        }
+
+        /// <summary>
+        /// The provider of the legends of the legend designer window winLegendDesigner.
+        /// </summary>
+        public MapLegendProvider(int winLegendDesigner, double hres, double vres)
+            : this(Module1.WinGetLegendDoc(winLegendDesigner), hres, vres)
+        {
+        }
+
         public virtual unsafe int CreateLegends(bool* pbCustomPositioning)
         {
             LegendInfo info;
@@ -805,12 +834,12 @@ namespace TeltaTro.MelsaNex.Interop
         {
             if (this._hLegendDoc == 0)
             {
-                Module1.SetError(4, 0x5ab, 0, 0);
+                Module1.SetError(4, 0x5ab, null, null);
                 throw new ArgumentException("MapLegendProvider InitProvider: _hLegendDoc");
             }
             if (!this.AllocStyleBuffer())
             {
-                Module1.SetError(4, 0x5ab, 0, 0);
+                Module1.SetError(4, 0x5ab, null, null);
                 throw new OutOfMemoryException("MapLegendProvider InitProvider: AllocStyleBuffer");
             }
             LEGEND_DESIGNER_DOC* hLegendDoc = (LEGEND_DESIGNER_DOC*) this._hLegendDoc;
@@ -821,7 +850,7 @@ namespace TeltaTro.MelsaNex.Interop
             this._bDefaultSmoothing = *((short*) ((byte*) hLegendDoc + 0x34)) == ((short) 1);
             if (this._regionAspectRatio == 0.0)
             {
-                Module1.SetError(4, 0x5ab, 0, 0);
+                Module1.SetError(4, 0x5ab, null, null);
                 throw new ArgumentException("MapLegendProvider InitProvider: _regionAspectRatio");
             }
         }
@@ -994,6 +1023,7 @@ namespace TeltaTro.MelsaNex.Interop
             return result;
         }
 
+#if TOOL_SETTINGS_WRAPPER
         /// <summary>
         /// Builds both the combined bitmap and the vector drawing for a collection row. Flags
         /// select the parts: 4 for symbol, 2 for line, 1 for region. When an override list exists,
@@ -1161,6 +1191,7 @@ namespace TeltaTro.MelsaNex.Interop
             row.SwatchDrawing = drawing;
             return true;
         }
+#endif
 
         private void SetBitmapOpacity(LegendControl pLegendControl, double bitmapOpacity)
         {
@@ -1203,6 +1234,353 @@ namespace TeltaTro.MelsaNex.Interop
         private void ClearStringErrors()
         {
             this._stringErrors.Clear();
+        }
+
+        /// <summary>
+        /// Adds the settings of the legend frame queueElement (a LEGEND_FRAME) and of the designer
+        /// window's rendering to the legend list; returns the new entry's key, or -1 for a frame
+        /// without a layer.
+        /// </summary>
+        private unsafe int CacheLegendInfo(uint queueElement, LEGEND_DESIGNER_DOC* pLegendDoc)
+        {
+            LEGEND_FRAME* frame = (LEGEND_FRAME*) queueElement;
+            if (frame->hMapLayer == 0)
+            {
+                return -1;
+            }
+            LegendInfo info = new LegendInfo();
+            info.hMapLayer = frame->hMapLayer;
+            info.bThemeLegend = frame->bTheme != 0;
+            info.alpha = Module1.ViewLayer_GetDisplayedAlpha(frame->hMapLayer);
+            info.bEnhancedRendering = Module1.WinGetEnhancedRendering(pLegendDoc->win) != 0;
+            info.nTextSmoothing = (short) Module1.WinGetTextSmoothing(pLegendDoc->win);
+            info.nImageSmoothing = (short) Module1.WinGetImageSmoothing(pLegendDoc->win);
+            info.nVectorSmoothing = (short) Module1.WinGetVectorSmoothing(pLegendDoc->win);
+            info.hCacheSpec = frame->hCacheSpec;
+            if (frame->hStyleOverride != 0)
+            {
+                info.pStyleOverride = new List<uint> { frame->hStyleOverride };
+            }
+            info.bRefreshable = frame->bRefreshable != 0;
+            info.bVisible = frame->bVisible != 0;
+            info.posX = frame->posX;
+            info.posY = frame->posY;
+            info.ptsMinSwatchWidth = frame->ptsMinSwatchWidth;
+            info.ptsMinSwatchHeight = frame->ptsMinSwatchHeight;
+            info.ptsMinLineLength = frame->ptsMinLineLength;
+            info.iFontHeight = frame->rowsFont.itsPointsHigh;
+            info.LgdInfoFontAutoSize = frame->fontAutoSize;
+            info.prefUnits = frame->prefUnits;
+            info.labelMaxWidth = frame->labelMaxWidth;
+            info.zIndex = frame->zIndex;
+            info.frameBackground = new SolidColorBrush(InteropUtility.NativeToClrColor(frame->background.forecolor));
+            info.frameForeground = new SolidColorBrush(InteropUtility.NativeToClrColor(frame->background.backcolor));
+            info.frameBorder = new SolidColorBrush(InteropUtility.NativeToClrColor(frame->border.color));
+            info.frameBorderPenWidth = frame->border.penwidth;
+            info.frameName = new string(frame->name);
+            this._legendInfoList.Add(info);
+            return this._legendInfoList.Count - 1;
+        }
+
+        /// <summary>
+        /// Whether the designer's legends are placed by hand (its layout is -1).
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        private unsafe bool CustomLayout()
+        {
+            return ((LEGEND_DESIGNER_DOC*) this._hLegendDoc)->layout == -1;
+        }
+
+        private unsafe void SetLayout(int layout)
+        {
+            ((LEGEND_DESIGNER_DOC*) this._hLegendDoc)->layout = layout;
+        }
+
+        /// <summary>
+        /// A theme's legend shows the theme's own rows (its ranges or values), not the layer's
+        /// style cache.
+        /// </summary>
+        private void CreateThemeLegendControl(LegendInfo pLegendInfo, uint queueElement)
+        {
+            uint hStyles = Module1.Theme_GetStyles(pLegendInfo.hMapLayer);
+            if (hStyles != 0)
+            {
+                this.CreateLegendControl(pLegendInfo, queueElement, hStyles);
+            }
+        }
+
+        private uint GetStyleCache(LegendInfo pLegendInfo, uint queueElement)
+        {
+            return this.GetStyleCacheFromMapLayer(pLegendInfo, (short) ((pLegendInfo.pStyleOverride != null) ? 1 : 0));
+        }
+
+        /// <summary>
+        /// Records that the legend of this layer could not be made; SetErrors reports it.
+        /// </summary>
+        private unsafe void NotifyInitError(LegendInfo pLegendInfo)
+        {
+            sbyte* name = Module1.ViewLayer_GetName(pLegendInfo.hMapLayer);
+            this._stringErrors.Add(InteropUtility.GetResString(0x5ac) + ": " + ((name != null) ? new string(name) : string.Empty));
+        }
+
+        /// <summary>
+        /// Lets go of what a legend entry holds: its rows' swatch bitmaps, its control and its
+        /// style overrides. False for a null entry.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        private bool ClearLegendInfo(LegendInfo pLegendInfo)
+        {
+            if (pLegendInfo == null)
+            {
+                return false;
+            }
+            LegendControl legend = pLegendInfo.pLegendControl;
+            if (legend != null)
+            {
+                foreach (LegendRowVm row in legend.LegendRows)
+                {
+                    if (row.StyleSwatch != null)
+                    {
+                        row.StyleSwatch.Dispose();
+                    }
+                }
+                pLegendInfo.pLegendControl = null;
+            }
+            pLegendInfo.pStyleOverride = null;
+            return true;
+        }
+
+        /// <summary>
+        /// Makes the legend control of a frame: its titles and fonts, its rows' layout and a row
+        /// (label, record count, swatch) for each style of the cache that the host doesn't flag,
+        /// up to MaxRows.
+        /// </summary>
+        private unsafe void CreateLegendControl(LegendInfo pLegendInfo, uint queueElement, uint hStyleCache)
+        {
+            LEGEND_FRAME* frame = (LEGEND_FRAME*) queueElement;
+            STYLE_CACHE* cache = (STYLE_CACHE*) hStyleCache;
+            LegendControl legend = new LegendControl();
+            this.SetTitle(legend, frame->hTitle, &frame->titleFont);
+            this.SetSubtitle(legend, frame->hSubtitle, &frame->subtitleFont);
+            this.SetRowsFont(legend, &frame->rowsFont);
+            this.SetSwatchSize(legend, Math.Max(pLegendInfo.ptsMinSwatchWidth, this._regionSampleWidth),
+                Math.Max(pLegendInfo.ptsMinSwatchHeight, this._regionSampleHeight), Math.Max(pLegendInfo.ptsMinLineLength, this._lineSampleWidth));
+            this.SetColumnsNumber(legend, frame->columns);
+            this.SetHeight(legend, frame->height);
+            this.SetLabelMaxWidth(legend, pLegendInfo.labelMaxWidth);
+            this.SetShowRecordCount(legend, frame->bShowRecordCount != 0);
+            TeltaTro.MelsaNex.Controls.Order order;
+            if (LegendDesignerInterop.ConvertLegendOrderToLDOrder(frame->order, &order))
+            {
+                this.SetLabelOrder(legend, order);
+            }
+            this._styleBuffer.Clear();
+            for (int i = 0; (i < cache->count) && (this._styleBuffer.Count < MaxRows); i++)
+            {
+                LEGEND_STYLE_ROW* style = cache->rows + i;
+                if (this.SkipStyleDef(style->hStyle))
+                {
+                    continue;
+                }
+                this._styleBuffer.Add(style->hStyle);
+                LegendRowVm row = new LegendRowVm(new string(style->text), style->recordCount, style->hStyle, style->styleType, style->collectionFlags);
+                // Symbols (and collections, which hold one) keep their vector drawing.
+                row.DisplayAsDrawing = (style->styleType == (int) eSTYLE_TYPE.STTYPE_POINT) || (style->styleType == 5);
+                legend.LegendRows.Add(row);
+            }
+            pLegendInfo.pLegendControl = legend;
+            this.UpdateSwatchesInLegendControl(pLegendInfo, pLegendInfo.hMapLayer);
+            this.CenterSwatches();
+        }
+
+        /// <summary>
+        /// Draws the swatches of the legend's rows anew, with the legend's rendering settings, its
+        /// swatch sizes and its alpha as the swatches' opacity, and sizes the rows to them.
+        /// </summary>
+        private unsafe void UpdateSwatchesInLegendControl(LegendInfo pLegendInfo, uint hParentVL)
+        {
+            LegendControl legend = pLegendInfo.pLegendControl;
+            if (legend == null)
+            {
+                return;
+            }
+            ENHANCED_RENDERING_INFO renderingInfo;
+            this.GetEnhancedRenderingInfo(pLegendInfo, &renderingInfo);
+            this.SetBitmapOpacity(legend, pLegendInfo.alpha / 255.0);
+            foreach (LegendRowVm row in legend.LegendRows)
+            {
+#if TOOL_SETTINGS_WRAPPER
+                this.CreateRowDrawing(row, &renderingInfo, pLegendInfo.pStyleOverride, legend.RegionSampleWidth, legend.RegionSampleHeight,
+                    legend.LineSampleWidth, pLegendInfo.LgdInfoFontAutoSize, pLegendInfo.iFontHeight);
+#endif
+                if (row.DisplayAsDrawing && (row.SwatchDrawing != null))
+                {
+                    row.SwatchWidth = row.SwatchDrawing.Width;
+                    row.SwatchHeight = row.SwatchDrawing.Height;
+                }
+                else if (row.StyleSwatch != null)
+                {
+                    row.SwatchWidth = row.StyleSwatch.Width;
+                    row.SwatchHeight = row.StyleSwatch.Height;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Graduated themes show their symbols at a reference size that follows the map.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        private bool HasReferenceSample(LegendInfo pLegendInfo)
+        {
+            return (pLegendInfo != null) && pLegendInfo.bThemeLegend && (Module1.Theme_IsGraduated(pLegendInfo.hMapLayer) != 0);
+        }
+
+        /// <summary>
+        /// Draws the reference sample's swatches anew from the theme's styles as they are now.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        private bool UpdateReferenceSampleInLegendControl(LegendInfo pLegendInfo)
+        {
+            if (pLegendInfo.pLegendControl == null)
+            {
+                return false;
+            }
+            this.UpdateSwatchesInLegendControl(pLegendInfo, pLegendInfo.hMapLayer);
+            return true;
+        }
+
+        /// <summary>
+        /// Sizes the region and line swatches to the rows' font: as high as the font, at least the
+        /// document's region height, and as wide as the region aspect ratio gives.
+        /// </summary>
+        private unsafe void ResetSampleSizes(XFONT* pFont)
+        {
+            LEGEND_DESIGNER_DOC* doc = (LEGEND_DESIGNER_DOC*) this._hLegendDoc;
+            this._fontHeight = pFont->itsPointsHigh;
+            this._regionSampleHeight = Math.Max(doc->regionHeight, this._fontHeight);
+            this._regionSampleWidth = Convert.ToInt32(this._regionSampleHeight / this._regionAspectRatio);
+            this._lineSampleWidth = this._regionSampleWidth;
+        }
+
+        /// <summary>
+        /// Lets go of all legends and text frames; the style buffer is emptied.
+        /// </summary>
+        private void FreeResources()
+        {
+            foreach (LegendInfo info in this._legendInfoList)
+            {
+                this.ClearLegendInfo(info);
+            }
+            this._legendInfoList.Clear();
+            foreach (TextFrameInfo info in this._textFrameInfo)
+            {
+                this.ClearTitleFramesInfo(info);
+            }
+            this._textFrameInfo.Clear();
+            if (this._styleBuffer != null)
+            {
+                this._styleBuffer.Clear();
+            }
+        }
+
+        /// <summary>
+        /// The buffer of the style handles of the rows a legend shows, MaxRows at most.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        private bool AllocStyleBuffer()
+        {
+            this._styleBuffer = new List<uint>(MaxRows);
+            return this._styleBuffer != null;
+        }
+
+        private unsafe Bitmap GetStyleSwatch(uint hStyle, eSTYLE_TYPE styleType, ENHANCED_RENDERING_INFO* pRenderingInfo, List<uint> pStyleOverride,
+            int rgnWidth, int rgnHeight, int lnWidth, FontAutoSizeSetting useAutoFontSize, int fontHeight)
+        {
+            return this.GetStyleSwatch((TOOL_SETTINGS*) hStyle, styleType, pRenderingInfo, pStyleOverride, rgnWidth, rgnHeight, lnWidth, useAutoFontSize, fontHeight);
+        }
+
+        /// <summary>
+        /// The swatch of the style (or of the first override style) as the host draws it: a region
+        /// rgnWidth x rgnHeight points, a line lnWidth points long, a symbol square of the symbol's
+        /// own size (fontSymbol) or of fontHeight. Null when there is nothing to draw.
+        /// </summary>
+        private unsafe Bitmap GetStyleSwatch(TOOL_SETTINGS* pStyle, eSTYLE_TYPE styleType, ENHANCED_RENDERING_INFO* pRenderingInfo, List<uint> pStyleOverride,
+            int rgnWidth, int rgnHeight, int lnWidth, FontAutoSizeSetting useAutoFontSize, int fontHeight)
+        {
+            int ptsWidth;
+            int ptsHeight;
+            if (pStyleOverride != null)
+            {
+                pStyle = (TOOL_SETTINGS*) pStyleOverride[0];
+            }
+            switch (this.StyleTypeToStyleSwatchType(styleType))
+            {
+                case StyleSwatchType.Region:
+                    ptsWidth = rgnWidth;
+                    ptsHeight = rgnHeight;
+                    break;
+
+                case StyleSwatchType.Line:
+                    ptsWidth = lnWidth;
+                    ptsHeight = rgnHeight;
+                    break;
+
+                case StyleSwatchType.Symbol:
+                    ptsWidth = ((useAutoFontSize == FontAutoSizeSetting.fontSymbol) || (fontHeight <= 0)) ? pStyle->symbol.pointSize : fontHeight;
+                    ptsHeight = ptsWidth;
+                    break;
+
+                default:
+                    return null;
+            }
+            int width = this.PointsToDevice(ptsWidth, this._hres);
+            int height = this.PointsToDevice(ptsHeight, this._vres);
+            if ((width <= 0) || (height <= 0))
+            {
+                return null;
+            }
+            Bitmap swatch = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            System.Drawing.Imaging.BitmapData data = swatch.LockBits(new Rectangle(0, 0, width, height), System.Drawing.Imaging.ImageLockMode.WriteOnly,
+                System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            short drawn;
+            try
+            {
+                drawn = Module1.StyleDrawSwatch(pStyle, styleType, pRenderingInfo, width, height, (uint*) data.Scan0);
+            }
+            finally
+            {
+                swatch.UnlockBits(data);
+            }
+            if (drawn == 0)
+            {
+                swatch.Dispose();
+                return null;
+            }
+            return swatch;
+        }
+
+        private unsafe void CreateSymbolDrawing(SwatchDrawing drawing, uint hStyle, eSTYLE_TYPE styleType, ENHANCED_RENDERING_INFO* pRenderingInfo, List<uint> pStyleOverride)
+        {
+            this.CreateSymbolDrawing(drawing, (TOOL_SETTINGS*) hStyle, styleType, pRenderingInfo, pStyleOverride);
+        }
+
+        /// <summary>
+        /// Adds the symbol of the style (or of the first override style) to the drawing; a symbol
+        /// that can't be drawn shows the host's substitute.
+        /// </summary>
+        private unsafe void CreateSymbolDrawing(SwatchDrawing drawing, TOOL_SETTINGS* pStyle, eSTYLE_TYPE styleType, ENHANCED_RENDERING_INFO* pRenderingInfo, List<uint> pStyleOverride)
+        {
+            if (pStyleOverride != null)
+            {
+                pStyle = (TOOL_SETTINGS*) pStyleOverride[0];
+            }
+            SYMBOL* symbol = &pStyle->symbol;
+            if (!this.AddSymbolDrawing(drawing, symbol))
+            {
+                SYMBOL substitute;
+                LegendDesignerInterop.GetSubtituteSymbol(symbol, &substitute);
+                this.AddSymbolDrawing(drawing, &substitute);
+            }
         }
 
         /// <summary>
