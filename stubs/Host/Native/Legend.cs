@@ -188,12 +188,25 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The layer's style cache (STYLE_CACHE*); 0 for a layer the host doesn't have.
+    /// A copy of the layer's style cache (STYLE_CACHE*), which the program may override; 0 for a
+    /// layer the host doesn't have.
     /// </summary>
-    internal static uint ViewLayer_GetStylesEx(uint hLayer, uint hCacheSpec, short bForceStyleOverride)
+    internal static unsafe uint ViewLayer_GetStylesEx(uint hLayer, uint hCacheSpec, short bForceStyleOverride)
     {
         uint styles;
-        return s_layerStyles.TryGetValue(hLayer, out styles) ? styles : 0;
+        if (!s_layerStyles.TryGetValue(hLayer, out styles))
+        {
+            return 0;
+        }
+        STYLE_CACHE* layerCache = (STYLE_CACHE*)styles;
+        STYLE_CACHE* cache = (STYLE_CACHE*)DataGridHost.AllocBelow4GB(sizeof(STYLE_CACHE));
+        cache->count = layerCache->count;
+        cache->rows = (LEGEND_STYLE_ROW*)DataGridHost.AllocBelow4GB(Math.Max(1, cache->count) * sizeof(LEGEND_STYLE_ROW));
+        for (int i = 0; i < cache->count; i++)
+        {
+            cache->rows[i] = layerCache->rows[i];
+        }
+        return (uint)cache;
     }
 
     /// <summary>

@@ -25,7 +25,13 @@ namespace TeltaTro.MelsaNex.Controls
         {
             InitializeComponent();
             LegendRows = new ObservableCollection<LegendRowVm>();
-            LegendRows.CollectionChanged += delegate { ShowRows(); };
+            LegendRows.CollectionChanged += delegate
+            {
+                if (_labelOrder == Order.LD_SORT_NUMERIC_DESCEND)
+                {
+                    ShowRows();
+                }
+            };
             ShowRows();
         }
 
