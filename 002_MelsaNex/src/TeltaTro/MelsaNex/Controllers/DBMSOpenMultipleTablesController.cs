@@ -1,3 +1,4 @@
+using System;
 using TeltaTro.MelsaNex.Dialogs;
 using TeltaTro.MelsaNex.Interop;
 
@@ -15,6 +16,17 @@ namespace TeltaTro.MelsaNex.Controllers
         private int _preferredView;
 
         private DBMSOpenMultipleTablesDialog _dialog;
+
+        public DBMSOpenMultipleTablesController(uint hConnection)
+        {
+            _hConnection = hConnection;
+        }
+
+        public unsafe bool ShowDBMSOpenMultipleTablesDialog(IntPtr owner, HWND__* mainOpenDlgHWND)
+        {
+            _dialog = new DBMSOpenMultipleTablesDialog(this);
+            return _dialog.ShowModalDialog(owner, true) == true;
+        }
 
         public virtual void ShowHelp()
         {

@@ -7,6 +7,11 @@ namespace TeltaTro.MelsaNex.Controllers
    public class NotificationsPreferencesController : ModalDialogController, INotificationsPreferencesController
    {
       private NotificationsPreferencesDialog _notificationsPreferencesDialog;
+
+      public NotificationsPreferencesController()
+      {
+         _notificationsPreferencesDialog = new NotificationsPreferencesDialog(this);
+      }
       
       public bool ShowNotificationsPreferencesDialog(IntPtr owner)
       {

@@ -7,6 +7,11 @@ namespace TeltaTro.MelsaNex.Controllers
 {
     public class WorkspaceErrorController : ModalDialogController, IWorkspaceErrorController
     {
+        public WorkspaceErrorController(string workspacePath)
+        {
+            _workspaceErrorDialog = new WorkspaceErrorDialog(this, workspacePath);
+        }
+
         public virtual void ShowHelp()
         {
             InteropUtility.OpenHelpContext(10020);	

@@ -1,0 +1,7 @@
+namespace TeltaTro.MelsaNex.Controllers
+{
+    public interface IDBMSOpenMultipleTablesController
+    {
+        void ShowHelp();
+    }
+}

@@ -1,0 +1,7 @@
+namespace TeltaTro.MelsaNex.Controllers
+{
+    public interface INotificationsPreferencesController
+    {
+        void ShowHelp();
+    }
+}
