@@ -1,0 +1,9 @@
+namespace TeltaTro.MelsaNex.Mws
+{
+    /// <summary>
+    /// The controller a workspace reader works for.
+    /// </summary>
+    public interface IMwsController
+    {
+    }
+}
