@@ -194,7 +194,7 @@ internal static unsafe class DataGridHost
     /// <summary>
     /// A 32-bit process's memory all lies below 4 GB; a 64-bit one on Unix asks mmap for it there.
     /// </summary>
-    private static IntPtr AllocBelow4GB(int size)
+    internal static IntPtr AllocBelow4GB(int size)
     {
         if (IntPtr.Size == 4 || Environment.OSVersion.Platform != PlatformID.Unix)
         {

@@ -7,7 +7,6 @@ internal partial class Module1
 {
     private static readonly Dictionary<string, uint> _hostTables = new Dictionary<string, uint>(StringComparer.OrdinalIgnoreCase);
     private static readonly Dictionary<int, int> _hostMapBasicWindowIds = new Dictionary<int, int>();
-    private static uint _lastTableHandle;
     private static int _lastMapBasicWindowId;
 
     /// <summary>
@@ -20,7 +19,7 @@ internal partial class Module1
     /// </summary>
     internal static uint HostOpenTable(string alias)
     {
-        uint handle = ++_lastTableHandle;
+        uint handle = NewHostTable(alias);
         _hostTables[alias] = handle;
         return handle;
     }

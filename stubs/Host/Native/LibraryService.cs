@@ -13,7 +13,6 @@ internal partial class Module1
 {
     private static readonly Dictionary<int, IntPtr> s_stringResources = new Dictionary<int, IntPtr>();
     private static readonly Dictionary<uint, List<IntPtr>> s_tableLists = new Dictionary<uint, List<IntPtr>>();
-    private static readonly Dictionary<uint, IntPtr> s_tableLibraryGuids = new Dictionary<uint, IntPtr>();
     private static uint s_lastTableList;
 
     /// <summary>
@@ -91,10 +90,7 @@ internal partial class Module1
     /// </summary>
     internal static void HostSetTableLibraryGuid(uint hTable, string guid)
     {
-        lock (s_tableLibraryGuids)
-        {
-            s_tableLibraryGuids[hTable] = Marshal.StringToHGlobalAnsi(guid);
-        }
+        SetBaseTableGuid(hTable, guid);
     }
 
     internal static int TableListCount(uint hTableList)
@@ -119,10 +115,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe sbyte* GetTableLibraryGuid(uint hTable)
     {
-        IntPtr guid;
-        lock (s_tableLibraryGuids)
-        {
-            return s_tableLibraryGuids.TryGetValue(hTable, out guid) ? (sbyte*)guid : null;
-        }
+        sbyte* guid = hTable != 0 ? (sbyte*)(((table*)hTable)->htab + BaseTableGuidOffset) : null;
+        return guid != null && *guid != 0 ? guid : null;
     }
 }

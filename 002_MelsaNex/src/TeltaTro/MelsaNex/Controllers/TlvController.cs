@@ -171,11 +171,13 @@ namespace TeltaTro.MelsaNex.Controllers
                 // Cleared first, then set again only when the service is enabled and the mode is
                 // eElaborate.
                 view.IsLibraryServiceEnabled = false;
+#if MODULE1_EXPORTS
                 if (Module1.IsLibraryServiceEnabled() != 0
                     && Module1.GetLibraryServiceInteractionMode() == eLibServiceMode.eElaborate)
                 {
                     _TlvView.IsLibraryServiceEnabled = true;
                 }
+#endif
             }
         }
 
@@ -192,6 +194,7 @@ namespace TeltaTro.MelsaNex.Controllers
             if ((_TlvTableDefinitionList != null) && (_TlvTableDefinitionList.Count >= 1) &&
                     (DialogControllers.LibraryServiceController != null))
             {
+#if MODULE1_EXPORTS
                 if (Module1.IsLibraryServiceEnabled() != 0)
                 {
                     DialogControllers.LibraryServiceController.AddToLibrary(_TlvTableDefinitionList);
@@ -200,6 +203,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 {
                     InteropUtility.ShowMessage(InteropUtility.GetResString(738));
                 }
+#endif
             }
         }
 
@@ -213,6 +217,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
         private unsafe void Tlv_ViewMetaData()
         {
+#if MODULE1_EXPORTS
             if (Module1.IsLibraryServiceEnabled() != 0)
             {
                 List<TlvTableDefinition> _TlvTableDefinitionList = _TlvView.SelectionCollection;
@@ -235,6 +240,7 @@ namespace TeltaTro.MelsaNex.Controllers
             {
                 InteropUtility.ShowMessage(InteropUtility.GetResString(738));
             }
+#endif
         }
 
         public virtual unsafe void RefreshTable(TlvTableDefinition tableDef)
@@ -247,16 +253,16 @@ namespace TeltaTro.MelsaNex.Controllers
             {
                 case enTableType.WFS:
                     UIntPtr Ptr = tableDef.TableHandle;
-                    TlvModelOps.GetMBForWFSTableRefresh(Ptr.ToPointer(), ref strMapBasic);
+                    TlvModelOps.GetMBForWFSTableRefresh((uint)Ptr.ToPointer(), ref strMapBasic);
                     break;
                 case enTableType.Linked:
                 case enTableType.DBMS:
                     UIntPtr HTAB = tableDef.TableHandle;
-                    TlvModelOps.GetMBForLinkOrDBMSTableRefresh(HTAB.ToPointer(), ref strMapBasic);
+                    TlvModelOps.GetMBForLinkOrDBMSTableRefresh((uint)HTAB.ToPointer(), ref strMapBasic);
                     break;
                 case enTableType.FME:
                     UIntPtr handle = tableDef.TableHandle;
-                    TlvModelOps.GetMBForFMETableRefresh(handle.ToPointer(), ref strMapBasic);
+                    TlvModelOps.GetMBForFMETableRefresh((uint)handle.ToPointer(), ref strMapBasic);
                     break;
                 // Types other than WFS, Linked, DBMS and FME run no command.
                 default:
@@ -394,6 +400,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
         private void LibraryServiceChanged(object sender, LibraryServiceEventArgs e)
         {
+#if MODULE1_EXPORTS
             bool bLibService = Module1.IsLibraryServiceEnabled() == 0 ? false : true;
             // The library flag is on only when the mode is eElaborate and the service is enabled.
             // An empty list turns it on without a refresh.
@@ -412,6 +419,7 @@ namespace TeltaTro.MelsaNex.Controllers
             }
             else
                 this._TlvView.IsLibraryServiceEnabled = false;
+#endif
         }
 
         private void Reset()
@@ -662,6 +670,86 @@ namespace TeltaTro.MelsaNex.Controllers
                     break;
             }
             return handled;
+        }
+
+        /// <summary>
+        /// Shows the library metadata of the table with this handle (the layer control's View
+        /// Metadata).
+        /// </summary>
+        public unsafe void Tlv_ViewMetaData(uint hTable)
+        {
+            if (hTable != 0 && DialogControllers.LibraryServiceController != null)
+            {
+                table* pTbl = (table*)hTable;
+                DialogControllers.LibraryServiceController.ViewEditMetaData(
+                    TlvModelOps.GetTableGUID(pTbl->htab), new string((sbyte*)((IntPtr)pTbl + 4)));
+            }
+        }
+
+        private void UpdateTlvViewInfo()
+        {
+            TlvModelOps.GetTlvViewInfo(m_TlvViewInfo, m_strSelection);
+        }
+
+        /// <summary>
+        /// The view takes the size of its window, in WPF units.
+        /// </summary>
+        private unsafe void OnHwndSourceSize()
+        {
+            FrameworkElement view = _hwndSource.RootVisual as FrameworkElement;
+            tagRECT rect;
+            if (view != null && Module1.GetWindowRect(_hwndSource.Handle.ToInt32(), &rect) != 0)
+            {
+                double horizontal = 1.0, vertical = 1.0;
+                GetDpiScaleFactors(view, ref horizontal, ref vertical);
+                view.Width = (rect.right - rect.left) / horizontal;
+                view.Height = (rect.bottom - rect.top) / vertical;
+            }
+        }
+
+        private void EventBroker_TableOpened(object sender, TableEventArgs e)
+        {
+            UpdateTlvViewInfo();
+        }
+
+        private void EventBroker_TableClosed(object sender, TableEventArgs e)
+        {
+            UpdateTlvViewInfo();
+        }
+
+        private void EventBroker_TableRenamed(object sender, TableRenameEventArgs e)
+        {
+            UpdateTlvViewInfo();
+        }
+
+        /// <summary>
+        /// The selection table comes and goes with the host's selection.
+        /// </summary>
+        private void EventBroker_SelectionChanged(object sender, EventArgs e)
+        {
+            UpdateTlvViewInfo();
+        }
+
+        private void Tlv_SelectAll()
+        {
+            _TlvView.SelectAll();
+        }
+
+        /// <summary>
+        /// A new map window of the selected tables.
+        /// </summary>
+        private void CreateNewMapperWindow()
+        {
+            List<TlvTableDefinition> selectedTables = _TlvView.SelectionCollection;
+            if (selectedTables.Count > 0)
+                InteropUtility.RunMapBasicCommand("Map From " + string.Join(", ", selectedTables.ConvertAll(table => table.Name)), false, false);
+        }
+
+        private void Tlv_CompareStructure()
+        {
+            List<TlvTableDefinition> selectedTables = _TlvView.SelectionCollection;
+            if (selectedTables.Count == 2)
+                TlvModelOps.CompareTableStructure((UInt32)selectedTables[0].TableHandle, (UInt32)selectedTables[1].TableHandle);
         }
         
         ITlvView _TlvView;

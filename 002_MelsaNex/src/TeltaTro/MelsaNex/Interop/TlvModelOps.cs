@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using TeltaTro.MelsaNex.Dialogs;
 
 namespace TeltaTro.MelsaNex.Interop
 {
@@ -97,6 +99,122 @@ namespace TeltaTro.MelsaNex.Interop
             }
 
             return strGuid;
+        }
+
+        /// <summary>
+        /// Fills the table list with the host's open tables, in the order opened, with the
+        /// selection table first under the name given for it.
+        /// </summary>
+        public static void GetTlvViewInfo(TlvViewInfo viewInfo, string selectionName)
+        {
+            viewInfo.TableCollection.Clear();
+            uint hSelection = InteropUtility.GetSelectionTable();
+            if (hSelection != 0)
+            {
+                viewInfo.TableCollection.Add(InteropUtility.GetTableListTableDefinition(hSelection, selectionName));
+            }
+            for (uint hTable = global::Module1.NextTable(0); hTable != 0; hTable = global::Module1.NextTable(hTable))
+            {
+                viewInfo.TableCollection.Add(InteropUtility.GetTableListTableDefinition(hTable, null));
+            }
+        }
+
+        /// <summary>
+        /// The entries of the tables of a host table list; false, when one of them isn't open.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static bool ConvertToTlvTableDefinitionList(List<TlvTableDefinition> tableDefinitions, uint hTableList)
+        {
+            foreach (string alias in InteropUtility.GetTableListAliases(hTableList))
+            {
+                TlvTableDefinition tableDefinition = InteropUtility.GetTableListTableDefinitionObject(alias);
+                if (tableDefinition == null)
+                {
+                    return false;
+                }
+                tableDefinitions.Add(tableDefinition);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Whether the command applies to the selected tables: Select All always, the commands on
+        /// one table to exactly one, Refresh to one WFS, linked, DBMS or FME table, Compare
+        /// Structure to two, the others to one or more.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static bool CanExecuteTableListCommand(List<TlvTableDefinition> tables, enSelectionType selectionType, int commandId)
+        {
+            int count = selectionType == enSelectionType.Table ? tables.Count : 0;
+            switch ((TableListCommandId)commandId)
+            {
+                case TableListCommandId.SelectAll:
+                    return true;
+                case TableListCommandId.Browse:
+                case TableListCommandId.NewMapper:
+                case TableListCommandId.Close:
+                case TableListCommandId.AddToLibrary:
+                    return count > 0;
+                case TableListCommandId.Refresh:
+                    return count == 1 && (tables[0].Type == enTableType.WFS || tables[0].Type == enTableType.Linked
+                        || tables[0].Type == enTableType.DBMS || tables[0].Type == enTableType.FME);
+                case TableListCommandId.CompareStructure:
+                    return count == 2;
+                case TableListCommandId.Export:
+                case TableListCommandId.ModifyStructure:
+                case TableListCommandId.CreatePoints:
+                case TableListCommandId.UpdateColumn:
+                case TableListCommandId.ViewMetadata:
+                    return count == 1;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// Enables the items of the host's table list menu that apply to the selected tables.
+        /// </summary>
+        public static void SetContextMenuState(List<TlvTableDefinition> tables, enSelectionType selectionType)
+        {
+            for (int id = (int)TableListCommandId.SelectAll; id <= (int)TableListCommandId.CompareStructure; id++)
+            {
+                global::Module1.EnableMenu(id, (short)(CanExecuteTableListCommand(tables, selectionType, id) ? 1 : 0));
+            }
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static unsafe bool GetMBForTableBrowse(uint ulTableHandle, ref string MBCommandString)
+        {
+            if (ulTableHandle != 0)
+            {
+                MBCommandString = "Browse * From " + new String((sbyte*)(ulTableHandle + 4));
+            }
+            return true;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static unsafe bool GetMBForTableClose(uint ulTableHandle, ref string MBCommandString)
+        {
+            if (ulTableHandle != 0)
+            {
+                MBCommandString = "Close Table " + new String((sbyte*)(ulTableHandle + 4));
+            }
+            return true;
+        }
+
+        public static void ModifyTableStructure(uint hTable)
+        {
+            global::Module1.ModifyTableStructureDialog(hTable);
+        }
+
+        public static void CompareTableStructure(uint hTable1, uint hTable2)
+        {
+            global::Module1.CompareTableStructureDialog(hTable1, hTable2);
+        }
+
+        public static unsafe void ExportTable(void* pTable, bool isSelection)
+        {
+            global::Module1.ExportTableDialog(pTable, (short)(isSelection ? 1 : 0));
         }
     }
 }

@@ -1,0 +1,8 @@
+namespace TeltaTro.MelsaNex.Dialogs
+{
+    public enum enSelectionType
+    {
+        None,
+        Table
+    }
+}
