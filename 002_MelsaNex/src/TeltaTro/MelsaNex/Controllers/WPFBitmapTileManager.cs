@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
+using TeltaTro.MelsaNex.Controls;
 
 namespace TeltaTro.MelsaNex.Controllers
 {
@@ -47,16 +48,51 @@ namespace TeltaTro.MelsaNex.Controllers
 
         #region Public Methods
 
+        /// <summary>
+        /// Starts tiling a window's contents: keeps the viewport, its clip region, the resolutions,
+        /// zoom and tile size, makes the visual the tiles are drawn from (a data grid's) and puts
+        /// the first tile at the clip region's top left. False when the window gives no visual.
+        /// </summary>
+        public unsafe bool BeginTiling(int win, int winType, LRECT* pPortRct, LRECT* pPortRctClip, double hRes, double vRes, double zoom, int tilesizeWidth, int tilesizeHeight)
+        {
+            _win = win;
+            _winType = winType;
+            _portRct = *pPortRct;
+            _portRctClip = *pPortRctClip;
+            _hRes = hRes;
+            _vRes = vRes;
+            _zoom = zoom;
+            _tilesizeWidth = tilesizeWidth;
+            _tilesizeHeight = tilesizeHeight;
+            _startDrawX = _currX = pPortRctClip->left;
+            _startDrawY = _currY = pPortRctClip->top;
+            _stopDrawX = pPortRctClip->right;
+            _stopDrawY = pPortRctClip->bottom;
+            switch (_winType)
+            {
+                case 33: // Datagrid
+                    DataGridController controller = DataGridController.GetDataGridController(win);
+                    double width, height;
+                    _visual = DataGridMedia.BeginTiling(controller != null ? controller.GetDataGridView() : null,
+                        pPortRct->right - pPortRct->left, pPortRct->bottom - pPortRct->top, hRes, vRes, zoom, out width, out height);
+                    _fullBitmapRect = new LRECT { right = (int)width, bottom = (int)height };
+                    break;
+            }
+            return _visual != null;
+        }
+
         public void EndTiling()
         {
             switch (_winType)
             {
+#if MODULE1_EXPORTS
                 case 33: // Datagrid
                     Module1.DataGridEndTiling(_visual);
                     break;
                 case 35: // Legend designer
                     Module1.LegendDesignerEndTiling(_visual);
                     break;
+#endif
             }
             // ensure wpf visual is disposed
             IDisposable idisposebale = _visual as IDisposable;
