@@ -1,11 +1,12 @@
 using System.Windows.Interop;
-using TeltaTro.MelsaNex.Collections;
 using TeltaTro.MelsaNex.Docking;
 using TeltaTro.MelsaNex.Interop;
 using TeltaTro.MelsaNex.MiBingGeocode;
 using TeltaTro.MelsaNex.Preferences;
 using System;
 using System.Collections.ObjectModel;
+using System.Net;
+using System.Windows;
 
 namespace TeltaTro.MelsaNex.Controllers
 {
@@ -109,11 +110,19 @@ namespace TeltaTro.MelsaNex.Controllers
             }
         }
 
+        /// <summary>
+        /// Setting the address drops the locations found for the last one.
+        /// </summary>
         public virtual String CurrentAddress
         {
             get
             {
                 return _currentAddress;
+            }
+            set
+            {
+                _currentAddress = value;
+                _viewInfo = null;
             }
         }
 
@@ -214,6 +223,46 @@ namespace TeltaTro.MelsaNex.Controllers
             // pass unhandled messages along
             handled = false;
             return IntPtr.Zero;
+        }
+
+        /// <summary>
+        /// The locations found for the address (none for an empty one) of at least the pane's
+        /// confidence; a failed request is shown and finds none.
+        /// </summary>
+        private BgViewInfo OnFindLocation(string address)
+        {
+            BgViewInfo viewInfo = new BgViewInfo();
+            if (!string.IsNullOrEmpty(address))
+            {
+                try
+                {
+                    foreach (MiLocation location in new BingGeocode().FindLocations(address, _lang, _confidence))
+                    {
+                        viewInfo.Locations.Add(location);
+                    }
+                }
+                catch (WebException e)
+                {
+                    InteropUtility.ShowMessage(e.Message);
+                }
+            }
+            return viewInfo;
+        }
+
+        /// <summary>
+        /// The view takes the size of its window, in WPF units.
+        /// </summary>
+        private unsafe void OnHwndSourceSize()
+        {
+            FrameworkElement view = _hwndSource.RootVisual as FrameworkElement;
+            tagRECT rect;
+            if (view != null && Module1.GetWindowRect(_hwndSource.Handle.ToInt32(), &rect) != 0)
+            {
+                double horizontal = 1.0, vertical = 1.0;
+                InteropUtility.GetDPIScaleFactors(view, ref horizontal, ref vertical);
+                view.Width = (rect.right - rect.left) / horizontal;
+                view.Height = (rect.bottom - rect.top) / vertical;
+            }
         }
     }
 }
