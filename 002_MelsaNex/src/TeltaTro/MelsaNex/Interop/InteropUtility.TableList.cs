@@ -9,14 +9,6 @@ namespace TeltaTro.MelsaNex.Interop
     internal static partial class InteropUtility
     {
         /// <summary>
-        /// The host's string resource of this id.
-        /// </summary>
-        public static unsafe string GetResString(int id)
-        {
-            return new string(Module1.strres(id));
-        }
-
-        /// <summary>
         /// The factors from WPF units to device pixels of the screen the visual is on; left as
         /// they are while the visual isn't on screen.
         /// </summary>
