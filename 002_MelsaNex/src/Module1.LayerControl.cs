@@ -35,9 +35,7 @@ internal partial class Module1
                 HwndSource source = new HwndSource(parameters);
                 source.RootVisual = view;
                 LcController controller = new LcController(EventBroker.GetEventBroker(), source, view, true, ControllerIdentifier.LayerControl);
-#if PANE_CONTROLLERS
                 DialogControllers.LcController = controller;
-#endif
                 DockingManager dockManager = DockingManager.GetDockingManager();
                 dockManager.CreatePane(LcPaneId, true, 1);
                 dockManager.SetPaneContent(LcPaneId, source.Handle);

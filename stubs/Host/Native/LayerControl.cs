@@ -82,11 +82,6 @@ internal partial class Module1
         return doc != null ? doc->customLabelOrder : (short)0;
     }
 
-    internal static void EnableMenuItem(int menuId, short enable)
-    {
-        LayerControlHost.MenuStates[menuId] = enable;
-    }
-
     internal static unsafe void xvt_note2(sbyte* text)
     {
         Console.WriteLine("host: note \"{0}\"", new string(text));
@@ -193,24 +188,17 @@ internal partial class Module1
 
     internal static int GetOpenTableCount()
     {
-        return new List<uint>(LayerControlHost.Tables).Count;
+        return s_openTables.Count;
     }
 
     internal static uint GetOpenTable(int index)
     {
-        return new List<uint>(LayerControlHost.Tables)[index];
+        return s_openTables[index];
     }
 
     internal static unsafe sbyte* TableAlias(uint hTable)
     {
-        LayerControlHost.LcHostTable table = LayerControlHost.Table(hTable);
-        return table != null ? (sbyte*)table.AliasText : null;
-    }
-
-    internal static unsafe sbyte* TablePath(uint hTable)
-    {
-        LayerControlHost.LcHostTable table = LayerControlHost.Table(hTable);
-        return table != null ? (sbyte*)table.PathText : null;
+        return hTable != 0 ? ((table*)hTable)->name : null;
     }
 
     internal static short TableHasDefaultTheme(uint hTable)
@@ -227,7 +215,7 @@ internal partial class Module1
 
     internal static unsafe basetable* GraphicBaseTable(uint hTable)
     {
-        return LayerControlHost.Table(hTable).BaseTable;
+        return (basetable*)((table*)hTable)->htab;
     }
 
     internal static int TableColumnCount(uint hTable)

@@ -15,7 +15,7 @@ internal static unsafe class LayerControlHost
     private static readonly List<uint> _tableOrder = new List<uint>();
 
     /// <summary>
-    /// A table as the layer control sees it: its alias, path, columns, graphic data, default styles
+    /// A table as the layer control sees it: its alias, path, columns, default styles
     /// and whether it can be mapped or holds a default theme.
     /// </summary>
     public class LcHostTable
@@ -27,10 +27,7 @@ internal static unsafe class LayerControlHost
         public bool Mappable = true;
         public bool HasDefaultTheme;
         public bool ReadOnly;
-        public basetable* BaseTable;
         public TOOL_SETTINGS* DefaultStyles;
-        public IntPtr AliasText;
-        public IntPtr PathText;
     }
 
     /// <summary>
@@ -44,11 +41,6 @@ internal static unsafe class LayerControlHost
     public static Dictionary<uint, int> HotlinkMetadataWrites { get; } = new Dictionary<uint, int>();
 
     public static uint LastHotlinkHandle;
-
-    /// <summary>
-    /// Menu items the program enabled (1) or disabled (0).
-    /// </summary>
-    public static Dictionary<int, short> MenuStates { get; } = new Dictionary<int, short>();
 
     /// <summary>
     /// The controls of the layer control dialog a MapBasic program hid (LC_DIALOG_CONTROL).
@@ -121,12 +113,9 @@ internal static unsafe class LayerControlHost
     public static LcHostTable OpenTable(string alias, string path = null)
     {
         LcHostTable table = new LcHostTable();
-        table.Handle = Module1.HostOpenTable(alias);
         table.Alias = alias;
         table.Path = path ?? "/data/" + alias + ".tab";
-        table.AliasText = Marshal.StringToHGlobalAnsi(alias);
-        table.PathText = Marshal.StringToHGlobalAnsi(table.Path);
-        table.BaseTable = Alloc<basetable>();
+        table.Handle = Module1.HostOpenTable(alias, table.Path, (int)TeltaTro.MelsaNex.Dialogs.enTableType.Native);
         table.DefaultStyles = Alloc<TOOL_SETTINGS>();
         table.DefaultStyles->Pen = new s_cpen { penwidth = 1, size = 1, pattern = 2 };
         table.DefaultStyles->Border = new s_cpen { penwidth = 1, size = 1, pattern = 2 };

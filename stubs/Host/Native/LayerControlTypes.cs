@@ -28,9 +28,10 @@ public struct XBRUSH
 
 /// <summary>
 /// A point symbol: its character code first, its kind (1: a font symbol), its rotation in tenths
-/// of a degree, its size in points, colour, font and font style.
+/// of a degree, its size in points, colour, font, style bits (SYMBOL_STYLE) and halo and shadow
+/// colours.
 /// </summary>
-[StructLayout(LayoutKind.Explicit, Size = 48)]
+[StructLayout(LayoutKind.Explicit, Size = 56)]
 public unsafe struct SYMBOL
 {
     [FieldOffset(0)] public short code;
@@ -40,12 +41,14 @@ public unsafe struct SYMBOL
     [FieldOffset(8)] public uint color;
     [FieldOffset(12)] public fixed sbyte fontName[32];
     [FieldOffset(44)] public int style;
+    [FieldOffset(48)] public uint haloColor;
+    [FieldOffset(52)] public uint shadowColor;
 }
 
 /// <summary>
 /// The styles of a drawing tool set: line pen, region border, fill, font and symbol.
 /// </summary>
-[StructLayout(LayoutKind.Explicit, Size = 160)]
+[StructLayout(LayoutKind.Explicit, Size = 168)]
 public struct TOOL_SETTINGS
 {
     [FieldOffset(0)] public s_cpen Pen;
@@ -99,8 +102,8 @@ public struct EDITINFO
 }
 
 /// <summary>
-/// A table's graphic data: the program reads its DBLAYER at offset 160 and the address of its
-/// EDITINFO (0: none) at offset 1300.
+/// A table's graphic data, its base table (table.htab): the program reads its DBLAYER at offset 160
+/// and the address of its EDITINFO (0: none) at offset 1300.
 /// </summary>
 [StructLayout(LayoutKind.Explicit, Size = 1304)]
 public struct basetable
@@ -261,11 +264,11 @@ public unsafe struct HOTLINK
 }
 
 /// <summary>
-/// The window kinds GetWindowType reports.
+/// The window kinds GetWindowType reports, as numbers (those of e_win_type).
 /// </summary>
 public static class Win_Types
 {
-    public const int WIN_MAPPER = 1;
+    public const int WIN_MAPPER = (int)TeltaTro.Engine.e_win_type.WIN_MAPPER;
 }
 
 /// <summary>

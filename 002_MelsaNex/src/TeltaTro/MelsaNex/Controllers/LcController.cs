@@ -1772,10 +1772,8 @@ namespace TeltaTro.MelsaNex.Controllers
                         }
                     }
 
-#if PANE_CONTROLLERS
                     if (tableDefList.Count > 0)
                         DialogControllers.TlvController.Tlv_AddToLibrary(tableDefList);
-#endif
                 }
 
             }
@@ -1811,12 +1809,10 @@ namespace TeltaTro.MelsaNex.Controllers
                                 if (layerDef.GIDBaseTableName != null)
                                 {
                                     uTableHandle = InteropUtility.TableAliasToHandle(layerDef.GIDBaseTableName);
-#if PANE_CONTROLLERS
                                     if (DialogControllers.TlvController != null)
                                     {
                                         DialogControllers.TlvController.Tlv_ViewMetaData(uTableHandle);
                                     }
-#endif
                                 }
                             }
                         }
@@ -3723,12 +3719,10 @@ namespace TeltaTro.MelsaNex.Controllers
 
                         if (bFloating)
                         {
-#if PANE_CONTROLLERS
                             if (DialogControllers.LcController != null)
                             {
                                 DialogControllers.LcController.Suspend();
                             }
-#endif
                             dockingManager.ClosePane(paneId);
                         }
                     }

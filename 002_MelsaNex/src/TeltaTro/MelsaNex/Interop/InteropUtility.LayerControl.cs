@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.InteropServices;
-using System.Windows;
-using System.Windows.Media;
 using TeltaTro.MelsaNex.Dialogs;
 
 namespace TeltaTro.MelsaNex.Interop
@@ -78,7 +76,7 @@ namespace TeltaTro.MelsaNex.Interop
 
         public static void EnableMenu(int menuId, short enable)
         {
-            Module1.EnableMenuItem(menuId, enable);
+            Module1.EnableMenu(menuId, enable);
         }
 
         /// <summary>
@@ -157,19 +155,6 @@ namespace TeltaTro.MelsaNex.Interop
         {
             uint hTable = GetSelectionTable();
             return hTable != 0 ? new string(Module1.TableAlias(hTable)) : string.Empty;
-        }
-
-        /// <summary>
-        /// The open table of this alias as the table list knows it; null when none is open under it.
-        /// </summary>
-        public static unsafe TlvTableDefinition GetTableListTableDefinitionObject(string alias)
-        {
-            uint hTable = TableAliasToHandle(alias);
-            if (hTable == 0)
-            {
-                return null;
-            }
-            return new TlvTableDefinition { Name = new string(Module1.TableAlias(hTable)), Path = new string(Module1.TablePath(hTable)) };
         }
 
         /// <summary>
@@ -269,21 +254,6 @@ namespace TeltaTro.MelsaNex.Interop
                     case LC_DIALOG_CONTROL.LC_HOTLINKS: info.Hotlinks = true; break;
                     case LC_DIALOG_CONTROL.LC_HELP: info.Help = true; break;
                 }
-            }
-        }
-
-        /// <summary>
-        /// How much the screen the visual is on is scaled against 96 dpi (1 when unknown).
-        /// </summary>
-        public static void GetDPIScaleFactors(Visual visual, ref double horizontalFactor, ref double verticalFactor)
-        {
-            PresentationSource source = PresentationSource.FromVisual(visual);
-            horizontalFactor = 1.0;
-            verticalFactor = 1.0;
-            if (source != null && source.CompositionTarget != null)
-            {
-                horizontalFactor = source.CompositionTarget.TransformToDevice.M11;
-                verticalFactor = source.CompositionTarget.TransformToDevice.M22;
             }
         }
     }
