@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 using System.Diagnostics.CodeAnalysis;
 using TeltaTro.MelsaNex.Docking;
 using System.Drawing;
-using TeltaTroService;
 
 
 internal partial class Module1
@@ -550,6 +549,7 @@ internal partial class Module1
     #endregion Adornment
 
     #region Cocoon
+#if LEFT_OUT
     internal unsafe static void LeaveCriticalSection(
     ATL.CComCriticalSection* cs)
     {
@@ -571,6 +571,7 @@ internal partial class Module1
         }
         return result;
     }
+#endif
     #endregion
 
     #region DomainUnload
@@ -913,6 +914,7 @@ internal partial class Module1
     #endregion DomainUnload
 
     #region Vector
+#if LEFT_OUT
     internal unsafe static void CleanupVector(
         ATL.hc* vector)
     {
@@ -931,6 +933,7 @@ internal partial class Module1
         vector->VecSize = 0;
         vector->TotAllocSize = 0;
     }
+#endif
     #endregion Vector
 
     

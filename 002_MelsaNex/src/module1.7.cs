@@ -6,23 +6,15 @@ using TeltaTro.MelsaNex.Controllers;
 using TeltaTro.MelsaNex.Docking;
 using TeltaTro.MelsaNex.Preferences;
 using TeltaTro.MelsaNex.Dialogs;
-using TeltaTro.MelsaNex.CommonControls;
 using System.Windows.Input;
 using System.Globalization;
 using System.Threading;
 using System.Windows.Media;
 using System.Windows.Interop;
 using System.Windows.Controls;
-using TeltaTro.MelsaNex.SevenZip;
 using TeltaTro.MelsaNex.Interop;
-using TeltaTro.MelsaNex.Interop.SystemLock;
-using TeltaTro.MelsaNex.Lib.Common.Logger;
-using miui_SetConvert = global::TeltaTro.MelsaNex.Properties.Resources.Java.SetConvert;
-using miui_Conversion = global::TeltaTro.MelsaNex.Properties.Resources.Java.MiuiConvert.Conversion;
+using miui = global::TeltaTro.MelsaNex;
 using TeltaTro.MelsaNex.MiTileServer;
-using TeltaTro.MelsaNex.Localization;
-using TeltaTro.MelsaNex.MapControl.Layers;
-using TeltaTro.MelsaNex.MapControl.GridLines.Model;
 
 
 #pragma warning disable 626

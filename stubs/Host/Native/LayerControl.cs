@@ -271,6 +271,7 @@ internal partial class Module1
     internal static uint HotlinkCreate(uint hTable)
     {
         LayerControlHost.Hotlinks[++LayerControlHost.LastHotlinkHandle] = new List<IntPtr>();
+        s_hotlinkTables[LayerControlHost.LastHotlinkHandle] = hTable;
         return LayerControlHost.LastHotlinkHandle;
     }
 
@@ -288,6 +289,7 @@ internal partial class Module1
     internal static void HotlinkWriteMetadata(uint hHotlinks)
     {
         Console.WriteLine("host: hotlinks {0} written into their table's metadata", hHotlinks);
+        s_metadataHotlinks[s_hotlinkTables[hHotlinks]] = new List<IntPtr>(LayerControlHost.Hotlinks[hHotlinks]);
     }
 
     internal static void HotlinkDestroy(uint hHotlinks)
