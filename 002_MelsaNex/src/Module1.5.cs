@@ -176,7 +176,7 @@ internal partial class Module1
             LegendDesignerController controller = LegendDesignerController.GetController(win);
             // The controller is looked up again after the legends are removed so the notice
             // carries the current legend map window, or null if it is gone.
-            LayoutNotifyLegendsRemoved(winLayout, controller == null ? null : (void*)controller.GetLegendMapWindow());
+            LayoutNotifyLegendsRemoved(winLayout, controller == null ? 0 : (int)controller.GetLegendMapWindow());
         }
     }
 
@@ -196,7 +196,7 @@ internal partial class Module1
         {
             LegendDesignerController controller = LegendDesignerController.GetController(winLegendDesigner);
             // Only a result of exactly 1 counts as success; other values map to 0.
-            result = (short)(LayoutControlAddLegends(winLegendDesigner, x, y, controller == null ? null : (void*)controller.GetLegendMapWindow(), intoWindow) == 1 ? 1 : 0);
+            result = (short)(LayoutControlAddLegends(winLegendDesigner, x, y, controller == null ? 0 : (int)controller.GetLegendMapWindow(), intoWindow) == 1 ? 1 : 0);
         }
 
         return result;
@@ -330,6 +330,7 @@ internal partial class Module1
     {
     }
 
+#if LEFT_OUT
     internal static unsafe void DestroyRuntimeError(std.runtime_error* error)
     {
         bdb((std.exception*)error);
@@ -339,6 +340,7 @@ internal partial class Module1
     {
         apz(nativeObject, true, 0u);
     }
+#endif
 
     /// <summary>
     /// Converts from device pixels to Avalon/WPF pixels, assuming a 96 DPI 
@@ -405,6 +407,7 @@ internal partial class Module1
 
     #endregion
 
+#if LEFT_OUT
     /// <summary>
     /// Helper function used by C++ interop.
     /// Determines if the provided geometry column name is valid.
@@ -799,6 +802,7 @@ internal partial class Module1
 
         return 0;
     }
+#endif
 
 
     /* Builds a web feature service GetFeatureXML request with the specified URI and typeName */
@@ -835,6 +839,7 @@ internal partial class Module1
         return pMaxOccur != (void*)0;
     }
 
+#if LEFT_OUT
     /// <summary>
     /// Retrieves the coordinate system information of the client
     /// </summary>
@@ -846,6 +851,7 @@ internal partial class Module1
 
         return pMaxOccur != null;
     }
+#endif
 
     /// <summary>
     /// Issues the WFS GET and POST requests
@@ -913,6 +919,7 @@ internal partial class Module1
         return returnValue;
     }
 
+#if LEFT_OUT
     /* Frees up memory space previously allocated for the container */
     internal static unsafe void TidyA(std.et* a)
     {
@@ -1306,6 +1313,7 @@ internal partial class Module1
         uint num = (uint)((((byte*)_Last - (byte*)_First) >> 2) * 4);
         return (std.de**)((byte*)memmove(_Dest, _First, num) + num);
     }
+#endif
 
     /* Helper function used by interop with CPP.
         * Allocates memory space for the *ppMem and returns a handle *pHandle that can be used

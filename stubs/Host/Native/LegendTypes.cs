@@ -92,8 +92,9 @@ public struct LegendSpec
 }
 
 /// <summary>
-/// A legend designer's document: its window, its current layout, the spec, the size of a region
-/// swatch in points, whether swatches are smoothed and aligned across legends.
+/// A legend designer's document: its window, its current layout, the spec, the map window whose
+/// layers it shows, the settings a new frame starts with, the size of a region swatch in points, whether swatches are smoothed and
+/// aligned across legends.
 /// </summary>
 [StructLayout(LayoutKind.Explicit, Size = 0x3C)]
 public unsafe struct LEGEND_DESIGNER_DOC
@@ -101,6 +102,8 @@ public unsafe struct LEGEND_DESIGNER_DOC
     [FieldOffset(4)] public int win;
     [FieldOffset(8)] public int layout;
     [FieldOffset(12)] public LegendSpec* spec;
+    [FieldOffset(16)] public int winMap;
+    [FieldOffset(20)] public LEGEND_FRAME* defaultFrame;
     [FieldOffset(24)] public int regionWidth;
     [FieldOffset(28)] public int regionHeight;
     [FieldOffset(0x34)] public short bDefaultSmoothing;
@@ -109,7 +112,8 @@ public unsafe struct LEGEND_DESIGNER_DOC
 
 /// <summary>
 /// One legend frame of a designer, an element of LegendSpec.frames: the map layer (or theme) it
-/// shows, its title and subtitle (string addresses) and fonts, its rows' layout, its place and style on a page layout.
+/// shows, its title and subtitle (string addresses) and fonts, its rows' layout, its place and style on a page layout,
+/// the column its styles were read by and the expression of its rows' labels (string addresses).
 /// </summary>
 public unsafe struct LEGEND_FRAME
 {
@@ -141,6 +145,8 @@ public unsafe struct LEGEND_FRAME
     public XBRUSH background;
     public s_cpen border;
     public fixed sbyte name[32];
+    public uint hColumn;
+    public uint hLabel;
 }
 
 /// <summary>

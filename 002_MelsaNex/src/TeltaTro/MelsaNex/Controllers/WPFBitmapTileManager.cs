@@ -4,6 +4,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
 using TeltaTro.MelsaNex.Controls;
+using TeltaTro.MelsaNex.Controls.MILegendDesigner;
 
 namespace TeltaTro.MelsaNex.Controllers
 {
@@ -50,7 +51,8 @@ namespace TeltaTro.MelsaNex.Controllers
 
         /// <summary>
         /// Starts tiling a window's contents: keeps the viewport, its clip region, the resolutions,
-        /// zoom and tile size, makes the visual the tiles are drawn from (a data grid's) and puts
+        /// zoom and tile size, makes the visual the tiles are drawn from (a data grid's or a legend
+        /// designer's) and puts
         /// the first tile at the clip region's top left. False when the window gives no visual.
         /// </summary>
         public unsafe bool BeginTiling(int win, int winType, LRECT* pPortRct, LRECT* pPortRctClip, double hRes, double vRes, double zoom, int tilesizeWidth, int tilesizeHeight)
@@ -76,6 +78,12 @@ namespace TeltaTro.MelsaNex.Controllers
                     _visual = DataGridMedia.BeginTiling(controller != null ? controller.GetDataGridView() : null,
                         pPortRct->right - pPortRct->left, pPortRct->bottom - pPortRct->top, hRes, vRes, zoom, out width, out height);
                     _fullBitmapRect = new LRECT { right = (int)width, bottom = (int)height };
+                    break;
+                case 35: // Legend designer
+                    LegendDesignerController legendDesigner = LegendDesignerController.GetController(win);
+                    double legendWidth, legendHeight;
+                    _visual = LegendDesignerMedia.BeginTiling(legendDesigner != null ? legendDesigner.GetLegendDesignerView() : null, hRes, vRes, zoom, out legendWidth, out legendHeight);
+                    _fullBitmapRect = new LRECT { right = (int)legendWidth, bottom = (int)legendHeight };
                     break;
             }
             return _visual != null;

@@ -1,4 +1,4 @@
-using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
@@ -9,8 +9,8 @@ using System.Windows.Media;
 namespace TeltaTro.MelsaNex.Controls
 {
     /// <summary>
-    /// A legend frame: title, subtitle and the rows (swatch, label, record count) in the columns
-    /// and height requested.
+    /// A legend frame: title, subtitle and the visible rows (swatch, label, record count) in the
+    /// columns and height requested.
     /// </summary>
     public partial class LegendControl : UserControl, INotifyPropertyChanged
     {
@@ -27,10 +27,7 @@ namespace TeltaTro.MelsaNex.Controls
             LegendRows = new ObservableCollection<LegendRowVm>();
             LegendRows.CollectionChanged += delegate
             {
-                if (_labelOrder == Order.LD_SORT_NUMERIC_DESCEND)
-                {
-                    ShowRows();
-                }
+                ShowRows();
             };
             ShowRows();
         }
@@ -132,9 +129,20 @@ namespace TeltaTro.MelsaNex.Controls
             block.Visibility = string.IsNullOrEmpty(text) ? Visibility.Collapsed : Visibility.Visible;
         }
 
-        private void ShowRows()
+        /// <summary>
+        /// Lists the visible rows anew, in the order shown.
+        /// </summary>
+        public void ShowRows()
         {
-            _rows.ItemsSource = _labelOrder == Order.LD_SORT_NUMERIC_DESCEND ? LegendRows.Reverse().ToList() : (IEnumerable)LegendRows;
+            _rows.ItemsSource = DisplayRows.Where(row => row.Visible).ToList();
+        }
+
+        /// <summary>
+        /// The rows in the order the legend shows them.
+        /// </summary>
+        public IList<LegendRowVm> DisplayRows
+        {
+            get { return _labelOrder == Order.LD_SORT_NUMERIC_DESCEND ? LegendRows.Reverse().ToList() : (IList<LegendRowVm>)LegendRows; }
         }
 
         private void Changed(string name)

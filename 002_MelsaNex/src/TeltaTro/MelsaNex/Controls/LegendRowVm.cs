@@ -14,6 +14,8 @@ namespace TeltaTro.MelsaNex.Controls
         private SwatchDrawing _swatchDrawing;
         private double _swatchWidth;
         private double _swatchHeight;
+        private string _text;
+        private bool _visible = true;
 
         /// <param name="hStyleDefs">The row's style (TOOL_SETTINGS handle).</param>
         /// <param name="styleType">eSTYLE_TYPE, or 5 for a collection of the parts in collectionFlags.</param>
@@ -28,7 +30,20 @@ namespace TeltaTro.MelsaNex.Controls
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public string Text { get; private set; }
+        public string Text
+        {
+            get { return _text; }
+            set { _text = value; Changed("Text"); }
+        }
+
+        /// <summary>
+        /// Whether the legend shows the row.
+        /// </summary>
+        public bool Visible
+        {
+            get { return _visible; }
+            set { _visible = value; Changed("Visible"); }
+        }
 
         public int RecordCount { get; private set; }
 

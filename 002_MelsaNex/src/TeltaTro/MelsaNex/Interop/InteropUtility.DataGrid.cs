@@ -65,7 +65,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// <summary>
         /// Sets the host's error (subsystem, code) with its texts.
         /// </summary>
-        internal static unsafe void SetMIMBError(int subsys, int code, string text, string text2 = null)
+        internal static unsafe void SetMIMBError(int subsys, int code, string text = null, string text2 = null)
         {
             IntPtr p1 = text != null ? Marshal.StringToHGlobalAnsi(text) : IntPtr.Zero;
             IntPtr p2 = text2 != null ? Marshal.StringToHGlobalAnsi(text2) : IntPtr.Zero;

@@ -724,6 +724,15 @@ namespace TeltaTro.MelsaNex.Interop
             this._textFrameInfo.Count;
 
         /// <summary>
+        /// Adds a text frame of the designer; returns its id.
+        /// </summary>
+        public virtual int AddTextFrameInfo(TextFrameInfo pTextFrameInfo)
+        {
+            this._textFrameInfo.Add(pTextFrameInfo);
+            return this._textFrameInfo.Count - 1;
+        }
+
+        /// <summary>
         /// The frame info is disposed only when it was in the list and ClearTextFrameInfo returns
         /// true, which it does for any non-null entry.
         /// </summary>
