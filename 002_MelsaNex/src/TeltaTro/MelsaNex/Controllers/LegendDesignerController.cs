@@ -32,7 +32,7 @@ namespace TeltaTro.MelsaNex.Controllers
         private readonly Dictionary<TextFrameInfo, XFONT> _textFonts = new Dictionary<TextFrameInfo, XFONT>();
         private readonly HashSet<TextFrameInfo> _textFontsEdited = new HashSet<TextFrameInfo>();
         private readonly List<uint> _styleCopies = new List<uint>();
-        private readonly List<object> _shown = new List<object>();
+        private readonly List<FrameworkElement> _shown = new List<FrameworkElement>();
         private bool _guidelinesVisible = true;
         private uint _guidelineColor = 0xff0000;
         private bool _gridVisible;
@@ -1048,9 +1048,9 @@ namespace TeltaTro.MelsaNex.Controllers
         public void QuickRefresh()
         {
             UpdateSwatches(UIntPtr.Zero);
-            foreach (object frame in _shown)
+            foreach (FrameworkElement frame in _shown)
             {
-                ((UIElement)frame).InvalidateVisual();
+                frame.InvalidateVisual();
             }
         }
 
@@ -1309,9 +1309,9 @@ namespace TeltaTro.MelsaNex.Controllers
 
         public void Dispose()
         {
-            foreach (object frame in _shown.ToList())
+            foreach (FrameworkElement frame in _shown.ToList())
             {
-                Hide((FrameworkElement)frame);
+                Hide(frame);
             }
             if (_view != null)
             {
@@ -1388,7 +1388,8 @@ namespace TeltaTro.MelsaNex.Controllers
         }
 
         /// <summary>
-        /// Puts the frames not yet on the page there, at their places.
+        /// Puts the frames not yet on the page there, at their places, and takes away those the
+        /// provider let go of.
         /// </summary>
         private void ShowFrames()
         {
@@ -1396,15 +1397,22 @@ namespace TeltaTro.MelsaNex.Controllers
             {
                 return;
             }
+            List<FrameworkElement> frames = new List<FrameworkElement>();
             for (int i = 0; i < _provider.NumLegends(); i++)
             {
                 LegendInfo info = _provider.GetLegendInfo(i);
+                frames.Add(info.pLegendControl);
                 Show(info.pLegendControl, info.posX, info.posY);
             }
             for (int i = 0; i < _provider.NumOfTextLegends(); i++)
             {
                 TextFrameInfo frame = _provider.GetTextFrameInfo(i);
+                frames.Add(frame.pLegendTitle);
                 Show(frame.pLegendTitle, frame.posX, frame.posY);
+            }
+            foreach (FrameworkElement gone in _shown.Except(frames).ToList())
+            {
+                Hide(gone);
             }
         }
 
