@@ -1,6 +1,6 @@
 // The plain stand-in of the native host: the objects of its WFS client that the program's glue hands
-// on (the client, its GetFeature requests, the protocol version, the timeouts of its web requests)
-// and the warnings it reports. Layouts and numbers are the stand-in's own.
+// on (the client, its GetFeature requests, the protocol version, the timeouts of its web requests),
+// its writer of GML, and the warnings it reports. Layouts and numbers are the stand-in's own.
 using System.Runtime.InteropServices;
 
 /// <summary>
@@ -73,4 +73,17 @@ public unsafe struct _GUID
     public ushort Data2;
     public ushort Data3;
     public fixed byte Data4[8];
+}
+
+namespace miWFSClient
+{
+    /// <summary>
+    /// The WFS client's writer of objects as GML 2: the coordinate system (srsName) it names them
+    /// in.
+    /// </summary>
+    [StructLayout(LayoutKind.Explicit, Size = 12)]
+    public unsafe struct Gml2Writer
+    {
+        [FieldOffset(8)] public sbyte* m_szsrsName;
+    }
 }
