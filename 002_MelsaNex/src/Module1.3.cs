@@ -13,6 +13,7 @@ using TeltaTro.MelsaNex.Interop;
 // API EXPORTS
 internal partial class Module1
 {
+#if HOST_IMPORTS
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void SetError(short p0, short p1, sbyte* p2, sbyte* p3);
@@ -29,6 +30,7 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe short IsNullPen(s_cpen* p0);
+#endif
 
      /// <summary>
     /// Getting the current frame angle

@@ -32,9 +32,21 @@ public struct LRECT
     public int bottom;
 }
 
-public struct LayoutDesignerFrameProperties
+/// <summary>
+/// A frame the host adds to a layout window (win): its fill, border pen, name and z-order. The
+/// callers read the pen, name and z-order under two names each; both lie at the same place.
+/// </summary>
+[StructLayout(LayoutKind.Explicit, Size = 72)]
+public unsafe struct LayoutDesignerFrameProperties
 {
-    public int win;
+    [FieldOffset(0)] public int win;
+    [FieldOffset(4)] public XBRUSH xbBackground;
+    [FieldOffset(20)] public s_cpen crBorderPen;
+    [FieldOffset(20)] public s_cpen pen;
+    [FieldOffset(36)] public fixed sbyte szName[32];
+    [FieldOffset(36)] public fixed sbyte name[32];
+    [FieldOffset(68)] public int zorderbyobject;
+    [FieldOffset(68)] public int iZIndex;
 }
 
 /// <summary>

@@ -240,15 +240,21 @@ public unsafe struct LayerList
 }
 
 /// <summary>
-/// A map window's document: its cosmetic table (shown as the map's own entry) and its layers.
+/// A map window's document: its cosmetic table (shown as the map's own entry) and its layers;
+/// the count of layers drawn (1272), the first of its adornments (5508) and whether it pans
+/// (5516), which a layout's inactive map frames read at those offsets.
 /// </summary>
+[StructLayout(LayoutKind.Explicit, Size = 5520)]
 public unsafe struct VIEW_DOC
 {
-    public int MetadataTable;
-    public LayerList* ViewLayers;
-    public int layoutWin;
-    public short labelSelection;
-    public short customLabelOrder;
+    [FieldOffset(0)] public int MetadataTable;
+    [FieldOffset(8)] public LayerList* ViewLayers;
+    [FieldOffset(16)] public int layoutWin;
+    [FieldOffset(20)] public short labelSelection;
+    [FieldOffset(22)] public short customLabelOrder;
+    [FieldOffset(1272)] public short m_lastdrawlayer;
+    [FieldOffset(5508)] public int m_pAdornments;
+    [FieldOffset(5516)] public int m_viewpan;
 }
 
 /// <summary>
@@ -336,7 +342,9 @@ public enum e_menucmd
     M_TABLE_DISPLAY_MODE_QUERY,
     M_TABLE_CHANGE_FILE_COORD_DEFAULT,
     M_TABLE_RENDER_VECT_RASTER_BL,
-    M_MAP_MODIFY_THEMATIC
+    M_MAP_MODIFY_THEMATIC,
+    M_MAP_CREATE_LEGEND,
+    M_FILE_PAGE_SETUP
 }
 
 /// <summary>
