@@ -116,7 +116,8 @@ public enum MI_TOKENS
 public enum ButtonPadMenu
 {
     BDM_POP_REDISTRICTER_MENU = 19,
-    BDM_POP_DATAGRID_HEADER_MENU = 20
+    BDM_POP_DATAGRID_HEADER_MENU = 20,
+    BDM_POP_LAYOUT_MENU = 21
 }
 
 /// <summary>

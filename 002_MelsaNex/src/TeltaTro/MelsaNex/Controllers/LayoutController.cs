@@ -24,11 +24,6 @@ namespace TeltaTro.MelsaNex.Controllers
         private const double LegendResolution = 96;
 
         /// <summary>
-        /// The host's popup menu of a layout.
-        /// </summary>
-        private const uint LayoutPopupMenu = 21;
-
-        /// <summary>
         /// Pasted frames are put this far (inches) right of and below the copied ones.
         /// </summary>
         private const double PasteOffset = 0.25;
@@ -547,27 +542,38 @@ namespace TeltaTro.MelsaNex.Controllers
             {
                 return false;
             }
-            if (item.Spec != UIntPtr.Zero && item.Type != LayoutItemType.Window)
+            if (item.Spec != UIntPtr.Zero)
             {
-                LayoutItem spec = item.Type == LayoutItemType.Shape ? _provider.ReadShapeFrame(item.Spec)
-                    : item.Type == LayoutItemType.Text ? _provider.ReadTextFrame(item.Spec) : _provider.ReadImageFrame(item.Spec.ToUInt32());
+                LayoutItem spec = item;
+                switch (item.Type)
+                {
+                    case LayoutItemType.Shape:
+                        spec = _provider.ReadShapeFrame(item.Spec);
+                        item.Shape = spec.Shape;
+                        item.FillColor = spec.FillColor;
+                        item.BorderColor = spec.BorderColor;
+                        item.BorderWidth = spec.BorderWidth;
+                        break;
+                    case LayoutItemType.Text:
+                        spec = _provider.ReadTextFrame(item.Spec);
+                        item.Font = spec.Font;
+                        item.Text = spec.Text;
+                        if (item.Content is TextFrameControl)
+                        {
+                            ((TextFrameControl)item.Content).Text = item.Text;
+                        }
+                        break;
+                    case LayoutItemType.Image:
+                        spec = _provider.ReadImageFrame(item.Spec.ToUInt32());
+                        item.ImagePath = spec.ImagePath;
+                        item.FlipX = spec.FlipX;
+                        break;
+                }
                 item.X = spec.X;
                 item.Y = spec.Y;
                 item.Width = spec.Width;
                 item.Height = spec.Height;
                 item.Angle = spec.Angle;
-                item.Shape = spec.Shape;
-                item.FillColor = spec.FillColor;
-                item.BorderColor = spec.BorderColor;
-                item.BorderWidth = spec.BorderWidth;
-                item.Font = spec.Font;
-                item.Text = spec.Text;
-                item.ImagePath = spec.ImagePath;
-                item.FlipX = spec.FlipX;
-                if (item.Content is TextFrameControl)
-                {
-                    ((TextFrameControl)item.Content).Text = item.Text;
-                }
             }
             return _view.RefreshItem(itemId);
         }
@@ -1128,7 +1134,7 @@ namespace TeltaTro.MelsaNex.Controllers
             }
             _commands.ContextMenuTarget = item;
             UpdateContextMenuItemState();
-            InteropUtility.DisplayContextMenu(LayoutPopupMenu);
+            InteropUtility.DisplayContextMenu((uint)ButtonPadMenu.BDM_POP_LAYOUT_MENU);
         }
 
         #endregion

@@ -135,9 +135,9 @@ namespace TeltaTro.MelsaNex.Controls.Layout
                 return false;
             }
             UpdateLayout();
-            Point point = _sheet.TranslatePoint(new Point(x * PixelsPerInch, y * PixelsPerInch), (UIElement)_scroller.Content);
-            _scroller.ScrollToHorizontalOffset(point.X - _scroller.ViewportWidth / 2);
-            _scroller.ScrollToVerticalOffset(point.Y - _scroller.ViewportHeight / 2);
+            Point point = _sheet.TranslatePoint(new Point(x * PixelsPerInch, y * PixelsPerInch), _scroller);
+            _scroller.ScrollToHorizontalOffset(_scroller.HorizontalOffset + point.X - _scroller.ViewportWidth / 2);
+            _scroller.ScrollToVerticalOffset(_scroller.VerticalOffset + point.Y - _scroller.ViewportHeight / 2);
             return true;
         }
 
