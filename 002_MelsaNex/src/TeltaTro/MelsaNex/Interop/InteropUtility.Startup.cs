@@ -5,22 +5,6 @@ namespace TeltaTro.MelsaNex.Interop
     internal static partial class InteropUtility
     {
         /// <summary>
-        /// The host's main window.
-        /// </summary>
-        internal static int GetApplicationHWND()
-        {
-            return Module1.get_frame_hwnd();
-        }
-
-        /// <summary>
-        /// A copy of text in native memory, for the host, which frees it.
-        /// </summary>
-        internal static uint StringToChar(string text)
-        {
-            return (uint)Marshal.StringToHGlobalAnsi(text).ToInt64();
-        }
-
-        /// <summary>
         /// Copies text and its terminating zero into a host buffer of len wide characters; false,
         /// writing nothing, when it doesn't fit.
         /// </summary>
