@@ -267,19 +267,20 @@ namespace MelsaNexHost
             return values;
         }
 
-        private static unsafe object ToValue(string token, Type type)
+        private static object ToValue(string token, Type type)
         {
             if (type == typeof(string))
             {
                 return token;
             }
+            // A pointer argument goes as an IntPtr: Mono's Invoke refuses a boxed Pointer.
             if (type == typeof(sbyte*) || type == typeof(byte*))
             {
-                return Pointer.Box((void*)Marshal.StringToHGlobalAnsi(token), type);
+                return Marshal.StringToHGlobalAnsi(token);
             }
             if (type == typeof(char*))
             {
-                return Pointer.Box((void*)Marshal.StringToHGlobalUni(token), type);
+                return Marshal.StringToHGlobalUni(token);
             }
             if (type == typeof(IntPtr))
             {
