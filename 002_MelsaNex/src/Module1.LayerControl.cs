@@ -86,7 +86,6 @@ internal partial class Module1
         }
     }
 
-#if MODULE1_EXPORTS
     /// <summary>
     /// HasModifiedLayers and UpdateGroupLayerDefinition2 (module1.7.cs) under the names
     /// LcController calls them by.
@@ -100,5 +99,4 @@ internal partial class Module1
     {
         UpdateGroupLayerDefinition2(mapDef, groupId);
     }
-#endif
 }

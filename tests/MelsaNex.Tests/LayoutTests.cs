@@ -197,7 +197,6 @@ namespace MelsaNex.Tests
             Assert.Null(CSysTranslation.TranslateCoordSys("EPSG", "none", "CoordSys"));
         }
 
-#if MODULE1_EXPORTS
         private static polygon Ring(params int[] xy)
         {
             LPNT* points = (LPNT*)DataGridHost.AllocBelow4GB(xy.Length / 2 * sizeof(LPNT));
@@ -237,6 +236,5 @@ namespace MelsaNex.Tests
             Assert.Null(polygons[1].SelectSingleNode("gml:innerBoundaryIs", ns));
             Assert.Equal("20,20 21,20 21,21 20,20", polygons[1].SelectSingleNode("gml:outerBoundaryIs/gml:LinearRing/gml:coordinates", ns).InnerText);
         }
-#endif
     }
 }

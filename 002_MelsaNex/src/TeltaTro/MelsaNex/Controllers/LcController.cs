@@ -804,9 +804,7 @@ namespace TeltaTro.MelsaNex.Controllers
                         MapDefinition md = LcModelOps.GetMapDefinition(_viewInfo, (item.MapId).ToPointer());
                         if (md != null)
                         {
-#if MODULE1_EXPORTS
                             bDoWarning = Methods.bal(md, item.GroupId);
-#endif
                             if (bDoWarning)
                                 break;
                         }
@@ -1021,12 +1019,10 @@ namespace TeltaTro.MelsaNex.Controllers
             }
         }
 
-#if MODULE1_EXPORTS
         public virtual bool AreFriendlyNamesOn()
         {
             return Methods.IsShowFriendlyNamesForLayers();
         }
-#endif
 
         public virtual unsafe string GetParentLayoutName(MapDefinition mapDef)
         {
@@ -1786,7 +1782,6 @@ namespace TeltaTro.MelsaNex.Controllers
         {
             try
             {
-#if MODULE1_EXPORTS
                 if (Methods.IsLibraryServiceEnabled() != 0)
                 {
                     LayerDefinition layerDef;
@@ -1822,7 +1817,6 @@ namespace TeltaTro.MelsaNex.Controllers
                 {
                     TeltaTro.MelsaNex.Interop.InteropUtility.ShowMessage(TeltaTro.MelsaNex.Interop.InteropUtility.GetResString((int)TeltaTro.MelsaNex.Interop.e_tablemgr_string.STRING_LIBSERVICE_DISABLED));
                 }
-#endif
             }
             catch (System.Exception) { }
 
@@ -2038,9 +2032,7 @@ namespace TeltaTro.MelsaNex.Controllers
             MapDefinition mapDef = LcModelOps.GetMapDefinition(_viewInfo, nWinID);
             if (mapDef != null)
             {
-#if MODULE1_EXPORTS
                 Methods.bak(mapDef, layerID);
-#endif
 
                 mapDef.Reset();
             }

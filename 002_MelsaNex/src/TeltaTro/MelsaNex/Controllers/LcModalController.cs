@@ -539,9 +539,7 @@ namespace TeltaTro.MelsaNex.Controllers
         public virtual void InvokeLabelPriorityView()
         {
             // To invoke the Label Priority dialog, we need a key to the map or thematic layer to show props for.
-#if MODULE1_EXPORTS
             Module1.ShowLabelPriorityDialog(InteropUtility.GetActiveMapWindow(Win_Types.WIN_MAPPER));
-#endif
         }
 
         unsafe public virtual void RemoveSelectedLayers()
@@ -658,13 +656,11 @@ namespace TeltaTro.MelsaNex.Controllers
             }
         }
 
-#if MODULE1_EXPORTS
         [return:MarshalAs(UnmanagedType.U1)]
         public virtual bool AreFriendlyNamesOn()
         {
             return Module1.IsShowFriendlyNamesForLayers();
         }
-#endif
 
         #endregion
 

@@ -264,12 +264,10 @@ namespace TeltaTro.MelsaNex.Controllers
             }
             avMode = LibraryServicePreferences.LibSvcAvailabilityMode;
 
-#if MODULE1_EXPORTS
             if (LibraryServicePreferences.LibSvcAvailabilityMode == AvailabilityMode.AllGood)
             {
                Module1.RaiseLibraryServiceEvent();
             }
-#endif
          }
 
          // A new view each time so no values from an earlier showing remain.

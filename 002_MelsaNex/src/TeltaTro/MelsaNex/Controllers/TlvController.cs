@@ -171,13 +171,11 @@ namespace TeltaTro.MelsaNex.Controllers
                 // Cleared first, then set again only when the service is enabled and the mode is
                 // eElaborate.
                 view.IsLibraryServiceEnabled = false;
-#if MODULE1_EXPORTS
                 if (Module1.IsLibraryServiceEnabled() != 0
                     && Module1.GetLibraryServiceInteractionMode() == eLibServiceMode.eElaborate)
                 {
                     _TlvView.IsLibraryServiceEnabled = true;
                 }
-#endif
             }
         }
 
@@ -194,7 +192,6 @@ namespace TeltaTro.MelsaNex.Controllers
             if ((_TlvTableDefinitionList != null) && (_TlvTableDefinitionList.Count >= 1) &&
                     (DialogControllers.LibraryServiceController != null))
             {
-#if MODULE1_EXPORTS
                 if (Module1.IsLibraryServiceEnabled() != 0)
                 {
                     DialogControllers.LibraryServiceController.AddToLibrary(_TlvTableDefinitionList);
@@ -203,7 +200,6 @@ namespace TeltaTro.MelsaNex.Controllers
                 {
                     InteropUtility.ShowMessage(InteropUtility.GetResString(738));
                 }
-#endif
             }
         }
 
@@ -217,7 +213,6 @@ namespace TeltaTro.MelsaNex.Controllers
 
         private unsafe void Tlv_ViewMetaData()
         {
-#if MODULE1_EXPORTS
             if (Module1.IsLibraryServiceEnabled() != 0)
             {
                 List<TlvTableDefinition> _TlvTableDefinitionList = _TlvView.SelectionCollection;
@@ -240,7 +235,6 @@ namespace TeltaTro.MelsaNex.Controllers
             {
                 InteropUtility.ShowMessage(InteropUtility.GetResString(738));
             }
-#endif
         }
 
         public virtual unsafe void RefreshTable(TlvTableDefinition tableDef)
@@ -400,7 +394,6 @@ namespace TeltaTro.MelsaNex.Controllers
 
         private void LibraryServiceChanged(object sender, LibraryServiceEventArgs e)
         {
-#if MODULE1_EXPORTS
             bool bLibService = Module1.IsLibraryServiceEnabled() == 0 ? false : true;
             // The library flag is on only when the mode is eElaborate and the service is enabled.
             // An empty list turns it on without a refresh.
@@ -419,7 +412,6 @@ namespace TeltaTro.MelsaNex.Controllers
             }
             else
                 this._TlvView.IsLibraryServiceEnabled = false;
-#endif
         }
 
         private void Reset()

@@ -93,14 +93,12 @@ namespace TeltaTro.MelsaNex.Controllers
         {
             switch (_winType)
             {
-#if MODULE1_EXPORTS
                 case 33: // Datagrid
                     Module1.DataGridEndTiling(_visual);
                     break;
                 case 35: // Legend designer
                     Module1.LegendDesignerEndTiling(_visual);
                     break;
-#endif
             }
             // ensure wpf visual is disposed
             IDisposable idisposebale = _visual as IDisposable;

@@ -473,10 +473,8 @@ namespace TeltaTro.MelsaNex.Interop
         else if (layerDefinition.ParentGroup == layerDef.ParentGroup)
         {
           ++positionInGroup;
-#if MODULE1_EXPORTS
           if (NativeMethods.IsLayerInItemIdList(layerDefinition, itemIdList))
             --positionInGroup;
-#endif
           if (layerDefinition.Id == layerDef.Id && layerDefinition.Type == layerDef.Type)
             return positionInGroup;
         }

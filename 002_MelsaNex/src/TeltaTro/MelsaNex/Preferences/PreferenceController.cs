@@ -55,9 +55,7 @@ namespace TeltaTro.MelsaNex.Preferences
         {
             string folder = TeltaTro.MelsaNex.Interop.InteropUtility.GetSpecialProFolder(TeltaTro.MelsaNex.Interop.SpecialFolders.myAppdata);
             ProPrefs.Load(Path.Combine(folder, PreferenceController.PREF_FILENAME));
-#if MODULE1_EXPORTS
             Module1.CredentialManagerUpdateProxySettings();
-#endif
         }
 
         /// <summary>

@@ -58,9 +58,7 @@ namespace TeltaTro.MelsaNex.Controls.Layout
                 {
                     printed &= Module1.amd((UIElement)frame.Content, outputWin, resX, resY, x, y, false, false, ticket, frame.RotationAngle);
                 }
-#if MODULE1_EXPORTS
                 Module1.PrintDesignerItemBorder(frame, outputWin, resX, resY, x, y, ticket);
-#endif
             }
             return printed;
         }
