@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using MelsaNexHost;
+using TeltaTro;
 using TeltaTro.MelsaNex.Interop;
 using Xunit;
 
@@ -122,6 +124,39 @@ namespace MelsaNex.Tests
             const string unknown = "/no/such/AddIn.dll";
             Assert.Equal(-1, AddInManager.Instance.GetTeltaTroApplicationProxy(unknown));
             Assert.Throws<NullReferenceException>(() => AddInManager.Instance.CallMethod(unknown, "ExampleAddIn", "ExampleAddIn.Calculator", "PriceLine", new Arg[0], new SimpleArg(), null));
+        }
+
+        /// <summary>
+        /// The host's call with its own value blocks: a struct and an array go in as the method's
+        /// parameters, the return value and the array's changed members come back into the blocks.
+        /// </summary>
+        [Fact]
+        public unsafe void HostsValueBlocksGoInAsArgumentsAndTakeTheResultsBack()
+        {
+            Engine.ALLTYPE* members = stackalloc Engine.ALLTYPE[2];
+            members[0] = new Engine.ALLTYPE { ptype = Engine.ALLTYPE_TYPE.ALLTYPE_LONG };
+            members[0].value.longVal = 3;
+            members[1] = new Engine.ALLTYPE { ptype = Engine.ALLTYPE_TYPE.ALLTYPE_LONG };
+            members[1].value.longVal = -4;
+            Engine.ALLTYPE point = new Engine.ALLTYPE { ptype = Engine.ALLTYPE_TYPE.ALLTYPE_STRUCT, struct_mbr_count = 2, mbr_list = members };
+            Engine.ALLTYPE array = new Engine.ALLTYPE { ptype = Engine.ALLTYPE_TYPE.ALLTYPE_ARRAY, mbr_type = Engine.ALLTYPE_TYPE.ALLTYPE_LONG, mbr_count = 2, mbr_list = members };
+            Engine.ALLTYPE length = new Engine.ALLTYPE { ptype = Engine.ALLTYPE_TYPE.ALLTYPE_LONG };
+            Engine.ALLTYPE none = new Engine.ALLTYPE();
+            byte byValue = 0;
+            IntPtr[] names = new[] { AddIn, "MelsaNex.Tests", "MelsaNex.Tests.InvokeTargets", "ManhattanLength", "DoubleAll" }.Select(Marshal.StringToHGlobalAnsi).ToArray();
+            try
+            {
+                Module1.CallAddInMethod((sbyte*)names[0], (sbyte*)names[1], (sbyte*)names[2], (sbyte*)names[3], &point, 1, &byValue, &length, null);
+                Module1.CallAddInMethod((sbyte*)names[0], (sbyte*)names[1], (sbyte*)names[2], (sbyte*)names[4], &array, 1, &byValue, &none, null);
+            }
+            finally
+            {
+                Array.ForEach(names, Marshal.FreeHGlobal);
+            }
+
+            Assert.Equal(7, length.value.longVal);
+            Assert.Equal(6, members[0].value.longVal);
+            Assert.Equal(-8, members[1].value.longVal);
         }
     }
 }

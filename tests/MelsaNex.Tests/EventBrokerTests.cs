@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using TeltaTro.MelsaNex;
 using Xunit;
 
@@ -94,6 +95,36 @@ namespace MelsaNex.Tests
             Assert.Equal(new[] { "cities", "SELECTION", "NotOpen" }, raised.Select(e => e.GetTableAlias()));
             Assert.False(((TableExternalEventArgs)raised[0]).RaiseExternalEvent());
             Assert.IsNotType<TableExternalEventArgs>(raised[2]);
+        }
+
+        /// <summary>
+        /// The host opens tables in bulk: the table events in between are dropped, not queued.
+        /// </summary>
+        [Fact]
+        public unsafe void TablesOpenedInBulkRaiseNoEventEachUntilTheBulkEnds()
+        {
+            Module1.HostOpenTable("Cities");
+            List<string> raised = new List<string>();
+            TableEventHandler onOpened = (s, e) => raised.Add(e.GetTableAlias());
+            MultipleTablesEventHandler onBulk = (s, e) => raised.Add("bulk " + e.SuspendEvents);
+            _broker.TableOpened += onOpened;
+            _broker.MultipleTablesOpened += onBulk;
+            sbyte* cities = (sbyte*)Marshal.StringToHGlobalAnsi("Cities");
+            try
+            {
+                Module1.RaiseMultipleTablesOpened(1);
+                Module1.RaiseTableOpened(cities);
+                Module1.RaiseMultipleTablesOpened(0);
+                Module1.RaiseTableOpened(cities);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal((System.IntPtr)cities);
+                _broker.TableOpened -= onOpened;
+                _broker.MultipleTablesOpened -= onBulk;
+            }
+
+            Assert.Equal(new[] { "bulk True", "bulk False", "Cities" }, raised);
         }
     }
 }

@@ -236,5 +236,19 @@ namespace MelsaNex.Tests
             Assert.Null(polygons[1].SelectSingleNode("gml:innerBoundaryIs", ns));
             Assert.Equal("20,20 21,20 21,21 20,20", polygons[1].SelectSingleNode("gml:outerBoundaryIs/gml:LinearRing/gml:coordinates", ns).InnerText);
         }
+
+        /// <summary>
+        /// Adornments made in a map are drawn with the inactive image of its layout frame.
+        /// </summary>
+        [Fact]
+        public void AdornmentsMadeInAMapAreDrawnWithItsFramesImage()
+        {
+            int map = LayerControlHost.OpenMap("Adorned map");
+            Module1.ShowCreateAdornmentDialog(map, 1);
+            Module1.ShowCreateAdornmentDialog(map, 2);
+
+            Assert.True(Module1.DrawInactiveImageAdornments(HostMemory(new InactiveImage { wind = map, isSeamless = 1 }), LayerControlHost.ViewDoc(map)));
+            Assert.Equal(2, Module1.s_drawn.Count(line => line.StartsWith("adornment ") && line.EndsWith(" into " + map)));
+        }
     }
 }

@@ -33,16 +33,6 @@ namespace MelsaNex.Tests
         }
 
         [Fact]
-        public void GetWritesTheServicesFeaturesToTheResponseFile()
-        {
-            string response = Path.Combine(_folder, "towns.gml");
-
-            new WfsCommunicate(_server.Url + "?SERVICE=WFS&REQUEST=GetFeature&TYPENAME=app:towns", null, IntPtr.Zero, 30, 60).Get(response);
-
-            Assert.Equal(new[] { "t1", "t2" }, FeatureIds(response));
-        }
-
-        [Fact]
         public void PostSendsTheRequestFileAndDeletesItUnlessKept()
         {
             string request = Path.Combine(_folder, "request.xml");
@@ -60,16 +50,6 @@ namespace MelsaNex.Tests
         }
 
         [Fact]
-        public void TheServicesExceptionReportIsThrownWithItsText()
-        {
-            string response = Path.Combine(_folder, "error.xml");
-
-            WfsCommunicate.WfsExceptionReportException report = Assert.Throws<WfsCommunicate.WfsExceptionReportException>(
-                () => new WfsCommunicate(_server.Url + "?service=wfs&request=GetFeature&typeName=app:rivers", null, IntPtr.Zero, 0, 0).Get(response));
-            Assert.Equal("Unknown feature type app:rivers.", report.Message);
-        }
-
-        [Fact]
         public void AServiceThatCantBeReachedThrowsACommunicationError()
         {
             string response = Path.Combine(_folder, "none.xml");
@@ -77,6 +57,28 @@ namespace MelsaNex.Tests
             Assert.Throws<WfsCommunicate.WfsCommunicateException>(
                 () => new WfsCommunicate("http://127.0.0.1:" + FreePort() + "/wfs?REQUEST=GetFeature", null, IntPtr.Zero, 5, 5).Get(response));
             Assert.Throws<WfsCommunicate.WfsCommunicateException>(() => new WfsCommunicate("not a url", null, IntPtr.Zero, 0, 0).Get(response));
+        }
+
+        /// <summary>
+        /// The host's GetFeature request: the features land in the response file; the service's
+        /// exception report becomes the host's error, with the request's URL.
+        /// </summary>
+        [Fact]
+        public unsafe void HostsRequestWritesTheResponseOrSetsTheServicesReportAsTheError()
+        {
+            WebTimeouts timeouts = new WebTimeouts { receive = 30, connect = 30, send = 30 };
+            string response = Path.Combine(_folder, "host.gml");
+            string rivers = _server.Url + "?service=wfs&request=GetFeature&typeName=app:rivers";
+            DataGridHost.Errors.Clear();
+            fixed (char* towns = _server.Url + "?SERVICE=WFS&REQUEST=GetFeature&TYPENAME=app:towns", unknown = rivers,
+                file = response, errorFile = Path.Combine(_folder, "error.xml"))
+            {
+                Assert.True(Module1.SendRequest_url_timeouts_response_file_post_file(null, towns, &timeouts, file, null));
+                Assert.False(Module1.SendRequest_url_timeouts_response_file_post_file(null, unknown, &timeouts, errorFile, null));
+            }
+
+            Assert.Equal(new[] { "t1", "t2" }, FeatureIds(response));
+            Assert.EndsWith("/" + (int)MIWARNING.MIW_WFS_QUEERY_EXCEPTION_REPORT + ": Unknown feature type app:rivers. " + rivers, Assert.Single(DataGridHost.Errors));
         }
 
         private static string[] FeatureIds(string file)
