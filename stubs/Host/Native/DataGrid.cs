@@ -24,10 +24,20 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The stand-in's windows are not children of a native window, so their parent is 0.
+    /// The stand-in's windows are not children of a native window, so their parent is 0. Of
+    /// window 0 the host tells its frame window (301), whose handle (602) is get_frame_hwnd's.
     /// </summary>
     internal static int get_value(int win, int what)
     {
+        const int FrameWindow = -1;
+        if (win == 0 && what == 301)
+        {
+            return FrameWindow;
+        }
+        if (win == FrameWindow && what == 602)
+        {
+            return get_frame_hwnd();
+        }
         if (DataGridHost.Window(win) == null || what != (int)WIN_INFO.WIN_INFO_HWND_PARENT)
         {
             throw new ArgumentException("no window value " + what + " of window " + win);
