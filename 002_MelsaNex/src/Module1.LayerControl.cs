@@ -21,7 +21,7 @@ internal partial class Module1
     /// Shows the layer control pane; the first call makes its view and controller and registers
     /// the pane with the docking manager.
     /// </summary>
-    internal static void ShowLcDialog(short bReparent)
+    internal static unsafe void ShowLcDialog(short bReparent)
     {
         if (!DialogControllers.bLcStarted)
         {
@@ -36,14 +36,12 @@ internal partial class Module1
                 source.RootVisual = view;
                 LcController controller = new LcController(EventBroker.GetEventBroker(), source, view, true, ControllerIdentifier.LayerControl);
                 DialogControllers.LcController = controller;
-                DockingManager dockManager = DockingManager.GetDockingManager();
-                dockManager.CreatePane(LcPaneId, true, 1);
-                dockManager.SetPaneContent(LcPaneId, source.Handle);
-                dockManager.SetPaneTitle(LcPaneId, "Layer Control");
+                RegisterDockWindow((HWND__*)source.Handle.ToPointer(), LcPaneId, 1, 1);
+                DockingManager.GetDockingManager().SetPaneTitle(LcPaneId, "Layer Control");
                 DialogControllers.bLcStarted = true;
             }
         }
-        DockingManager.GetDockingManager().ActivatePane(LcPaneId);
+        ShowDockWindow(LcPaneId);
     }
 
     /// <summary>

@@ -454,7 +454,7 @@ internal partial class Module1
     /// Return Type: HWND__*
     static internal unsafe HWND__* GetMapListWindowHwnd()
     {
-        return s_MapListWindow != null
+        return s_MapListWindow != 0
             ? (HWND__*)get_value(s_MapListWindow, 602)
             : null;
     }
@@ -706,7 +706,7 @@ internal partial class Module1
     /// Return Type: HWND__*
     static internal unsafe HWND__* GetTableListWindowHwnd()
     {
-        return s_TableListWindow != null
+        return s_TableListWindow != 0
             ? (HWND__*)get_value(s_TableListWindow, 602)
             : null;
     }

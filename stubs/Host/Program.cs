@@ -327,11 +327,15 @@ namespace MelsaNexHost
             return arg;
         }
 
-        private static string Show(object value)
+        private static unsafe string Show(object value)
         {
             if (value == null)
             {
                 return "(null)";
+            }
+            if (value is Pointer)
+            {
+                return "0x" + ((ulong)Pointer.Unbox(value)).ToString("x", CultureInfo.InvariantCulture);
             }
             if (value is SimpleArg)
             {
