@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using TeltaTro.MelsaNex.Docking;
+using TeltaTro.MelsaNex.Preferences;
 using Xunit;
 
 namespace MelsaNex.Tests
@@ -98,6 +99,19 @@ namespace MelsaNex.Tests
             {
                 File.Delete(path);
             }
+        }
+
+        [Fact]
+        public void PaneVisibilityPreferencesFollowTheTableListPane()
+        {
+            ProPrefs.TableControl.IsTLVisible = false;
+            _manager.CreatePane(29, true, 1);
+            Assert.True(ProPrefs.TableControl.IsTLVisible);
+            _manager.ClosePane(29);
+            Assert.False(ProPrefs.TableControl.IsTLVisible);
+            _manager.ActivatePane(29);
+            Assert.True(ProPrefs.TableControl.IsTLVisible);
+            _manager.DestroyPane(29);
         }
 
         [Fact]
