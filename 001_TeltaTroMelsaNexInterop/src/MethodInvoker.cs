@@ -336,7 +336,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// instance is null, else an instance method on instance. The name comparison is
         /// case-sensitive.
         /// </summary>
-        public static void CallMethod(Type t, string methodName, Arg[] args, SimpleArg returnArg, object instance = null)
+        public static void CallMethod(Type t, string methodName, Arg[] args, SimpleArg returnArg, object instance)
         {
             // value to return
             object resultObj = null;
