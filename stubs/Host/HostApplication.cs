@@ -96,20 +96,11 @@ namespace MelsaNexHost
             _callbacks.Remove(callbackobject);
         }
 
-        /// <summary>
-        /// The event mask a registered callback asked for, or null when it isn't registered.
-        /// </summary>
-        public int? CallbackEvents(IntPtr callbackobject)
-        {
-            int events;
-            return _callbacks.TryGetValue(callbackobject, out events) ? events : (int?)null;
-        }
-
         public int CallbackCount { get { return _callbacks.Count; } }
 
         public object RegisterDockWindow(int hwnd, int domainid)
         {
-            HostDockWindow window = new HostDockWindow(++_lastDockWindowId, hwnd, domainid);
+            HostDockWindow window = new HostDockWindow(++_lastDockWindowId, domainid);
             _dockWindows.Add(window.id, window);
             Console.WriteLine("host: RegisterDockWindow hwnd={0} domain={1} -> id {2}", hwnd, domainid, window.id);
             return window;

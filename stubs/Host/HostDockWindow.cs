@@ -19,15 +19,13 @@ namespace MelsaNexHost
         private int _left, _top, _right = 300, _bottom = 300;
         private bool _active, _closed, _pinned;
 
-        public HostDockWindow(int id, int hwnd, int domainId)
+        public HostDockWindow(int id, int domainId)
         {
             _id = id;
-            Hwnd = hwnd;
             DomainId = domainId;
             Registered = true;
         }
 
-        public int Hwnd { get; private set; }
         public int DomainId { get; private set; }
         public bool Registered { get; set; }
 

@@ -1,15 +1,9 @@
 // The plain stand-in of the native host: the native functions the add-in glue calls (its heap of
 // handle-numbered blocks, strncpy, and its records of the program's AppDomains).
 using System;
-using System.Collections.Generic;
-using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
-    /// <summary>
-    /// The blocks falloc2 handed out, by handle; the handles fit in 32 bits.
-    /// </summary>
-    internal static readonly Dictionary<uint, IntPtr> HostMemory = new Dictionary<uint, IntPtr>();
     private static uint _lastMemoryHandle;
 
     /// <summary>
@@ -19,26 +13,21 @@ internal partial class Module1
     internal static Action<int> DomainUnloaded;
 
     /// <summary>
-    /// Allocates size bytes on the host's heap: the block in *ppMem, its handle in *pHandle.
-    /// Returns 1 (TRUE).
+    /// Allocates size bytes on the host's heap, below 4 GB as the program keeps the address in 32
+    /// bits: the block in *ppMem, its handle in *pHandle. Returns 1 (TRUE).
     /// </summary>
     internal static unsafe short falloc2(uint size, uint* pHandle, void** ppMem)
     {
-        IntPtr block = Marshal.AllocHGlobal((int)Math.Max(size, 1u));
-        HostMemory.Add(++_lastMemoryHandle, block);
-        *pHandle = _lastMemoryHandle;
-        *ppMem = (void*)block;
+        *pHandle = ++_lastMemoryHandle;
+        *ppMem = LayerControlHost.Alloc<byte>((int)size);
         return 1;
     }
 
+    /// <summary>
+    /// The stand-in's blocks lie in pages it keeps for the process: freeing them is a no-op.
+    /// </summary>
     internal static void free(uint handle)
     {
-        IntPtr block;
-        if (HostMemory.TryGetValue(handle, out block))
-        {
-            HostMemory.Remove(handle);
-            Marshal.FreeHGlobal(block);
-        }
     }
 
     /// <summary>

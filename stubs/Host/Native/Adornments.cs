@@ -13,8 +13,7 @@ internal partial class Module1
         {
             return 0;
         }
-        uint* adornment = (uint*)DataGridHost.AllocBelow4GB(2 * sizeof(uint));
-        adornment[0] = 0;
+        uint* adornment = LayerControlHost.Alloc<uint>(2);
         adornment[1] = (uint)type;
         uint* link = (uint*)&doc->m_pAdornments;
         while (*link != 0)

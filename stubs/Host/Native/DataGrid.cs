@@ -98,9 +98,11 @@ internal partial class Module1
         DataGridHost.Errors.Clear();
     }
 
+    /// <summary>
+    /// The stand-in has no keyboard: no escape is ever pending.
+    /// </summary>
     internal static void clear_escape()
     {
-        DataGridHost.EscapePressed = false;
     }
 
     internal static int get_current_tool()

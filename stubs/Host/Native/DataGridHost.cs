@@ -20,8 +20,6 @@ internal static unsafe class DataGridHost
     /// </summary>
     public static int CurrentTool { get; set; }
 
-    public static bool EscapePressed { get; set; }
-
     public static List<string> Commands { get; } = new List<string>();
 
     /// <summary>
@@ -53,11 +51,9 @@ internal static unsafe class DataGridHost
     public static DataGridHostDoc OpenBrowser(DataGridHostTable table, int flags)
     {
         int win = ++_lastId;
-        TeltaTroDataGridTable* native = (TeltaTroDataGridTable*)AllocBelow4GB(sizeof(TeltaTroDataGridTable));
-        *native = new TeltaTroDataGridTable();
+        TeltaTroDataGridTable* native = LayerControlHost.Alloc<TeltaTroDataGridTable>();
         native->table = table.Id;
-        wininfo* info = (wininfo*)Marshal.AllocHGlobal(sizeof(wininfo));
-        *info = new wininfo();
+        wininfo* info = LayerControlHost.Alloc<wininfo>();
         info->win = win;
         info->type = (int)MIWinTypes.MIDataGridWinT;
         info->flags = flags;

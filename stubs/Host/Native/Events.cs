@@ -2,10 +2,10 @@
 // knows its windows by, as the program looks them up when it relays the host's notifications.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 internal partial class Module1
 {
-    private static readonly Dictionary<string, uint> _hostTables = new Dictionary<string, uint>(StringComparer.OrdinalIgnoreCase);
     private static readonly Dictionary<int, int> _hostMapBasicWindowIds = new Dictionary<int, int>();
     private static int _lastMapBasicWindowId;
 
@@ -13,16 +13,6 @@ internal partial class Module1
     /// The handle of the host's current selection table; 0 while nothing is selected.
     /// </summary>
     internal static uint HostSelectionTable;
-
-    /// <summary>
-    /// The host opens a table under an alias (matched without regard to case) with a new handle.
-    /// </summary>
-    internal static uint HostOpenTable(string alias)
-    {
-        uint handle = NewHostTable(alias);
-        _hostTables[alias] = handle;
-        return handle;
-    }
 
     /// <summary>
     /// The host opens a window; MapBasic numbers windows in the order they open.
@@ -34,10 +24,13 @@ internal partial class Module1
         return mapBasicId;
     }
 
+    /// <summary>
+    /// The table last opened under the alias, matched without regard to case; 0 for none.
+    /// </summary>
     internal static unsafe uint TableAliasToHandle(sbyte* alias)
     {
-        uint handle;
-        return _hostTables.TryGetValue(new string(alias), out handle) ? handle : 0;
+        string name = new string(alias);
+        return s_openTables.LastOrDefault(hTable => string.Equals(new string(((table*)hTable)->name), name, StringComparison.OrdinalIgnoreCase));
     }
 
     internal static uint GetSelectionTable()

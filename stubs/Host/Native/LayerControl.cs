@@ -30,12 +30,12 @@ internal partial class Module1
 
     internal static int GetMapWindowCount()
     {
-        return new List<int>(LayerControlHost.Maps).Count;
+        return LayerControlHost.Maps.Count;
     }
 
     internal static int GetMapWindow(int index)
     {
-        return new List<int>(LayerControlHost.Maps)[index];
+        return LayerControlHost.Maps[index];
     }
 
     /// <summary>
@@ -43,11 +43,7 @@ internal partial class Module1
     /// </summary>
     internal static int get_active_window(int type)
     {
-        foreach (int win in LayerControlHost.Maps)
-        {
-            return type == Win_Types.WIN_MAPPER ? win : 0;
-        }
-        return 0;
+        return type == Win_Types.WIN_MAPPER && LayerControlHost.Maps.Count > 0 ? LayerControlHost.Maps[0] : 0;
     }
 
     internal static unsafe sbyte* get_window_title(int win)

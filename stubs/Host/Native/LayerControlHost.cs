@@ -7,22 +7,18 @@ using System.Runtime.InteropServices;
 
 internal static unsafe class LayerControlHost
 {
-    private static readonly List<int> _maps = new List<int>();
     private static readonly Dictionary<int, IntPtr> _mapInfos = new Dictionary<int, IntPtr>();
     private static readonly Dictionary<int, IntPtr> _viewDocs = new Dictionary<int, IntPtr>();
     private static readonly Dictionary<int, IntPtr> _titles = new Dictionary<int, IntPtr>();
     private static readonly Dictionary<uint, LcHostTable> _tables = new Dictionary<uint, LcHostTable>();
-    private static readonly List<uint> _tableOrder = new List<uint>();
 
     /// <summary>
-    /// A table as the layer control sees it: its alias, path, columns, default styles
-    /// and whether it can be mapped or holds a default theme.
+    /// A table as the layer control sees it: its columns, default styles and whether it can be
+    /// mapped or holds a default theme.
     /// </summary>
     public class LcHostTable
     {
         public uint Handle;
-        public string Alias;
-        public string Path;
         public List<string> Columns = new List<string>();
         public bool Mappable = true;
         public bool HasDefaultTheme;
@@ -34,11 +30,6 @@ internal static unsafe class LayerControlHost
     /// Hotlink lists by handle.
     /// </summary>
     public static Dictionary<uint, List<IntPtr>> Hotlinks { get; } = new Dictionary<uint, List<IntPtr>>();
-
-    /// <summary>
-    /// The hotlink lists written into a table's metadata, by table.
-    /// </summary>
-    public static Dictionary<uint, int> HotlinkMetadataWrites { get; } = new Dictionary<uint, int>();
 
     public static uint LastHotlinkHandle;
 
@@ -67,15 +58,10 @@ internal static unsafe class LayerControlHost
     public static TOOL_SETTINGS StylePickerResult;
     public static uint StylePickerChangedTools;
 
-    public static IEnumerable<int> Maps
-    {
-        get { return _maps; }
-    }
-
-    public static IEnumerable<uint> Tables
-    {
-        get { return _tableOrder; }
-    }
+    /// <summary>
+    /// The map windows, the frontmost first.
+    /// </summary>
+    public static List<int> Maps { get; } = new List<int>();
 
     public static LcHostTable Table(uint hTable)
     {
@@ -113,9 +99,7 @@ internal static unsafe class LayerControlHost
     public static LcHostTable OpenTable(string alias, string path = null)
     {
         LcHostTable table = new LcHostTable();
-        table.Alias = alias;
-        table.Path = path ?? "/data/" + alias + ".tab";
-        table.Handle = Module1.HostOpenTable(alias, table.Path, (int)TeltaTro.MelsaNex.Dialogs.enTableType.Native);
+        table.Handle = Module1.HostOpenTable(alias, path ?? "/data/" + alias + ".tab", (int)TeltaTro.MelsaNex.Dialogs.enTableType.Native);
         table.DefaultStyles = Alloc<TOOL_SETTINGS>();
         table.DefaultStyles->Pen = new s_cpen { penwidth = 1, size = 1, pattern = 2 };
         table.DefaultStyles->Border = new s_cpen { penwidth = 1, size = 1, pattern = 2 };
@@ -123,7 +107,6 @@ internal static unsafe class LayerControlHost
         table.DefaultStyles->Symbol.code = 35;
         table.DefaultStyles->Symbol.size = 12;
         _tables[table.Handle] = table;
-        _tableOrder.Add(table.Handle);
         return table;
     }
 
@@ -144,7 +127,7 @@ internal static unsafe class LayerControlHost
         _mapInfos[win] = (IntPtr)info;
         _viewDocs[win] = (IntPtr)doc;
         _titles[win] = Marshal.StringToHGlobalAnsi(title);
-        _maps.Insert(0, win);
+        Maps.Insert(0, win);
         Module1.HostOpenWindow(win);
         DataGridHost.FrontWindow = win;
         Module1._mapwin = win;

@@ -60,8 +60,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe uint HostStyle(uint penColor, int penWidth, uint fillColor, char symbol, uint symbolColor)
     {
-        TOOL_SETTINGS* style = (TOOL_SETTINGS*)DataGridHost.AllocBelow4GB(sizeof(TOOL_SETTINGS));
-        *style = new TOOL_SETTINGS();
+        TOOL_SETTINGS* style = LayerControlHost.Alloc<TOOL_SETTINGS>();
         style->Pen.color = penColor;
         style->Pen.penwidth = penWidth;
         style->Border = style->Pen;
@@ -70,11 +69,7 @@ internal partial class Module1
         style->Symbol.code = (short)symbol;
         style->Symbol.size = 12;
         style->Symbol.color = symbolColor;
-        sbyte* font = (sbyte*)HostString("Arial");
-        for (int i = 0; font[i] != 0; i++)
-        {
-            style->Symbol.fontName[i] = font[i];
-        }
+        LayerControlHost.SetText(style->Symbol.fontName, 32, "Arial");
         return (uint)style;
     }
 
@@ -83,12 +78,11 @@ internal partial class Module1
     /// </summary>
     internal static unsafe uint HostLegendLayer(string name, short alpha, params Tuple<uint, eSTYLE_TYPE, int, string>[] rows)
     {
-        STYLE_CACHE* cache = (STYLE_CACHE*)DataGridHost.AllocBelow4GB(sizeof(STYLE_CACHE));
+        STYLE_CACHE* cache = LayerControlHost.Alloc<STYLE_CACHE>();
         cache->count = rows.Length;
-        cache->rows = (LEGEND_STYLE_ROW*)DataGridHost.AllocBelow4GB(Math.Max(1, rows.Length) * sizeof(LEGEND_STYLE_ROW));
+        cache->rows = LayerControlHost.Alloc<LEGEND_STYLE_ROW>(rows.Length);
         for (int i = 0; i < rows.Length; i++)
         {
-            cache->rows[i] = new LEGEND_STYLE_ROW();
             cache->rows[i].hStyle = rows[i].Item1;
             cache->rows[i].styleType = (int)rows[i].Item2;
             cache->rows[i].recordCount = rows[i].Item3;
@@ -107,13 +101,11 @@ internal partial class Module1
     /// </summary>
     internal static unsafe uint HostLegendDoc(int win, int regionWidth, int regionHeight, bool bThemes, params uint[] layers)
     {
-        LegendSpec* spec = (LegendSpec*)DataGridHost.AllocBelow4GB(sizeof(LegendSpec));
-        *spec = new LegendSpec();
+        LegendSpec* spec = LayerControlHost.Alloc<LegendSpec>();
         uint* link = &spec->frames.head;
         for (int i = 0; i < layers.Length; i++)
         {
-            LEGEND_FRAME* frame = (LEGEND_FRAME*)DataGridHost.AllocBelow4GB(sizeof(LEGEND_FRAME));
-            *frame = new LEGEND_FRAME();
+            LEGEND_FRAME* frame = LayerControlHost.Alloc<LEGEND_FRAME>();
             frame->hMapLayer = layers[i];
             frame->bTheme = (short)(bThemes ? 1 : 0);
             frame->bRefreshable = 1;
@@ -129,8 +121,7 @@ internal partial class Module1
             *link = (uint)frame;
             link = &frame->next;
         }
-        LEGEND_DESIGNER_DOC* doc = (LEGEND_DESIGNER_DOC*)DataGridHost.AllocBelow4GB(sizeof(LEGEND_DESIGNER_DOC));
-        *doc = new LEGEND_DESIGNER_DOC();
+        LEGEND_DESIGNER_DOC* doc = LayerControlHost.Alloc<LEGEND_DESIGNER_DOC>();
         doc->win = win;
         doc->spec = spec;
         doc->regionWidth = regionWidth;
@@ -142,11 +133,7 @@ internal partial class Module1
     private static unsafe XFONT HostFont(short points)
     {
         XFONT font = new XFONT();
-        sbyte* name = (sbyte*)HostString("Arial");
-        for (int i = 0; name[i] != 0; i++)
-        {
-            font.szFontName[i] = name[i];
-        }
+        LayerControlHost.SetText(font.szFontName, 32, "Arial");
         font.itsPointsHigh = points;
         return font;
     }
@@ -199,9 +186,9 @@ internal partial class Module1
             return 0;
         }
         STYLE_CACHE* layerCache = (STYLE_CACHE*)styles;
-        STYLE_CACHE* cache = (STYLE_CACHE*)DataGridHost.AllocBelow4GB(sizeof(STYLE_CACHE));
+        STYLE_CACHE* cache = LayerControlHost.Alloc<STYLE_CACHE>();
         cache->count = layerCache->count;
-        cache->rows = (LEGEND_STYLE_ROW*)DataGridHost.AllocBelow4GB(Math.Max(1, cache->count) * sizeof(LEGEND_STYLE_ROW));
+        cache->rows = LayerControlHost.Alloc<LEGEND_STYLE_ROW>(cache->count);
         for (int i = 0; i < cache->count; i++)
         {
             cache->rows[i] = layerCache->rows[i];

@@ -42,18 +42,14 @@ internal partial class Module1
         return handle;
     }
 
-    private static unsafe uint NewHostTable(string alias)
+    /// <summary>
+    /// The host opens a table under an alias with a new handle.
+    /// </summary>
+    internal static unsafe uint HostOpenTable(string alias)
     {
-        table* pTable = (table*)DataGridHost.AllocBelow4GB(sizeof(table));
-        *pTable = new table();
-        byte[] name = System.Text.Encoding.Default.GetBytes(alias);
-        Marshal.Copy(name, 0, (IntPtr)pTable->name, Math.Min(name.Length, 31));
-        byte* baseTable = (byte*)DataGridHost.AllocBelow4GB(BaseTableSize);
-        for (int i = 0; i < BaseTableSize; i++)
-        {
-            baseTable[i] = 0;
-        }
-        pTable->htab = (uint)baseTable;
+        table* pTable = LayerControlHost.Alloc<table>();
+        LayerControlHost.SetText(pTable->name, 32, alias);
+        pTable->htab = (uint)LayerControlHost.Alloc<byte>(BaseTableSize);
         s_openTables.Add((uint)pTable);
         return (uint)pTable;
     }
