@@ -79,12 +79,11 @@ namespace WfsServer
 
         private string Asked(NameValueCollection query)
         {
-            Func<string, string> value = name => query.AllKeys.Where(key => string.Equals(key, name, StringComparison.OrdinalIgnoreCase)).Select(key => query[key]).FirstOrDefault();
-            if (!string.Equals(value("SERVICE"), "WFS", StringComparison.OrdinalIgnoreCase) || !string.Equals(value("REQUEST"), "GetFeature", StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(query["SERVICE"], "WFS", StringComparison.OrdinalIgnoreCase) || !string.Equals(query["REQUEST"], "GetFeature", StringComparison.OrdinalIgnoreCase))
             {
                 return ExceptionReport("Only the WFS request GetFeature is served.");
             }
-            return FeatureCollection(value("TYPENAME"), null);
+            return FeatureCollection(query["TYPENAME"], null);
         }
 
         private string Posted(HttpListenerRequest request)

@@ -93,17 +93,9 @@ public struct DBLAYER
 }
 
 /// <summary>
-/// The objects being edited in a table: the program reads their DBLAYER at offset 168.
-/// </summary>
-[StructLayout(LayoutKind.Explicit, Size = 184)]
-public struct EDITINFO
-{
-    [FieldOffset(168)] public DBLAYER layer;
-}
-
-/// <summary>
 /// A table's graphic data, its base table (table.htab): the program reads its DBLAYER at offset 160
-/// and the address of its EDITINFO (0: none) at offset 1300.
+/// and the address of the objects being edited in it (0: none; their DBLAYER at offset 168) at
+/// offset 1300.
 /// </summary>
 [StructLayout(LayoutKind.Explicit, Size = 1304)]
 public struct basetable

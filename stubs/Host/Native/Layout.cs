@@ -218,7 +218,7 @@ internal partial class Module1
     /// <summary>
     /// The host's projection list: the CoordSys clause of each EPSG code it knows.
     /// </summary>
-    internal static readonly System.Collections.Generic.Dictionary<int, string> s_projections = new System.Collections.Generic.Dictionary<int, string>
+    internal static readonly Dictionary<int, string> s_projections = new Dictionary<int, string>
     {
         { 4326, "CoordSys Earth Projection 1, 104" },
         { 3857, "CoordSys Earth Projection 10, 157, \"m\", 0" }
