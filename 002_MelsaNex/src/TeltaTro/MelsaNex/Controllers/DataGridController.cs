@@ -378,13 +378,7 @@ namespace TeltaTro.MelsaNex.Controllers
         /// </summary>
         public bool Sort(List<string> columNames, List<bool> isAscendings, bool useMbCommand, bool toggleOff)
         {
-            _sortColumns.Clear();
-            _sortAscending.Clear();
-            if (columNames != null)
-            {
-                _sortColumns.AddRange(columNames);
-                _sortAscending.AddRange(isAscendings);
-            }
+            SetSorts(columNames, isAscendings);
             return Apply(useMbCommand, toggleOff);
         }
 
@@ -395,8 +389,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
         public void UnSortAll(bool useMbCommand)
         {
-            _sortColumns.Clear();
-            _sortAscending.Clear();
+            SetSorts(null, null);
             Apply(useMbCommand, !_customViewOn);
         }
 
@@ -420,13 +413,7 @@ namespace TeltaTro.MelsaNex.Controllers
             ECommandType commandType, List<int> operators1, List<string> constants1, List<int> operators2, List<string> constants2,
             List<bool> combineWithOrs, bool useMbCommand, bool toggleOff)
         {
-            _sortColumns.Clear();
-            _sortAscending.Clear();
-            if (sortColumnNames != null)
-            {
-                _sortColumns.AddRange(sortColumnNames);
-                _sortAscending.AddRange(isAscendings);
-            }
+            SetSorts(sortColumnNames, isAscendings);
             SetFilters(filterColumnNames, whereClauses);
             Apply(useMbCommand, toggleOff);
         }
@@ -444,8 +431,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
         public void ClearSortFilters(bool useMbCommand)
         {
-            _sortColumns.Clear();
-            _sortAscending.Clear();
+            SetSorts(null, null);
             SetFilters(null, null);
             Apply(useMbCommand, false);
         }
@@ -562,6 +548,17 @@ namespace TeltaTro.MelsaNex.Controllers
         private bool HasSortFilter
         {
             get { return _sortColumns.Count > 0 || _filterColumns.Count > 0; }
+        }
+
+        private void SetSorts(List<string> columnNames, List<bool> isAscendings)
+        {
+            _sortColumns.Clear();
+            _sortAscending.Clear();
+            if (columnNames != null)
+            {
+                _sortColumns.AddRange(columnNames);
+                _sortAscending.AddRange(isAscendings);
+            }
         }
 
         private void SetFilters(List<string> columnNames, List<string> whereClauses)
@@ -770,18 +767,9 @@ namespace TeltaTro.MelsaNex.Controllers
             _collection.RefreshAll();
         }
 
-        /// <summary>
-        /// Leaves the factors as they are while the visual isn't on screen.
-        /// </summary>
         public void GetDpiScaleFactors(Visual visual, ref double horizontalFactor, ref double verticalFactor)
         {
-            PresentationSource source = visual != null ? PresentationSource.FromVisual(visual) : null;
-            if (source != null && source.CompositionTarget != null)
-            {
-                Matrix toDevice = source.CompositionTarget.TransformToDevice;
-                horizontalFactor = toDevice.M11;
-                verticalFactor = toDevice.M22;
-            }
+            InteropUtility.GetDPIScaleFactors(visual, ref horizontalFactor, ref verticalFactor);
         }
 
         public double GetWpfDeviceIndependentPixels()

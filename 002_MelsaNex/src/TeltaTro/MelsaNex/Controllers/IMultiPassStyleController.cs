@@ -1,5 +1,3 @@
-using TeltaTro.MelsaNex.Interop;
-
 namespace TeltaTro.MelsaNex.Controllers
 {
     /// <summary>
@@ -7,11 +5,7 @@ namespace TeltaTro.MelsaNex.Controllers
     /// </summary>
     public interface IMultiPassStyleController
     {
-        ToolSettingsWrapperList GetToolSettings();
-
         int GetPassCount();
-
-        bool IsSymbolStyle();
 
         bool IsLineStyle();
 

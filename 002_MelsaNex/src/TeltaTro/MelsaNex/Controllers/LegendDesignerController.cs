@@ -1586,10 +1586,6 @@ namespace TeltaTro.MelsaNex.Controllers
                 RedrawSwatches(info);
                 count++;
             }
-            if (count > 0)
-            {
-                RefreshAutoArrange();
-            }
             return count;
         }
 

@@ -65,7 +65,6 @@ namespace TeltaTro.MelsaNex.Docking
             {
                 pane = new DockingPane(id);
             }
-            pane.BuiltIn = builtIn;
             pane.DomainId = domainId;
             if (builtIn)
             {

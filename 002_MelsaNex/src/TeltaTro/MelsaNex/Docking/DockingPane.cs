@@ -20,7 +20,6 @@ namespace TeltaTro.MelsaNex.Docking
         }
 
         public int Id { get; private set; }
-        public bool BuiltIn { get; set; }
         public int DomainId { get; set; }
         public string Title { get; set; } = "";
         public IntPtr Content { get; set; }
