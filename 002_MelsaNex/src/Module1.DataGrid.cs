@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -13,11 +12,7 @@ internal partial class Module1
     /// </summary>
     internal static HwndSource CreateDataGridHwndSource(int parentHwnd)
     {
-        const int WS_CHILD = 0x40000000, WS_VISIBLE = 0x10000000, WS_CLIPCHILDREN = 0x02000000;
-        HwndSourceParameters parameters = new HwndSourceParameters("DataGrid");
-        parameters.ParentWindow = new IntPtr(parentHwnd);
-        parameters.WindowStyle = WS_CHILD | WS_VISIBLE | WS_CLIPCHILDREN;
-        return new HwndSource(parameters);
+        return CreateChildHwndSource("DataGrid", parentHwnd);
     }
 
     /// <summary>

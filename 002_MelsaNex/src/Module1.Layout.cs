@@ -26,7 +26,7 @@ internal partial class Module1
 
     private static HwndSource CreateChildHwndSource(string name, int hwndParent)
     {
-        const int WS_CHILD = 0x40000000, WS_VISIBLE = 0x10000000, WS_CLIPCHILDREN = 0x02000000;
+        const int WS_VISIBLE = 0x10000000;
         HwndSourceParameters parameters = new HwndSourceParameters(name);
         parameters.ParentWindow = new IntPtr(hwndParent);
         parameters.WindowStyle = WS_CHILD | WS_VISIBLE | WS_CLIPCHILDREN;

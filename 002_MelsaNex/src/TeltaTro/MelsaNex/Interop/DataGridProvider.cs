@@ -202,7 +202,7 @@ namespace TeltaTro.MelsaNex.Interop
             try
             {
                 Module1.DataGridSetFont(_hDoc, (sbyte*)name, size, (short)(bItalic ? 1 : 0), (short)(bBold ? 1 : 0),
-                    (uint)(fgColor.R | (fgColor.G << 8) | (fgColor.B << 16)));
+                    InteropUtility.ClrToNativeColor(fgColor));
             }
             finally
             {
