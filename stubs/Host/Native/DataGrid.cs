@@ -83,6 +83,7 @@ internal partial class Module1
     internal static unsafe short run_command(sbyte* command, short bReportErrors, short bNoPost)
     {
         DataGridHost.Commands.Add(new string(command));
+        Console.WriteLine("host: run_command {0}", new string(command));
         return 1;
     }
 
