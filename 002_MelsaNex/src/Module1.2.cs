@@ -133,9 +133,9 @@ partial class Module1
 
         try
         {
-            // The srsName is set on the collection root from the writer's string at offset 8. The
-            // child writers are called without setting it again.
-            pRootNode.SetAttribute("srsName", new string(*(sbyte**)((Byte*)a + 8/*a.m_szsrsName*/)));
+            // The srsName is set on the collection root from the writer's string, whose 32-bit
+            // address is at offset 8. The child writers are called without setting it again.
+            pRootNode.SetAttribute("srsName", new string((sbyte*)*(uint*)((Byte*)a + 8/*a.m_szsrsName*/)));
 
             //Create the subtree for all possible gemoetries in the object
             if (CollectionHasMpoint(pObject) != 0)
@@ -143,9 +143,9 @@ partial class Module1
                 XmlElement member = pXML.CreateElement("gml", "geometryMember",
                             "http://www.opengis.net/gml");
                 pRootNode.AppendChild(member);
-                // The sub-object pointers are read at fixed offsets inside OBJECT: 104 for
+                // The sub-object pointers are 32-bit slots at fixed offsets inside OBJECT: 104 for
                 // multipoint, 100 for polyline, 96 for region.
-                OBJECT* pMpointObj = *(OBJECT**)((Byte*)pObject + 104/*obj.mpoint_o*/);
+                OBJECT* pMpointObj = (OBJECT*)*(uint*)((Byte*)pObject + 104/*obj.mpoint_o*/);
                 XmlElement mpointTree = pXML.CreateElement("gml", "MultiPoint",
                             "http://www.opengis.net/gml");
                 member.AppendChild(mpointTree);
@@ -157,7 +157,7 @@ partial class Module1
                 XmlElement member = pXML.CreateElement("gml", "geometryMember",
                             "http://www.opengis.net/gml");
                 pRootNode.AppendChild(member);
-                OBJECT* pPolylineObj = *(OBJECT**)((Byte*)pObject + 100/*obj.pline_o*/);
+                OBJECT* pPolylineObj = (OBJECT*)*(uint*)((Byte*)pObject + 100/*obj.pline_o*/);
                 XmlElement polylineTree = pXML.CreateElement("gml", "MultiLineString",
                             "http://www.opengis.net/gml");
                 member.AppendChild(polylineTree);
@@ -170,7 +170,7 @@ partial class Module1
                             "http://www.opengis.net/gml");
                 pRootNode.AppendChild(member);
 
-                OBJECT* pRegionObj = *(OBJECT**)((Byte*)pObject + 96/*obj.region_o*/);
+                OBJECT* pRegionObj = (OBJECT*)*(uint*)((Byte*)pObject + 96/*obj.region_o*/);
                 XmlElement regionTree = pXML.CreateElement("gml", "MultiPolygon",
                             "http://www.opengis.net/gml");
                 member.AppendChild(regionTree);
@@ -319,7 +319,7 @@ partial class Module1
             // so the attribute is not repeated.
             if (bSetSRS)
             {
-                pRootNode.SetAttribute("srsName", new string(*(sbyte**)((Byte*)a + 8/*a.m_szsrsName*/)));
+                pRootNode.SetAttribute("srsName", new string((sbyte*)*(uint*)((Byte*)a + 8/*a.m_szsrsName*/)));
             }
             XmlElement posNode = pXML.CreateElement("gml", "coordinates",
                         "http://www.opengis.net/gml");

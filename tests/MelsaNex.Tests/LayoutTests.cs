@@ -208,19 +208,31 @@ namespace MelsaNex.Tests
             return new polygon { npnt = xy.Length / 2, pnt = points };
         }
 
+        private static OBJECT* Parts(params polygon[] parts)
+        {
+            polygon* array = (polygon*)DataGridHost.AllocBelow4GB(parts.Length * sizeof(polygon));
+            for (int i = 0; i < parts.Length; i++)
+            {
+                array[i] = parts[i];
+            }
+            return HostMemory(new OBJECT { npolygons = parts.Length, polygons = (int)array });
+        }
+
         /// <summary>
-        /// A region of an outer ring with a hole, and an island: two polygons, the first holed.
+        /// A collection of a multipoint, a two-part polyline and a region (an outer ring with a hole,
+        /// and an island), written y before x: its parts in 32-bit slots, the region's holes inside
+        /// their polygons.
         /// </summary>
         [Fact]
-        public void RegionsOfCollectionsWriteTheirHolesInsideTheirPolygons()
+        public void CollectionsWriteTheirPartsAndRegionHolesInsideTheirPolygons()
         {
-            polygon* rings = (polygon*)DataGridHost.AllocBelow4GB(3 * sizeof(polygon));
-            rings[0] = Ring(0, 0, 10, 0, 10, 10, 0, 0);
-            rings[1] = Ring(2, 2, 4, 2, 4, 4, 2, 2);
-            rings[2] = Ring(20, 20, 21, 20, 21, 21, 20, 20);
-            OBJECT* region = HostMemory(new OBJECT { npolygons = 3, polygons = (int)rings });
-            OBJECT* collection = HostMemory(new OBJECT { region_o = (int)region });
-            Gml2Writer* writer = HostMemory(new Gml2Writer { m_szsrsName = HostText("EPSG:4326") });
+            OBJECT* collection = HostMemory(new OBJECT
+            {
+                mpoint_o = (int)Parts(Ring(1, 2, 3, 4)),
+                pline_o = (int)Parts(Ring(0, 0, 5, 1), Ring(6, 6, 7, 8)),
+                region_o = (int)Parts(Ring(0, 0, 10, 0, 10, 10, 0, 0), Ring(2, 2, 4, 2, 4, 4, 2, 2), Ring(20, 20, 21, 20, 21, 21, 20, 20))
+            });
+            Gml2Writer* writer = HostMemory(new Gml2Writer { m_szsrsName = Module1.HostString("EPSG:4326"), m_bSwapAxesOut = 1 });
             XmlDocument xml = new XmlDocument();
             XmlElement root = xml.CreateElement("gml", "MultiGeometry", "http://www.opengis.net/gml");
             xml.AppendChild(root);
@@ -229,12 +241,15 @@ namespace MelsaNex.Tests
 
             XmlNamespaceManager ns = new XmlNamespaceManager(xml.NameTable);
             ns.AddNamespace("gml", "http://www.opengis.net/gml");
+            Func<string, string> coordinates = path => string.Join("|", root.SelectNodes("gml:geometryMember/" + path + "/gml:coordinates", ns).Cast<XmlNode>().Select(node => node.InnerText));
             Assert.Equal("EPSG:4326", root.GetAttribute("srsName"));
+            Assert.Equal("2,1|4,3", coordinates("gml:MultiPoint/gml:pointMember/gml:Point"));
+            Assert.Equal("0,0 1,5|6,6 8,7", coordinates("gml:MultiLineString/gml:lineStringMember/gml:LineString"));
             XmlNodeList polygons = root.SelectNodes("gml:geometryMember/gml:MultiPolygon/gml:polygonMember/gml:Polygon", ns);
             Assert.Equal(2, polygons.Count);
-            Assert.Equal("2,2 4,2 4,4 2,2", polygons[0].SelectSingleNode("gml:innerBoundaryIs/gml:LinearRing/gml:coordinates", ns).InnerText);
+            Assert.Equal("2,2 2,4 4,4 2,2", polygons[0].SelectSingleNode("gml:innerBoundaryIs/gml:LinearRing/gml:coordinates", ns).InnerText);
             Assert.Null(polygons[1].SelectSingleNode("gml:innerBoundaryIs", ns));
-            Assert.Equal("20,20 21,20 21,21 20,20", polygons[1].SelectSingleNode("gml:outerBoundaryIs/gml:LinearRing/gml:coordinates", ns).InnerText);
+            Assert.Equal("20,20 20,21 21,21 20,20", polygons[1].SelectSingleNode("gml:outerBoundaryIs/gml:LinearRing/gml:coordinates", ns).InnerText);
         }
 
         /// <summary>

@@ -79,13 +79,14 @@ namespace miWFSClient
 {
     /// <summary>
     /// The WFS client's writer of objects as GML 2: the conversion of its coordinates at 4, the
-    /// coordinate system (srsName) it names them in at 8, and whether it writes y before x at 12.
+    /// coordinate system (srsName) it names them in at 8 (a 32-bit address), and whether it writes
+    /// y before x at 12.
     /// </summary>
     [StructLayout(LayoutKind.Explicit, Size = 16)]
     public unsafe struct Gml2Writer
     {
         [FieldOffset(4)] public int m_convType;
-        [FieldOffset(8)] public sbyte* m_szsrsName;
+        [FieldOffset(8)] public uint m_szsrsName;
         [FieldOffset(12)] public byte m_bSwapAxesOut;
     }
 }
