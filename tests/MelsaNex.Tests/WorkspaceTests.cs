@@ -38,6 +38,7 @@ namespace MelsaNex.Tests
 
         [Theory]
         [InlineData("<Workbook/>")]
+        [InlineData("<Workspace><Table File='roads.tab'/><Table Alias='Towns'/></Workspace>")]
         [InlineData(null)]
         public void BadWorkspaceRunsNothingAndSetsTheHostError(string text)
         {

@@ -44,6 +44,11 @@ namespace TeltaTro.MelsaNex.Mws
                 ErrorMessage = _fileName + " is not a workspace";
                 return false;
             }
+            if (_workspace.Root.Elements("Table").Any(table => table.Attribute("File") == null))
+            {
+                ErrorMessage = _fileName + " has a table without its file";
+                return false;
+            }
             return true;
         }
 
