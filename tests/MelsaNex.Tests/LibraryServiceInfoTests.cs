@@ -97,11 +97,6 @@ namespace MelsaNex.Tests
 
             Assert.True(_info.UpdateRecordById(guid));
             Assert.Contains("<title>roads</title>", _library.GetRecord(guid).Metadata);
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            bool updated = false;
-            _info.BeginUpdateRecordById(guid, result => { updated = _info.EndUpdateRecordById(result); done.Set(); }, null);
-            Assert.True(done.Wait(30000));
-            Assert.True(updated);
         }
 
         [Fact]

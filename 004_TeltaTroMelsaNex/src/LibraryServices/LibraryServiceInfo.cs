@@ -131,12 +131,6 @@ namespace TeltaTro.MelsaNex.LibraryServices
             return Call(_libraryServicePrefs.LibSvcRequestTimeOut, client => client.updateRecordById(new UpdateRecordByIdRequest { GUID = guid }).Status);
         }
 
-        public IAsyncResult BeginUpdateRecordById(string guid, AsyncCallback callback, object state)
-        {
-            UpdateRecordByIdRequest request = new UpdateRecordByIdRequest { GUID = guid };
-            return BeginCall((client, cb, st) => client.BeginupdateRecordById(request, cb, st), (client, result) => client.EndupdateRecordById(result).Status, callback, state);
-        }
-
         public bool EndUpdateRecordById(IAsyncResult result)
         {
             return EndCall(result);
