@@ -12,10 +12,15 @@ namespace TeltaTro.MelsaNex.Dialogs
         {
             _controller = controller;
             InitializeComponent();
+            cboPreferredView.SelectedIndex = _controller.GetPreferredView();
         }
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
+            if (cboPreferredView.SelectedIndex >= 0)
+            {
+                _controller.SetPreferredView(cboPreferredView.SelectedIndex);
+            }
             DialogResult = true;
         }
 
