@@ -358,10 +358,19 @@ namespace TeltaTro.MelsaNex.Controllers
         #region Sort and filter
 
         /// <summary>
+        /// Flips between the custom view and the table's own order; with useMbCommand through the
+        /// host's command.
+        /// </summary>
+        public void Toggle(bool useMbCommand)
+        {
+            Toggle(!_customViewOn, useMbCommand);
+        }
+
+        /// <summary>
         /// Shows the custom view (bOn) or the table's own order. With useMbCommand the host runs it
         /// as a command, which comes back here.
         /// </summary>
-        public void Toggle(bool bOn, bool useMbCommand = false)
+        public void Toggle(bool bOn, bool useMbCommand)
         {
             if (useMbCommand)
             {
