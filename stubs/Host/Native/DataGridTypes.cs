@@ -82,7 +82,7 @@ public enum WIN_INFO
 
 public enum MIWinTypes
 {
-    MIDataGridWinT = 2
+    MIDataGridWinT = 33
 }
 
 public enum WIN_MENUITEM
