@@ -664,6 +664,22 @@ internal partial class Module1
         return(error == success) ? (short)1 : (short)0;
     }
 
+    /// Return Type: short
+    ///x: int
+    ///y: int
+    ///pSelectedCol: int*
+    ///pSelectedRow: int*
+    static internal unsafe short ShowReferenceGrid(int x, int y, int* pSelectedCol, int* pSelectedRow)
+    {
+        // Shows the picker InitReferenceGrid filled at the point; the chosen column and row are
+        // written back when the user accepts one.
+        if (ReferenceGridViewController.ptrController == null)
+        {
+            return 0;
+        }
+        return ReferenceGridViewController.ptrController.ShowReferenceGridView(new Point(x, y), pSelectedCol, pSelectedRow) ? (short)1 : (short)0;
+    }
+
     /// Return Type: void
     static internal void DestroyReferenceGrid()
     {
