@@ -268,6 +268,30 @@ internal partial class Module1
     }
 
     /// <summary>
+    /// This function is used to render the next tile into the host's buffer.
+    /// </summary>
+    /// <param name="pThis">A pointer to a WpfBitmapTileManagerUnmanaged object, which wraps around CWpfCachedBitmapTileManagerUnmanagedABC object.</param>
+    /// <param name="pBits">The host's buffer for a tile of the tile size: rows of 32-bit pixels (blue, green, red, alpha).</param>
+    /// <param name="stride">The bytes from one row of the buffer to the next.</param>
+    /// <param name="pTileRct">Receives the tile's place in the Viewport.</param>
+    /// <returns>False when no tile was left.</returns>
+    internal static unsafe bool GetNextWpfBitmapTile(WpfBitmapTileManagerUnmanaged* pThis, byte* pBits, int stride, LRECT* pTileRct)
+    {
+        LRECT tileRct;
+        System.Windows.Media.Imaging.BitmapSource tile = WpfBitmapTileManager.GetInstance().RenderNextTile(out tileRct);
+        if (tile == null)
+        {
+            return false;
+        }
+        // A tile rounded up to one pixel more than its place is cut to the place.
+        int width = Math.Min(tile.PixelWidth, tileRct.right - tileRct.left);
+        int height = Math.Min(tile.PixelHeight, tileRct.bottom - tileRct.top);
+        tile.CopyPixels(new System.Windows.Int32Rect(0, 0, width, height), (IntPtr)pBits, stride * height, stride);
+        *pTileRct = tileRct;
+        return true;
+    }
+
+    /// <summary>
     /// This function is used to wrap up the tiles rendering.
     /// </summary>
     /// <param name="pThis">A pointer to a WpfBitmapTileManagerUnmanaged object, which wraps around CWpfCachedBitmapTileManagerUnmanagedABC object.</param>

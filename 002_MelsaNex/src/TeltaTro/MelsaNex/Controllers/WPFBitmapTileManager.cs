@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using TeltaTro.MelsaNex.Controls;
 using TeltaTro.MelsaNex.Controls.MILegendDesigner;
@@ -87,6 +88,37 @@ namespace TeltaTro.MelsaNex.Controllers
                     break;
             }
             return _visual != null;
+        }
+
+        /// <summary>
+        /// Renders the tile at the current position, cut to the clip region, from the visual
+        /// BeginTiling made, puts its place in the viewport into tileRct and moves on to the next
+        /// tile. Null when no tile is left.
+        /// </summary>
+        public BitmapSource RenderNextTile(out LRECT tileRct)
+        {
+            tileRct = new LRECT { left = _currX, top = _currY, right = Math.Min(_currX + _tilesizeWidth, _stopDrawX), bottom = Math.Min(_currY + _tilesizeHeight, _stopDrawY) };
+            if (_visual == null || _currY >= _stopDrawY)
+            {
+                return null;
+            }
+            LRECT portRct = (LRECT)_portRct;
+            double x = _currX - portRct.left, y = _currY - portRct.top;
+            double width = tileRct.right - tileRct.left, height = tileRct.bottom - tileRct.top;
+            BitmapSource tile = null;
+            switch (_winType)
+            {
+                case 33: // Datagrid
+                    double tileWidth, tileHeight;
+                    tile = DataGridMedia.GetNextTile((DataGridControl)_visual, x, y, width, height, _hRes, _vRes, _zoom,
+                        tileRct.right >= _stopDrawX && tileRct.bottom >= _stopDrawY, out tileWidth, out tileHeight);
+                    break;
+                case 35: // Legend designer
+                    tile = LegendDesignerMedia.GetNextTile(_visual, x, y, width, height, _hRes, _vRes, _zoom);
+                    break;
+            }
+            ComputeNextTilePosition();
+            return tile;
         }
 
         public void EndTiling()

@@ -65,6 +65,27 @@ namespace TeltaTro.MelsaNex.Controls.MILegendDesigner
         }
 
         /// <summary>
+        /// A tile of the page whose visual BeginTiling returned: width x height device pixels from
+        /// (x, y), at the resolutions and zoom BeginTiling was given, on white.
+        /// </summary>
+        public static RenderTargetBitmap GetNextTile(Visual visual, double x, double y, double width, double height, double hRes, double vRes, double zoom)
+        {
+            FrameworkElement page = (FrameworkElement)visual;
+            double hScale = WpfHelper.GetWpfDeviceIndPixel / (hRes * zoom);
+            double vScale = WpfHelper.GetWpfDeviceIndPixel / (vRes * zoom);
+            RenderTargetBitmap bitmap = new RenderTargetBitmap((int)Math.Ceiling(width), (int)Math.Ceiling(height), hRes * zoom, vRes * zoom, PixelFormats.Pbgra32);
+            DrawingVisual tile = new DrawingVisual();
+            using (DrawingContext dc = tile.RenderOpen())
+            {
+                dc.DrawRectangle(Brushes.White, null, new Rect(0, 0, width * hScale, height * vScale));
+                dc.DrawRectangle(new VisualBrush(page) { Stretch = Stretch.None, AlignmentX = AlignmentX.Left, AlignmentY = AlignmentY.Top }, null,
+                    new Rect(-x * hScale, -y * vScale, page.ActualWidth, page.ActualHeight));
+            }
+            bitmap.Render(tile);
+            return bitmap;
+        }
+
+        /// <summary>
         /// Ends the tiling BeginTiling started from this visual: the designer's marks show again.
         /// </summary>
         public static void EndTiling(Visual visual)
