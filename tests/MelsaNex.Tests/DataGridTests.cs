@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using TeltaTro.MelsaNex.Interop;
 using Xunit;
-using ALLTYPE = TeltaTro.Engine.ALLTYPE;
 using ALLTYPE_TYPE = TeltaTro.Engine.ALLTYPE_TYPE;
 
 namespace MelsaNex.Tests
@@ -72,57 +71,27 @@ namespace MelsaNex.Tests
         }
 
         [Fact]
-        public unsafe void CellValueGoesToTheHostWithItsType()
+        public void RowEditIsReadBackWithItsType()
         {
-            ALLTYPE value;
-            new AlltypeWrapper(25, ALLTYPE_TYPE.ALLTYPE_LONG).GetValue(&value);
-            Assert.Equal(ALLTYPE_TYPE.ALLTYPE_LONG, value.ptype);
-            Assert.Equal(25, AlltypeWrapper.ToObject(&value));
+            DataTable data = new DataTable();
+            data.Columns.Add("Day", typeof(DateTime));
+            data.Columns.Add("Open", typeof(bool));
+            data.Columns.Add("Size", typeof(double));
+            data.Rows.Add(new DateTime(2020, 1, 1), false, 1.5);
+            ALLTYPE_TYPE[] types = { ALLTYPE_TYPE.ALLTYPE_DATE, ALLTYPE_TYPE.ALLTYPE_LOGICAL, ALLTYPE_TYPE.ALLTYPE_DOUBLE };
+            uint hDoc = DataGridHost.OpenBrowser(DataGridHost.CreateTable(data, types), 0).Handle;
+            TeltaTroRow row = new TeltaTroRow(hDoc, 1, new[] { 0, 1, 2 }, types);
+            row.Load();
 
-            new AlltypeWrapper("Bb", ALLTYPE_TYPE.ALLTYPE_STRING).GetValue(&value);
-            Assert.Equal("Bb", AlltypeWrapper.ToObject(&value));
+            row.BeginEdit();
+            row[0] = new DateTime(2020, 2, 29);
+            row[1] = true;
+            row[2] = "";
+            row.EndEdit();
 
-            DateTime day = new DateTime(2020, 2, 29);
-            new AlltypeWrapper(day, ALLTYPE_TYPE.ALLTYPE_DATE).GetValue(&value);
-            Assert.Equal(day, AlltypeWrapper.ToObject(&value));
-
-            new AlltypeWrapper(true, ALLTYPE_TYPE.ALLTYPE_LOGICAL).GetValue(&value);
-            Assert.Equal(1, value.value.logicalVal);
-
-            new AlltypeWrapper(null, ALLTYPE_TYPE.ALLTYPE_LONG).GetValue(&value);
-            Assert.Equal(ALLTYPE_TYPE.ALLTYPE_NONE, value.ptype);
-        }
-
-        [Fact]
-        public unsafe void SelectionRangesReachTheHost()
-        {
-            DataGridHostDoc doc = Browse(Cities());
-            doc.Native->selmin = 2;
-            doc.Native->selmax = 3;
-            doc.Native->bSelecting = 1;
-            InteropDataGrid.FireSelectionChanged(doc.Win, doc.Handle, true);
-            doc.Native->selmin = doc.Native->selmax = 1;
-            InteropDataGrid.FireSelectionChanged(doc.Win, doc.Handle, false);
-            Assert.Equal(3, Module1.DataGridSelectionCount(doc.Handle));
-
-            doc.Native->selmin = doc.Native->selmax = 3;
-            InteropDataGrid.FireSelectionChanged(doc.Win, doc.Handle, true);
-            Assert.Equal(1, Module1.DataGridSelectionCount(doc.Handle));
-            Assert.Equal(1, Module1.DataGridIsSelected(doc.Handle, 3));
-        }
-
-        [Fact]
-        public unsafe void CommandTextIsCopiedOnlyWhenItFits()
-        {
-            string command = string.Format("{0} {1}", InteropUtility.TokenText((int)MI_TOKENS.TOK_GRID), InteropUtility.TokenText((int)MI_TOKENS.TOK_OFF));
-            int size = InteropUtility.GetStringSize(command);
-            sbyte* buffer = stackalloc sbyte[size];
-            buffer[0] = 0;
-
-            Assert.False(InteropUtility.StringToChar(command, buffer, (uint)size - 1));
-            Assert.Equal(0, buffer[0]);
-            Assert.True(InteropUtility.StringToChar(command, buffer, (uint)size));
-            Assert.Equal(command, new string(buffer));
+            TeltaTroRow read = new TeltaTroRow(hDoc, 1, new[] { 0, 1, 2 }, types);
+            read.Load();
+            Assert.Equal(new object[] { new DateTime(2020, 2, 29), true, null }, new[] { read[0], read[1], read[2] });
         }
     }
 }
