@@ -1192,6 +1192,34 @@ internal partial class Module1
         evtBroker.OnMultipleTablesSaved(evtBroker.EventsSuspended, hTableList);
     }
 
+    internal unsafe static void RaiseTableInUseChanged(sbyte* pTableName)
+    {
+        if (!EventBroker.GetEventBroker().EventsSuspended)
+        {
+            String strTableName = new String(pTableName);
+            EventBroker.GetEventBroker().OnTableInUseChanged(strTableName);
+        }
+    }
+
+    internal static void RaiseWindowVisibilityChanged(int WindowID)
+    {
+        if (!EventBroker.GetEventBroker().EventsSuspended)
+        {
+            EventBroker.GetEventBroker().OnWindowVisibilityChanged(WindowID);
+        }
+    }
+
+    internal unsafe static bool RaiseCommandExecuted(int CommandID)
+    {
+        // Whether a subscriber handled the command; a command raised while suspended is not.
+        bool bHandled = false;
+        if (!EventBroker.GetEventBroker().EventsSuspended)
+        {
+            EventBroker.GetEventBroker().OnCommandExecuted(CommandID, &bHandled);
+        }
+        return bHandled;
+    }
+
     internal static void RaiseSelectableLabelsChanged(int WindowID)
     {
         if (!EventBroker.GetEventBroker().EventsSuspended)

@@ -15,7 +15,7 @@ namespace MelsaNex.Tests
         private readonly EventBroker _broker = EventBroker.GetEventBroker();
 
         [Fact]
-        public unsafe void HostNotificationsReachSubscribersWithTheirArguments()
+        public void HostNotificationsReachSubscribersWithTheirArguments()
         {
             int mapBasicId = Module1.HostOpenWindow(7001);
             object sender = null;
@@ -24,12 +24,12 @@ namespace MelsaNex.Tests
             CommandEventHandler onCommand = (s, e) => e.Handled = e.CommandID == 305;
             _broker.LayerAdded += onAdded;
             _broker.CommandExecuted += onCommand;
-            bool handled305 = false, handled306 = true;
+            bool handled305, handled306;
             try
             {
                 _broker.OnLayerAdded(7001, 3);
-                _broker.OnCommandExecuted(305, &handled305);
-                _broker.OnCommandExecuted(306, &handled306);
+                handled305 = Module1.RaiseCommandExecuted(305);
+                handled306 = Module1.RaiseCommandExecuted(306);
             }
             finally
             {
