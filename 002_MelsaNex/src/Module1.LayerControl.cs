@@ -43,6 +43,11 @@ internal partial class Module1
                 DialogControllers.bLcStarted = true;
             }
         }
+        else if (DockingManager.GetDockingManager().IsPaneClosed(LcPaneId))
+        {
+            // Closing the pane suspended its controller: shown again, it reattaches and reloads.
+            DialogControllers.LcController.Unsuspend();
+        }
         ShowDockWindow(LcPaneId);
     }
 
