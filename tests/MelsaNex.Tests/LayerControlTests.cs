@@ -152,8 +152,9 @@ namespace MelsaNex.Tests
         {
             VIEWLAYER* roads;
             int win = OpenMap(out roads);
+            roads->displayMode = (short)DisplayMode.Restored;
             MapDefinition map;
-            Read(win, out map);
+            LcViewInfo viewInfo = Read(win, out map);
             ToolSettingsWrapperList styles = new ToolSettingsWrapperList();
             styles.Add(map.Layers[2].DisplayProps.ToolSettingsList[0]);
             styles.Add(map.Layers[4].DisplayProps.ToolSettingsList[0]);
@@ -174,6 +175,44 @@ namespace MelsaNex.Tests
             Assert.Equal(new[] { 0xFFu, 0xFFu }, new[] { roads->styles->Brush.forecolor, ((TOOL_SETTINGS*)styles[1].FHandle.ToPointer())->Brush.forecolor });
             Assert.Equal(0u, roads->styles->Pen.color);
             Assert.True(map.Layers[2].Dirty);
+
+            DataGridHost.Commands.Clear();
+            LcModelOps.ApplyChanges(viewInfo, false);
+            Assert.Equal(new[]
+            {
+                " Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(win) + " Layer 1 Display Global Line (1,2,0) Global Pen (1,2,0)"
+                    + " Global Brush (2,255,-1) Global Symbol (35,0,12) Layer 3 Display Graphic"
+            }, DataGridHost.Commands);
+        }
+
+        /// <summary>
+        /// The modal layer control reads the front map only and sends its changes on OK.
+        /// </summary>
+        [Fact]
+        public void ModalLayerControlSendsTheActiveMapsChangeInOneStatement()
+        {
+            LayerControlHost.OpenMap("Behind");
+            VIEWLAYER* roads;
+            int win = OpenMap(out roads);
+            TOOL_SETTINGS* passes = LayerControlHost.Alloc<TOOL_SETTINGS>(2);
+            passes[0] = passes[1] = *roads->styles;
+            passes[1].Pen.penwidth = 3;
+            roads->styles = passes;
+            roads->numStyles = 2;
+            LcViewInfo viewInfo = new LcViewInfo();
+            LcModelOps.GetLcViewInfoForActiveMap(viewInfo);
+            viewInfo.Reset();
+
+            viewInfo.Maps.Single().Layers[2].DisplayProps.Display_Mode.Value = DisplayMode.Restored;
+            DataGridHost.Commands.Clear();
+            LcModelOps.UpdateMaps(viewInfo);
+
+            Assert.Equal(win, (int)viewInfo.Maps[0].Id.ToPointer());
+            Assert.Equal(new[]
+            {
+                " Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(win) + " Layer 1 Display Global Line (1,2,0), (3,2,0)"
+                    + " Global Pen (1,2,0), (1,2,0) Global Brush (2,16777215,-1), (2,16777215,-1) Global Symbol (35,0,12), (35,0,12)"
+            }, DataGridHost.Commands);
         }
 
         [Fact]

@@ -543,22 +543,24 @@ namespace TeltaTro.MelsaNex.Interop
     }
 
     /// <summary>
-    /// The styles of every pass of the style override, passes apart by commas; after " Display
-    /// Global" with bDisplayGlobal.
+    /// The style clauses of the style override, each after its own " Global", the passes of
+    /// each apart by commas; after " Display" with bDisplayGlobal.
     /// </summary>
     public static unsafe string GetMultipleStyleOverrideClauses(LcDisplayPropsInfo displayProps, bool bDisplayGlobal)
     {
-      string clauses = bDisplayGlobal ? " Display Global Global" : " Global";
+      string line = "", pen = "", brush = "", symbol = "";
       for (int index = 0; index < displayProps.ToolSettingsList.Count; ++index)
       {
         TOOL_SETTINGS* pTools = (TOOL_SETTINGS*) displayProps.ToolSettingsList[index].FHandle.ToPointer();
         if (pTools == null)
           continue;
-        if (index > 0)
-          clauses += ",";
-        clauses += string.Format(" Line ({0},{1},{2}) Pen ({3},{4},{5}) Brush ({6},{7},{8}) Symbol ({9},{10},{11})", (object) pTools->Pen.penwidth, (object) pTools->Pen.pattern, (object) pTools->Pen.color, (object) pTools->Border.penwidth, (object) pTools->Border.pattern, (object) pTools->Border.color, (object) pTools->Brush.pattern, (object) pTools->Brush.forecolor, (object) pTools->Brush.backcolor, (object) pTools->Symbol.code, (object) pTools->Symbol.color, (object) pTools->Symbol.size);
+        string separator = line.Length > 0 ? "," : "";
+        line += separator + string.Format(" ({0},{1},{2})", (object) pTools->Pen.penwidth, (object) pTools->Pen.pattern, (object) pTools->Pen.color);
+        pen += separator + string.Format(" ({0},{1},{2})", (object) pTools->Border.penwidth, (object) pTools->Border.pattern, (object) pTools->Border.color);
+        brush += separator + string.Format(" ({0},{1},{2})", (object) pTools->Brush.pattern, (object) pTools->Brush.forecolor, (object) pTools->Brush.backcolor);
+        symbol += separator + string.Format(" ({0},{1},{2})", (object) pTools->Symbol.code, (object) pTools->Symbol.color, (object) pTools->Symbol.size);
       }
-      return clauses;
+      return (bDisplayGlobal ? " Display" : "") + " Global Line" + line + " Global Pen" + pen + " Global Brush" + brush + " Global Symbol" + symbol;
     }
 
     /// <summary>
