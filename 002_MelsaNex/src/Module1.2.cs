@@ -591,6 +591,10 @@ partial class Module1
 
             if (0 == bReparent)
             {
+                HwndSource source = new HwndSource(new HwndSourceParameters("Geocode"));
+                TeltaTro.MelsaNex.MiBingGeocode.BgControl view = new TeltaTro.MelsaNex.MiBingGeocode.BgControl();
+                source.RootVisual = view;
+                DialogControllers.BgController = new BgController(source, view, true);
                 IntPtr hBgWndHandle = DialogControllers.BgController.BgHwndSource.Handle;
                 // 34 is the dock window id used by every call in this method, so it must stay the
                 // same throughout.

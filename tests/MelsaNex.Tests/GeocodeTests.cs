@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Windows;
 using BingMaps;
+using TeltaTro.MelsaNex.Interop;
 using TeltaTro.MelsaNex.MiBingGeocode;
 using Xunit;
 
@@ -55,6 +56,28 @@ namespace MelsaNex.Tests
 
             Assert.Equal(new[] { "Spring", "spring" }, geocode.GetHistoryRequests("SPR"));
             Assert.Equal("Palm Springs, CA", new BingGeocode().GetHistoryRequests("palm").First());
+        }
+
+        /// <summary>
+        /// A chosen place moves the map (BgController's CurrentLocation, below the WPF controller):
+        /// the front map window unless the pane's is set, centred or to the place's best view.
+        /// </summary>
+        [Fact]
+        public void AChosenPlaceCentresTheMapOrShowsItsBestView()
+        {
+            int behind = LayerControlHost.OpenMap("Behind");
+            int front = LayerControlHost.OpenMap("Front");
+            MiLocation place = new MiLocation("Springfield", new Point(-89.6, 39.8), new Rect(new Point(-89.8, 39.7), new Point(-89.5, 39.9)));
+            DataGridHost.Commands.Clear();
+
+            InteropUtility.MoveMapTo(0, place, false);
+            InteropUtility.MoveMapTo(behind, place, true);
+
+            Assert.Equal(new[]
+            {
+                "Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(front) + " Center (-89.6, 39.8)",
+                "Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(behind) + " Bounds (-89.8, 39.7) (-89.5, 39.9)"
+            }, DataGridHost.Commands);
         }
     }
 }

@@ -89,7 +89,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
         /// <summary>
         /// The first location set is copied from name, center and best view; after that the passed
-        /// instance is stored as it is.
+        /// instance is stored as it is. The map moves to the location.
         /// </summary>
         public virtual MiLocation CurrentLocation
         {
@@ -103,6 +103,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 {
                     _selectedLocation = value;
                 }
+                InteropUtility.MoveMapTo(win, _selectedLocation, _bestView == ViewType.BestView);
             }
             get
             {
