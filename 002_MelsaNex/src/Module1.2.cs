@@ -771,9 +771,6 @@ partial class Module1
                     frameProps.X1 = x;
                     frameProps.Y1 = y;
                     frameProps.BackgroundColor = InteropUtility.GetForegroundBrushFromXBrush(pFrameProps->xbBackground);
-                    // The foreground also comes from the background brush, so both colours end up
-                    // the same.
-                    frameProps.ForegroundColor = InteropUtility.GetForegroundBrushFromXBrush(pFrameProps->xbBackground);
                     frameProps.BorderColor = InteropUtility.ConvertCPenToWpfBrush(pFrameProps->crBorderPen);
                     frameProps.BorderPenWidth = pFrameProps->crBorderPen.penwidth;
                     frameProps.Name = new string(pFrameProps->szName);

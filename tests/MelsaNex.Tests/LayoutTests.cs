@@ -134,6 +134,11 @@ namespace MelsaNex.Tests
             text.Font.b1s.bits = 1;
             document.Add(text);
             document.Add(new LayoutItem { Type = LayoutItemType.Window, ZIndex = 2, Width = 1, Height = 1 });
+            document.Add(new LayoutItem { Type = LayoutItemType.Legend, ZIndex = 3, LegendDesignerWin = map, LegendFrameId = 0, Width = 2, Height = 1 });
+            LayoutItem title = new LayoutItem { Type = LayoutItemType.Legend, ZIndex = 4, LegendDesignerWin = map, Text = "Roads", Y = 0.5 };
+            title.Font.itsPointsHigh = 14;
+            document.Add(title);
+            document.Add(new LayoutItem { Type = LayoutItemType.Legend, ZIndex = 5, LegendDesignerWin = map, Text = "Survey 2020" });
 
             string[] lines = new LayoutProvider().GetWorText(document, 0x01000000).Split('\n');
 
@@ -143,6 +148,24 @@ namespace MelsaNex.Tests
                 InteropUtility.MapBasicWindowIDFromWindow(map)), lines[2]);
             Assert.Equal("Create Text Into Window FrontWindow() \"The \"\"Roads\"\"\" (0, 0) (0, 0) Font (\"\", 1, 12, 0) Pen (1, 1, 0) Brush (1, 0, 16777215) Angle 45", lines[3]);
             Assert.Equal("Create Frame Into Window FrontWindow() (0, 0) (1, 1) Pen (1, 1, 0) Brush (1, 0, 16777215)", lines[4]);
+            Assert.Equal(string.Format("Create Frame Into Window FrontWindow() (0, 0) (2, 1) From Window {0} Legend Frame 0 Pen (1, 1, 0) Brush (1, 0, 16777215)",
+                InteropUtility.MapBasicWindowIDFromWindow(map)), lines[5]);
+            Assert.Equal("Create Text Into Window FrontWindow() \"Roads\" (0, 0.5) (0, 0.5) Font (\"\", 0, 14, 0) Pen (1, 1, 0) Brush (1, 0, 16777215)", lines[6]);
+            Assert.Equal("Create Text Into Window FrontWindow() \"Survey 2020\" (0, 0) (0, 0) Font (\"\", 0, 0, 0) Pen (1, 1, 0) Brush (1, 0, 16777215)", lines[7]);
+        }
+
+        /// <summary>
+        /// A frame without fill goes to the style pickers as the hollow pattern, and comes back
+        /// without fill; a border keeps its colour both ways.
+        /// </summary>
+        [Fact]
+        public void FramesWithoutFillGoToThePickersHollowAndComeBackWithout()
+        {
+            TOOL_SETTINGS tools = LayoutFramePropertiesController.ToToolSettings(null, 0xff, 2);
+
+            Assert.Equal(new[] { 1, 2, 2 }, new[] { tools.Brush.pattern, tools.Border.pattern, tools.Pen.pattern });
+            Assert.Null(LayoutFramePropertiesController.PatternColor(tools.Brush.pattern, tools.Brush.forecolor));
+            Assert.Equal(0xffu, LayoutFramePropertiesController.PatternColor(tools.Pen.pattern, tools.Pen.color));
         }
 
         [Fact]

@@ -21,11 +21,6 @@ internal partial class Module1
     internal static readonly unsafe PAGE_SETUP* pGlobalPageSetup = NewPageSetup();
 
     /// <summary>
-    /// The image frames of workspaces by window: their rectangle and whether they show mirrored.
-    /// </summary>
-    internal static readonly Dictionary<int, Tuple<LRECT, short>> s_imageFrames = new Dictionary<int, Tuple<LRECT, short>>();
-
-    /// <summary>
     /// What was drawn into output windows (print and export), one line each.
     /// </summary>
     internal static readonly List<string> s_drawn = new List<string>();
@@ -119,12 +114,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The host updates its image frame of window win: it keeps the rectangle and the mirroring
-    /// it is given.
+    /// The host updates its image frame of window win to the rectangle and mirroring it is given
+    /// (printed).
     /// </summary>
     internal static unsafe void apb(int win, LRECT* imageRect, short* bFlippedX)
     {
-        s_imageFrames[win] = Tuple.Create(*imageRect, *bFlippedX);
+        Console.WriteLine("host: image frame of window {0} ({1}, {2}, {3}, {4}){5}", win, imageRect->left, imageRect->top,
+            imageRect->right, imageRect->bottom, *bFlippedX != 0 ? " flipped" : "");
     }
 
     /// <summary>

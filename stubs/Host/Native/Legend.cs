@@ -1,9 +1,9 @@
-// The plain stand-in of the native host: its map layers and themes as legends show them (name,
-// displayed alpha, style cache), its styles and their swatches, its legend designer documents,
-// the windows' rendering settings and the paper units of the legend frame dialog. Its memory lies
-// below 4 GB, so that addresses fit the 32-bit handles the program keeps.
+// The plain stand-in of the native host: what it answers the program's legends. It has no legend
+// designer documents, so no legend layers or themes of them either; it overrides the styles of a
+// style cache, draws a style's swatch, draws its windows plainly and lists the paper units of the
+// legend frame dialog. Its memory lies below 4 GB, so that addresses fit the 32-bit handles the
+// program keeps.
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 internal partial class Module1
@@ -13,40 +13,15 @@ internal partial class Module1
     internal const byte BUCKET = 2;
     internal const byte NUMERIC_RANGE = 1;
 
-    private static readonly Dictionary<uint, uint> s_layerNames = new Dictionary<uint, uint>();
-    private static readonly Dictionary<uint, short> s_layerAlphas = new Dictionary<uint, short>();
-    private static readonly Dictionary<uint, uint> s_layerStyles = new Dictionary<uint, uint>();
-    private static readonly Dictionary<int, uint> s_legendDocs = new Dictionary<int, uint>();
-    private static uint s_lastLayer;
-
-    /// <summary>
-    /// Themes whose swatches show a reference sample (graduated symbols).
-    /// </summary>
-    internal static readonly HashSet<uint> s_graduatedThemes = new HashSet<uint>();
-
-    /// <summary>
-    /// Styles the host flags as not to be shown in legends.
-    /// </summary>
-    internal static readonly HashSet<uint> s_flaggedStyles = new HashSet<uint>();
-
-    /// <summary>
-    /// How each window draws; a window not in it draws plainly.
-    /// </summary>
-    internal static readonly Dictionary<int, ENHANCED_RENDERING_INFO> s_windowRendering = new Dictionary<int, ENHANCED_RENDERING_INFO>();
-
-    /// <summary>
-    /// The legend title, subtitle and order each theme keeps.
-    /// </summary>
-    internal static readonly Dictionary<uint, Tuple<string, string, LegendOrder>> s_themeLegends = new Dictionary<uint, Tuple<string, string, LegendOrder>>();
-
     /// <summary>
     /// The host's paper units in the order of the legend frame dialog's list (inches, centimetres,
     /// millimetres, points, picas); the numbers are the stand-in's own.
     /// </summary>
     private static readonly short[] s_paperUnits = { 1, 2, 3, 4, 5 };
 
-    #region The host's model (what it has before the program asks)
-
+    /// <summary>
+    /// A string on the host's heap.
+    /// </summary>
     internal static unsafe uint HostString(string text)
     {
         byte[] bytes = System.Text.Encoding.Default.GetBytes(text + "\0");
@@ -56,95 +31,11 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// A style with this pen, fill and symbol (colours 0x00BBGGRR).
+    /// The stand-in has no legend designer documents: 0 for every window.
     /// </summary>
-    internal static unsafe uint HostStyle(uint penColor, int penWidth, uint fillColor, char symbol, uint symbolColor)
-    {
-        TOOL_SETTINGS* style = LayerControlHost.Alloc<TOOL_SETTINGS>();
-        style->Pen.color = penColor;
-        style->Pen.penwidth = penWidth;
-        style->Border = style->Pen;
-        style->Brush.pattern = 2;
-        style->Brush.forecolor = fillColor;
-        style->Symbol.code = (short)symbol;
-        style->Symbol.size = 12;
-        style->Symbol.color = symbolColor;
-        LayerControlHost.SetText(style->Symbol.fontName, 32, "Arial");
-        return (uint)style;
-    }
-
-    /// <summary>
-    /// A map layer (or theme) with its legend rows: each a style, its type, record count and label.
-    /// </summary>
-    internal static unsafe uint HostLegendLayer(string name, short alpha, params Tuple<uint, eSTYLE_TYPE, int, string>[] rows)
-    {
-        STYLE_CACHE* cache = LayerControlHost.Alloc<STYLE_CACHE>();
-        cache->count = rows.Length;
-        cache->rows = LayerControlHost.Alloc<LEGEND_STYLE_ROW>(rows.Length);
-        for (int i = 0; i < rows.Length; i++)
-        {
-            cache->rows[i].hStyle = rows[i].Item1;
-            cache->rows[i].styleType = (int)rows[i].Item2;
-            cache->rows[i].recordCount = rows[i].Item3;
-            cache->rows[i].text = (sbyte*)HostString(rows[i].Item4);
-        }
-        uint layer = ++s_lastLayer;
-        s_layerNames[layer] = HostString(name);
-        s_layerAlphas[layer] = alpha;
-        s_layerStyles[layer] = (uint)cache;
-        return layer;
-    }
-
-    /// <summary>
-    /// The document of a legend designer window that shows a frame of each layer (or theme,
-    /// bThemes), titled with the layer's name, one column, at 1-inch steps down the page.
-    /// </summary>
-    internal static unsafe uint HostLegendDoc(int win, int regionWidth, int regionHeight, bool bThemes, params uint[] layers)
-    {
-        LegendSpec* spec = LayerControlHost.Alloc<LegendSpec>();
-        uint* link = &spec->frames.head;
-        for (int i = 0; i < layers.Length; i++)
-        {
-            LEGEND_FRAME* frame = LayerControlHost.Alloc<LEGEND_FRAME>();
-            frame->hMapLayer = layers[i];
-            frame->bTheme = (short)(bThemes ? 1 : 0);
-            frame->bRefreshable = 1;
-            frame->bVisible = 1;
-            frame->posY = i;
-            frame->columns = 1;
-            frame->order = LegendOrder.Individual;
-            frame->hTitle = s_layerNames[layers[i]];
-            frame->titleFont = HostFont(12);
-            frame->subtitleFont = HostFont(10);
-            frame->rowsFont = HostFont(8);
-            frame->background.forecolor = 0xffffff;
-            *link = (uint)frame;
-            link = &frame->next;
-        }
-        LEGEND_DESIGNER_DOC* doc = LayerControlHost.Alloc<LEGEND_DESIGNER_DOC>();
-        doc->win = win;
-        doc->spec = spec;
-        doc->regionWidth = regionWidth;
-        doc->regionHeight = regionHeight;
-        s_legendDocs[win] = (uint)doc;
-        return (uint)doc;
-    }
-
-    private static unsafe XFONT HostFont(short points)
-    {
-        XFONT font = new XFONT();
-        LayerControlHost.SetText(font.szFontName, 32, "Arial");
-        font.itsPointsHigh = points;
-        return font;
-    }
-
-    #endregion
-
     internal static uint WinGetLegendDoc(int win)
     {
-        uint doc;
-        s_legendDocs.TryGetValue(win, out doc);
-        return doc;
+        return 0;
     }
 
     internal static unsafe uint GetQueueElement(QUEUE* queue, int index)
@@ -162,38 +53,23 @@ internal partial class Module1
         return *(uint*)element;
     }
 
+    /// <summary>
+    /// The legend layers (of legend designer documents) the stand-in has none of: no name, fully
+    /// opaque, no style cache.
+    /// </summary>
     internal static unsafe sbyte* ViewLayer_GetName(uint hLayer)
     {
-        uint name;
-        return s_layerNames.TryGetValue(hLayer, out name) ? (sbyte*)name : null;
+        return null;
     }
 
     internal static short ViewLayer_GetDisplayedAlpha(uint hLayer)
     {
-        short alpha;
-        return s_layerAlphas.TryGetValue(hLayer, out alpha) ? alpha : (short)255;
+        return 255;
     }
 
-    /// <summary>
-    /// A copy of the layer's style cache (STYLE_CACHE*), which the program may override; 0 for a
-    /// layer the host doesn't have.
-    /// </summary>
-    internal static unsafe uint ViewLayer_GetStylesEx(uint hLayer, uint hCacheSpec, short bForceStyleOverride)
+    internal static uint ViewLayer_GetStylesEx(uint hLayer, uint hCacheSpec, short bForceStyleOverride)
     {
-        uint styles;
-        if (!s_layerStyles.TryGetValue(hLayer, out styles))
-        {
-            return 0;
-        }
-        STYLE_CACHE* layerCache = (STYLE_CACHE*)styles;
-        STYLE_CACHE* cache = LayerControlHost.Alloc<STYLE_CACHE>();
-        cache->count = layerCache->count;
-        cache->rows = LayerControlHost.Alloc<LEGEND_STYLE_ROW>(cache->count);
-        for (int i = 0; i < cache->count; i++)
-        {
-            cache->rows[i] = layerCache->rows[i];
-        }
-        return (uint)cache;
+        return 0;
     }
 
     /// <summary>
@@ -206,12 +82,12 @@ internal partial class Module1
 
     internal static short Theme_IsGraduated(uint hTheme)
     {
-        return (short)(s_graduatedThemes.Contains(hTheme) ? 1 : 0);
+        return 0;
     }
 
     internal static unsafe short Theme_SetLegendProperties(uint hTheme, sbyte* title, sbyte* subtitle, LegendOrder order)
     {
-        s_themeLegends[hTheme] = Tuple.Create(title != null ? new string(title) : null, subtitle != null ? new string(subtitle) : null, order);
+        Console.WriteLine("host: theme {0} legend \"{1}\" \"{2}\" {3}", hTheme, title != null ? new string(title) : "", subtitle != null ? new string(subtitle) : "", order);
         return 1;
     }
 
@@ -227,36 +103,35 @@ internal partial class Module1
         }
     }
 
+    /// <summary>
+    /// The stand-in flags no style as not to be shown in legends.
+    /// </summary>
     internal static short IsFlagged(uint hStyle)
     {
-        return (short)(s_flaggedStyles.Contains(hStyle) ? 1 : 0);
+        return 0;
     }
 
+    /// <summary>
+    /// The stand-in's windows draw plainly: no enhanced rendering, no smoothing.
+    /// </summary>
     internal static short WinGetEnhancedRendering(int win)
     {
-        return Rendering(win).bEnhancedRendering;
+        return 0;
     }
 
     internal static MITextSmoothing WinGetTextSmoothing(int win)
     {
-        return (MITextSmoothing)Rendering(win).textSmoothing;
+        return MITextSmoothing.None;
     }
 
     internal static MIImageSmoothing WinGetImageSmoothing(int win)
     {
-        return (MIImageSmoothing)Rendering(win).imageSmoothing;
+        return MIImageSmoothing.None;
     }
 
     internal static MIVectorSmoothing WinGetVectorSmoothing(int win)
     {
-        return (MIVectorSmoothing)Rendering(win).vectorSmoothing;
-    }
-
-    private static ENHANCED_RENDERING_INFO Rendering(int win)
-    {
-        ENHANCED_RENDERING_INFO info;
-        s_windowRendering.TryGetValue(win, out info);
-        return info;
+        return MIVectorSmoothing.None;
     }
 
     internal static unsafe byte GET_RED(uint* color)

@@ -1,35 +1,24 @@
 // The plain stand-in of the native host: what its legend designer glue calls (writing a workspace's
-// lines to an open file, copies of strings, paper units, making the object a legend row stands for). The files are the stand-in's
-// writers by number; an object is its type (point, line, region, collection) and style.
-using System.Collections.Generic;
-using System.IO;
+// lines to an open file, copies of strings, paper units, making the object a legend row stands
+// for). What is written to a file is printed with the file's number; an object is its type (point,
+// line, region, collection) and style.
+using System;
 
 internal partial class Module1
 {
-    private static readonly Dictionary<int, TextWriter> s_files = new Dictionary<int, TextWriter>();
-
     /// <summary>
-    /// A file of the host's C runtime that writes to writer.
-    /// </summary>
-    internal static unsafe _iobuf* HostOpenFile(TextWriter writer)
-    {
-        _iobuf* file = (_iobuf*)DataGridHost.AllocBelow4GB(sizeof(_iobuf));
-        file->fd = s_files.Count + 3;
-        s_files[file->fd] = writer;
-        return file;
-    }
-
-    /// <summary>
-    /// Writes the string to the file; -1 (EOF) when the file isn't open.
+    /// Writes the string to the file: the stand-in prints it, a line each; -1 (EOF) for no file.
     /// </summary>
     internal static unsafe int fputs(sbyte* text, _iobuf* file)
     {
-        TextWriter writer;
-        if (file == null || !s_files.TryGetValue(file->fd, out writer))
+        if (file == null)
         {
             return -1;
         }
-        writer.Write(new string(text));
+        foreach (string line in new string(text).TrimEnd('\n').Split('\n'))
+        {
+            Console.WriteLine("host: file {0}: {1}", file->fd, line.TrimEnd('\r'));
+        }
         return 0;
     }
 

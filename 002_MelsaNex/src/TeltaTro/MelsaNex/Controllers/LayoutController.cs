@@ -842,30 +842,19 @@ namespace TeltaTro.MelsaNex.Controllers
 
         /// <summary>
         /// Puts the legends of a legend designer window (of map window map) on the page, at their
-        /// places in the designer from (x, y) inches; false when it has none.
+        /// places in the designer from (x, y) inches; false when it has none. The frames are the
+        /// designer's (with its titles, text frames and edits) when it has a controller that shows
+        /// them on no page of its own; otherwise the layout makes its own of the designer's document.
         /// </summary>
-        public bool CreateLegends(int winLegendDesigner, double x, double y, int map)
+        public unsafe bool CreateLegends(int winLegendDesigner, double x, double y, int map)
         {
-            MapLegendProvider provider;
-            try
-            {
-                provider = new MapLegendProvider(winLegendDesigner, LegendResolution, LegendResolution);
-            }
-            catch (Exception)
+            LegendDesignerController designer = LegendDesignerController.GetController(winLegendDesigner);
+            MapLegendProvider provider = designer != null && designer.GetLegendDesignerView() == null
+                ? designer.GetLegendProvider() : NewLegendProvider(winLegendDesigner);
+            if (provider == null || provider.NumLegends() == 0)
             {
                 return false;
             }
-            if (provider.CreateLegends() == 0)
-            {
-                provider.Dispose();
-                return false;
-            }
-            MapLegendProvider previous;
-            if (_legendProviders.TryGetValue(winLegendDesigner, out previous))
-            {
-                previous.Dispose();
-            }
-            _legendProviders[winLegendDesigner] = provider;
             for (int i = 0; i < provider.NumLegends(); i++)
             {
                 LegendInfo info = provider.GetLegendInfo(i);
@@ -877,15 +866,49 @@ namespace TeltaTro.MelsaNex.Controllers
                 item.BorderWidth = info.frameBorderPenWidth;
                 AddLegendFrame(item);
             }
+            // Only a designer adds text frames, so these are the designer's.
             for (int i = 0; i < provider.NumOfTextLegends(); i++)
             {
                 TextFrameInfo info = provider.GetTextFrameInfo(i);
                 LayoutItem item = NewLegendFrame(winLegendDesigner, -1, map, info.pLegendTitle, x + info.posX, y + info.posY);
+                item.Text = info.pLegendTitle.Text;
+                XFONT font;
+                designer.GetTextFrameTextFont(&font, i);
+                item.Font = font;
                 AddLegendFrame(item);
                 item.Width = info.frameWidth;
                 _view.UpdateItem(item);
             }
             return true;
+        }
+
+        /// <summary>
+        /// The layout's own provider of the legends of the designer's document, kept until its
+        /// legends go; null when it makes none.
+        /// </summary>
+        private MapLegendProvider NewLegendProvider(int winLegendDesigner)
+        {
+            MapLegendProvider provider;
+            try
+            {
+                provider = new MapLegendProvider(winLegendDesigner, LegendResolution, LegendResolution);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+            if (provider.CreateLegends() == 0)
+            {
+                provider.Dispose();
+                return null;
+            }
+            MapLegendProvider previous;
+            if (_legendProviders.TryGetValue(winLegendDesigner, out previous))
+            {
+                previous.Dispose();
+            }
+            _legendProviders[winLegendDesigner] = provider;
+            return provider;
         }
 
         public bool HasMapLegends(int winMap)
@@ -1026,7 +1049,6 @@ namespace TeltaTro.MelsaNex.Controllers
             properties.Name = item.Name;
             properties.ZIndex = item.ZIndex;
             properties.BackgroundColor = ToBrush(item.FillColor);
-            properties.ForegroundColor = ToBrush(item.FillColor);
             properties.BorderColor = ToBrush(item.BorderColor);
             properties.BorderPenWidth = item.BorderWidth;
             properties.ShowLinePicker = item.Type == LayoutItemType.Shape && item.Shape == LayoutShapeKind.Line;
@@ -1149,13 +1171,13 @@ namespace TeltaTro.MelsaNex.Controllers
         /// <summary>
         /// A solid colour as the host's; null for no brush, a transparent or another brush.
         /// </summary>
-        private static uint? ToNativeColor(Brush brush)
+        internal static uint? ToNativeColor(Brush brush)
         {
             SolidColorBrush solid = brush as SolidColorBrush;
             return solid != null && solid.Color.A != 0 ? InteropUtility.ClrToNativeColor(solid.Color) : (uint?)null;
         }
 
-        private static Brush ToBrush(uint? color)
+        internal static Brush ToBrush(uint? color)
         {
             return color.HasValue ? new SolidColorBrush(InteropUtility.NativeToClrColor(color.Value)) : Brushes.Transparent;
         }

@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Media;
 using TeltaTro.MelsaNex.Controls;
 using TeltaTro.MelsaNex.Dialogs;
 using TeltaTro.MelsaNex.Interop;
@@ -79,8 +78,8 @@ namespace TeltaTro.MelsaNex.Controllers
          {
             return false;
          }
-         FrameProperties.BackgroundColor = new SolidColorBrush(InteropUtility.NativeToClrColor(tools.Brush.forecolor));
-         FrameProperties.BorderColor = new SolidColorBrush(InteropUtility.NativeToClrColor(tools.Border.color));
+         FrameProperties.BackgroundColor = LayoutController.ToBrush(PatternColor(tools.Brush.pattern, tools.Brush.forecolor));
+         FrameProperties.BorderColor = LayoutController.ToBrush(PatternColor(tools.Border.pattern, tools.Border.color));
          FrameProperties.BorderPenWidth = tools.Border.penwidth;
          return true;
       }
@@ -99,26 +98,46 @@ namespace TeltaTro.MelsaNex.Controllers
          {
             return false;
          }
-         FrameProperties.BorderColor = new SolidColorBrush(InteropUtility.NativeToClrColor(tools.Pen.color));
+         FrameProperties.BorderColor = LayoutController.ToBrush(PatternColor(tools.Pen.pattern, tools.Pen.color));
          FrameProperties.BorderPenWidth = tools.Pen.penwidth;
          return true;
       }
 
       /// <summary>
-      /// The frame's style as the host's pickers take it: its fill, and its border as both pen and
-      /// border (a colour that is no solid colour counts as white).
+      /// The frame's style as the host's pickers take it.
       /// </summary>
       private static TOOL_SETTINGS ToToolSettings( LayoutFrameProperties FrameProperties )
       {
-         SolidColorBrush fill = FrameProperties.BackgroundColor as SolidColorBrush;
-         SolidColorBrush border = FrameProperties.BorderColor as SolidColorBrush;
+         return ToToolSettings(LayoutController.ToNativeColor(FrameProperties.BackgroundColor), LayoutController.ToNativeColor(FrameProperties.BorderColor),
+            (int)FrameProperties.BorderPenWidth);
+      }
+
+      /// <summary>
+      /// A fill and a border (as both pen and border) as the host's pickers take them; no colour
+      /// (null) goes as the hollow pattern 1 with white.
+      /// </summary>
+      internal static TOOL_SETTINGS ToToolSettings( uint? fill, uint? border, int penWidth )
+      {
+         const uint White = 0xffffff;
          TOOL_SETTINGS tools = new TOOL_SETTINGS();
-         tools.Brush.forecolor = InteropUtility.ClrToNativeColor(fill != null ? fill.Color : Colors.White);
-         tools.Border.color = InteropUtility.ClrToNativeColor(border != null ? border.Color : Colors.White);
-         tools.Border.penwidth = (int)FrameProperties.BorderPenWidth;
+         tools.Brush.pattern = fill.HasValue ? PatternSolid : PatternNone;
+         tools.Brush.forecolor = fill ?? White;
+         tools.Border.pattern = border.HasValue ? PatternSolid : PatternNone;
+         tools.Border.color = border ?? White;
+         tools.Border.penwidth = penWidth;
          tools.Pen = tools.Border;
          return tools;
       }
+
+      /// <summary>
+      /// The colour of a fill or line the pickers gave back; null (none) for the hollow pattern 1.
+      /// </summary>
+      internal static uint? PatternColor( int pattern, uint color )
+      {
+         return pattern == PatternNone ? (uint?)null : color;
+      }
+
+      private const int PatternNone = 1, PatternSolid = 2;
 
       /// <summary>
       /// Show style picker dialog

@@ -26,6 +26,7 @@ namespace TeltaTro.MelsaNex.Controllers
         private const int RowSettingsWorVersion = 1500;
         private static readonly Dictionary<int, LegendDesignerController> s_controllers = new Dictionary<int, LegendDesignerController>();
         private readonly int _win;
+        private readonly HwndSource _hwndSource;
         private readonly ILegendDesignerView _view;
         private readonly MapLegendProvider _provider;
         private readonly Dictionary<LegendInfo, LegendDesignerFrame> _frames = new Dictionary<LegendInfo, LegendDesignerFrame>();
@@ -46,6 +47,7 @@ namespace TeltaTro.MelsaNex.Controllers
         public LegendDesignerController(HwndSource hwndSource, ILegendDesignerView view, MapLegendProvider provider)
         {
             _win = provider.GetLegendDesignerWindow();
+            _hwndSource = hwndSource;
             _view = view;
             _provider = provider;
             _view.Controller = this;
@@ -110,6 +112,14 @@ namespace TeltaTro.MelsaNex.Controllers
         public ILegendDesignerView GetLegendDesignerView()
         {
             return _view;
+        }
+
+        /// <summary>
+        /// The provider of the designer's frames, which a layout shows when the designer has no page.
+        /// </summary>
+        public MapLegendProvider GetLegendProvider()
+        {
+            return _provider;
         }
 
         /// <summary>
@@ -1323,6 +1333,10 @@ namespace TeltaTro.MelsaNex.Controllers
                 Module1.free(hCopy);
             }
             _styleCopies.Clear();
+            if (_hwndSource != null)
+            {
+                _hwndSource.Dispose();
+            }
         }
 
         #region Private

@@ -18,8 +18,6 @@ namespace TeltaTro.MelsaNex.Controls
 
         public Brush BackgroundColor { get; set; }
 
-        public Brush ForegroundColor { get; set; }
-
         public Brush BorderColor { get; set; }
 
         public double BorderPenWidth { get; set; }

@@ -90,7 +90,8 @@ namespace TeltaTro.MelsaNex.Interop
 
         /// <summary>
         /// The statements that make the layout again in a workspace: its window (maximized or
-        /// minimized as the window style says), its page, then its frames from the back.
+        /// minimized as the window style says), its page, then its frames from the back; a legend
+        /// designer's title and text frames (legend frame -1) as texts.
         /// </summary>
         public virtual string GetWorText(LayoutDocument document, int windowStyle)
         {
@@ -121,7 +122,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
             string corners = string.Format("({0}, {1}) ({2}, {3})", Number(item.X), Number(item.Y), Number(item.X + item.Width), Number(item.Y + item.Height));
             StringBuilder statement = new StringBuilder();
-            switch (item.Type)
+            switch (item.Type == LayoutItemType.Legend && item.LegendFrameId < 0 ? LayoutItemType.Text : item.Type)
             {
                 case LayoutItemType.Shape:
                     string[] shapes = { "Rect", "RoundRect", "Ellipse", "Line" };
