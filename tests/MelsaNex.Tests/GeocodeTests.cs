@@ -67,7 +67,7 @@ namespace MelsaNex.Tests
         {
             int behind = LayerControlHost.OpenMap("Behind");
             int front = LayerControlHost.OpenMap("Front");
-            MiLocation place = new MiLocation("Springfield", new Point(-89.6, 39.8), new Rect(new Point(-89.8, 39.7), new Point(-89.5, 39.9)));
+            MiLocation place = new MiLocation("Libreville", new Point(9.45, 0.39), new Rect(new Point(9, -0.5), new Point(10, 0.5)));
             DataGridHost.Commands.Clear();
 
             InteropUtility.MoveMapTo(0, place, false);
@@ -75,8 +75,8 @@ namespace MelsaNex.Tests
 
             Assert.Equal(new[]
             {
-                "Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(front) + " Center (-89.6, 39.8)",
-                "Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(behind) + " Bounds (-89.8, 39.7) (-89.5, 39.9)"
+                "Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(front) + " Center (9.45, 0.39)",
+                "Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(behind) + " Center (9.5, 0) Zoom 111.32 Units \"km\""
             }, DataGridHost.Commands);
         }
     }

@@ -1,3 +1,5 @@
+using System;
+using System.Windows;
 using TeltaTro.MelsaNex.MiBingGeocode;
 
 namespace TeltaTro.MelsaNex.Interop
@@ -16,10 +18,17 @@ namespace TeltaTro.MelsaNex.Interop
             {
                 return;
             }
-            string clause = bestView
-                ? string.Format(" Bounds ({0}, {1}) ({2}, {3})", DoubleToMBString(location.BestView.Left, true), DoubleToMBString(location.BestView.Top, true),
-                    DoubleToMBString(location.BestView.Right, true), DoubleToMBString(location.BestView.Bottom, true))
-                : string.Format(" Center ({0}, {1})", DoubleToMBString(location.Center.X, true), DoubleToMBString(location.Center.Y, true));
+            string clause = string.Format(" Center ({0}, {1})", DoubleToMBString(location.Center.X, true), DoubleToMBString(location.Center.Y, true));
+            if (bestView)
+            {
+                // The best view's centre, and its width or height (whichever is more) as the zoom:
+                // a degree of latitude is 111.32 km, one of longitude that by the cosine of the latitude.
+                Rect view = location.BestView;
+                double middle = view.Y + view.Height / 2;
+                double km = 111.32 * Math.Max(view.Width * Math.Cos(middle * Math.PI / 180), view.Height);
+                clause = string.Format(" Center ({0}, {1}) Zoom {2} Units \"km\"", DoubleToMBString(view.X + view.Width / 2, true),
+                    DoubleToMBString(middle, true), DoubleToMBString(km, true));
+            }
             RunMapBasicCommand("Set Map Window " + MapBasicWindowIDFromWindow(mapWin) + clause, false, false);
         }
     }
