@@ -1,7 +1,8 @@
 // The plain stand-in of the native host: its start. It does what the native host does at start-up
 // (creates its application object, installs ProAppDomainManager in the default domain and hands it
-// the unmanaged host and the application's IDispatch), then runs one host call a line from a file
-// named on the command line or from standard input, and prints what came back.
+// the unmanaged host and the application's IDispatch) and makes the host's start-up calls, then runs
+// one host call a line from a file named on the command line or from standard input, and prints what
+// came back; at the end of input it makes the host's shutdown calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,6 +12,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using TeltaTro;
 using TeltaTro.MelsaNex.Interop;
 
 namespace MelsaNexHost
@@ -24,24 +26,42 @@ namespace MelsaNexHost
         public static int Main(string[] args)
         {
             Start();
+            // The host's start-up calls, preferences before the library service and the panes.
+            foreach (string name in new[] { "InitializeWpf", "SetUICulture \"" + CultureInfo.CurrentCulture.Name + "\"",
+                "CreateCursorTypeManager", "CreateAdornmentManager", "InitPDFLibrary", "LoadManagedPreferences",
+                "LoadDockingState", "InitializeLibServiceInterop", "ShowProDockingPanes", "RaiseApplicationStarting" })
+            {
+                RunOnOwnThread("Module1." + name);
+            }
             TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
             string line;
             while ((line = input.ReadLine()) != null)
             {
                 line = line.Trim();
-                if (line.Length == 0 || line.StartsWith("#"))
+                if (line.Length > 0 && !line.StartsWith("#"))
                 {
-                    continue;
+                    RunOnOwnThread(line);
                 }
-                Console.WriteLine("> " + line);
-                // Each call on a thread of its own: under Mono, making or querying the COM pointer
-                // of an object of an add-in's domain leaves a reference on the calling thread that
-                // aborts Mono when that domain is unloaded while the thread lives.
-                Thread call = new Thread(() => Run(line));
-                call.Start();
-                call.Join();
+            }
+            foreach (string name in new[] { "RaiseApplicationClosing", "SaveManagedPreferences", "DeleteAdornmentManager",
+                "DeleteCursorTypemanager", "TermPDFLibrary", "UnregisterAllDataGridControllers", "CleanUpAppDomainManager" })
+            {
+                RunOnOwnThread("Module1." + name);
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Prints the line and runs it on a thread of its own: under Mono, making or querying the
+        /// COM pointer of an object of an add-in's domain leaves a reference on the calling thread
+        /// that aborts Mono when that domain is unloaded while the thread lives.
+        /// </summary>
+        private static void RunOnOwnThread(string line)
+        {
+            Console.WriteLine("> " + line);
+            Thread call = new Thread(() => Run(line));
+            call.Start();
+            call.Join();
         }
 
         /// <summary>
@@ -185,9 +205,10 @@ namespace MelsaNexHost
             foreach (MethodInfo method in candidates)
             {
                 object[] values;
+                Dictionary<int, Func<string>> blocks = new Dictionary<int, Func<string>>();
                 try
                 {
-                    values = Convert(method.GetParameters(), tokens);
+                    values = Convert(method.GetParameters(), tokens, blocks);
                 }
                 catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is OverflowException || ex is InvalidCastException)
                 {
@@ -202,9 +223,9 @@ namespace MelsaNexHost
                 ParameterInfo[] parameters = method.GetParameters();
                 for (int i = 0; i < parameters.Length; i++)
                 {
-                    if (parameters[i].ParameterType.IsByRef || values[i] is Arg || values[i] is Arg[])
+                    if (parameters[i].ParameterType.IsByRef || values[i] is Arg || values[i] is Arg[] || blocks.ContainsKey(i))
                     {
-                        Console.WriteLine("   {0} = {1}", parameters[i].Name, Show(values[i]));
+                        Console.WriteLine("   {0} = {1}", parameters[i].Name, blocks.ContainsKey(i) ? blocks[i]() : Show(values[i]));
                     }
                 }
                 return;
@@ -215,9 +236,12 @@ namespace MelsaNexHost
         /// <summary>
         /// Converts the line's words by each parameter's type. An Arg[] takes the remaining words,
         /// each becoming a SimpleArg (a leading &amp; makes it by reference); a SimpleArg parameter is
-        /// the return slot, or the object id after "this:".
+        /// the return slot, or the object id after "this:". The host's ALLTYPE blocks are made from
+        /// words the same way: one followed by its count and by-reference flags takes the words the
+        /// parameters after them leave, any other one word. Any pointer takes "ptr:N" (the number N
+        /// as the pointer) or "buf:N" (N zeroed bytes). Blocks are printed after the call.
         /// </summary>
-        private static object[] Convert(ParameterInfo[] parameters, List<string> tokens)
+        private static unsafe object[] Convert(ParameterInfo[] parameters, List<string> tokens, Dictionary<int, Func<string>> blocks)
         {
             object[] values = new object[parameters.Length];
             int next = 0;
@@ -238,6 +262,12 @@ namespace MelsaNexHost
                     values[i] = args.ToArray();
                     continue;
                 }
+                if (type == typeof(string[]))
+                {
+                    values[i] = tokens.Skip(next).ToArray();
+                    next = tokens.Count;
+                    continue;
+                }
                 if (type == typeof(SimpleArg))
                 {
                     SimpleArg slot = new SimpleArg();
@@ -247,6 +277,41 @@ namespace MelsaNexHost
                         slot.Data = int.Parse(tokens[next++].Substring(5), CultureInfo.InvariantCulture);
                     }
                     values[i] = slot;
+                    continue;
+                }
+                if (type == typeof(Engine.ALLTYPE*) && next < tokens.Count && !tokens[next].StartsWith("ptr:"))
+                {
+                    bool argBlock = i + 2 < parameters.Length && parameters[i + 2].ParameterType == typeof(byte*);
+                    int count = argBlock ? tokens.Count - next - (parameters.Length - i - 3) : 1;
+                    Engine.ALLTYPE* block = LayerControlHost.Alloc<Engine.ALLTYPE>(count);
+                    byte* byRef = LayerControlHost.Alloc<byte>(count);
+                    for (int k = 0; k < count; k++)
+                    {
+                        SimpleArg arg = ToArg(tokens[next++]);
+                        block[k].ptype = AllTypeOf(arg.ParamType);
+                        Module1.ApplySimpleArg(block + k, arg);
+                        byRef[k] = (byte)(arg.ByRef ? 1 : 0);
+                    }
+                    values[i] = (IntPtr)block;
+                    blocks[i] = () => argBlock
+                        ? "[" + string.Join(", ", Enumerable.Range(0, count).Select(k => Show(Module1.GetSimpleArg(block + k, false)))) + "]"
+                        : Show(Module1.GetSimpleArg(block, false));
+                    if (argBlock)
+                    {
+                        values[++i] = count;
+                        values[++i] = (IntPtr)byRef;
+                    }
+                    continue;
+                }
+                if (type.IsPointer && next < tokens.Count && tokens[next].StartsWith("buf:"))
+                {
+                    int size = int.Parse(tokens[next++].Substring(4), CultureInfo.InvariantCulture);
+                    byte* block = LayerControlHost.Alloc<byte>(size);
+                    Type element = type.GetElementType();
+                    values[i] = (IntPtr)block;
+                    blocks[i] = () => element == typeof(sbyte) || element == typeof(byte) ? "\"" + new string((sbyte*)block) + "\""
+                        : element == typeof(char) ? "\"" + new string((char*)block) + "\""
+                        : string.Join(", ", Enumerable.Range(0, size / 4).Select(k => ((int*)block)[k]));
                     continue;
                 }
                 if (next >= tokens.Count)
@@ -274,6 +339,10 @@ namespace MelsaNexHost
                 return token;
             }
             // A pointer argument goes as an IntPtr: Mono's Invoke refuses a boxed Pointer.
+            if (type.IsPointer && token.StartsWith("ptr:"))
+            {
+                return new IntPtr(long.Parse(token.Substring(4), CultureInfo.InvariantCulture));
+            }
             if (type == typeof(sbyte*) || type == typeof(byte*))
             {
                 return Marshal.StringToHGlobalAnsi(token);
@@ -319,12 +388,37 @@ namespace MelsaNexHost
                 arg.ParamType = MBParamType.Logical;
                 arg.Data = b;
             }
+            else if (token.StartsWith("this:"))
+            {
+                arg.ParamType = MBParamType.ThisParam;
+                arg.Data = int.Parse(token.Substring(5), CultureInfo.InvariantCulture);
+            }
             else
             {
                 arg.ParamType = MBParamType.String;
                 arg.Data = token;
             }
             return arg;
+        }
+
+        /// <summary>
+        /// The host's value kind of a word's SimpleArg; "this:ID" names an object by its id.
+        /// </summary>
+        private static Engine.ALLTYPE_TYPE AllTypeOf(MBParamType type)
+        {
+            switch (type)
+            {
+                case MBParamType.Integer:
+                    return Engine.ALLTYPE_TYPE.ALLTYPE_LONG;
+                case MBParamType.Float:
+                    return Engine.ALLTYPE_TYPE.ALLTYPE_DOUBLE;
+                case MBParamType.Logical:
+                    return Engine.ALLTYPE_TYPE.ALLTYPE_LOGICAL;
+                case MBParamType.ThisParam:
+                    return Engine.ALLTYPE_TYPE.ALLTYPE_THIS;
+                default:
+                    return Engine.ALLTYPE_TYPE.ALLTYPE_STRING;
+            }
         }
 
         private static unsafe string Show(object value)

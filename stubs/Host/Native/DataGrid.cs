@@ -89,8 +89,10 @@ internal partial class Module1
 
     internal static unsafe void SetError(short subsys, short code, sbyte* text, sbyte* text2)
     {
-        DataGridHost.Errors.Add(string.Format("{0}/{1}: {2} {3}", subsys, code,
-            text != null ? new string(text) : "", text2 != null ? new string(text2) : "").TrimEnd());
+        string error = string.Format("{0}/{1}: {2} {3}", subsys, code,
+            text != null ? new string(text) : "", text2 != null ? new string(text2) : "").TrimEnd();
+        Console.WriteLine("host: error " + error);
+        DataGridHost.Errors.Add(error);
     }
 
     internal static void report_errors(short bImmediate)

@@ -65,6 +65,29 @@ internal static unsafe class DataGridHost
         return doc;
     }
 
+    /// <summary>
+    /// The line form: opens a browser window on a new table of text columns from rows of
+    /// ';'-separated values, the first naming the columns, and returns the window.
+    /// </summary>
+    public static int OpenBrowser(params string[] rows)
+    {
+        DataTable data = new DataTable();
+        foreach (string column in rows[0].Split(';'))
+        {
+            data.Columns.Add(column);
+        }
+        for (int i = 1; i < rows.Length; i++)
+        {
+            data.Rows.Add(rows[i].Split(';'));
+        }
+        ALLTYPE_TYPE[] types = new ALLTYPE_TYPE[data.Columns.Count];
+        for (int i = 0; i < types.Length; i++)
+        {
+            types[i] = ALLTYPE_TYPE.ALLTYPE_STRING;
+        }
+        return OpenBrowser(CreateTable(data, types), 0).Win;
+    }
+
     public static DataGridHostDoc Doc(uint hDoc)
     {
         DataGridHostDoc doc;

@@ -212,6 +212,46 @@ internal static unsafe class LayerControlHost
     }
 
     /// <summary>
+    /// The line form: adds a layer of the table last opened under the alias at the bottom of the
+    /// named group (of the map's own list when group is null).
+    /// </summary>
+    public static VIEWLAYER* AddLayer(int win, string alias, string group = null)
+    {
+        IntPtr name = Marshal.StringToHGlobalAnsi(alias);
+        uint hTable = Module1.TableAliasToHandle((sbyte*)name);
+        Marshal.FreeHGlobal(name);
+        return AddLayer(win, group != null ? FindGroup(ViewDoc(win)->ViewLayers, group) : null, hTable);
+    }
+
+    /// <summary>
+    /// The line form: adds a group at the bottom of the map's own list.
+    /// </summary>
+    public static void AddGroup(int win, string name)
+    {
+        AddGroup(win, null, name);
+    }
+
+    /// <summary>
+    /// The layer list of the group of that name, searched depth first; null when there is none.
+    /// </summary>
+    private static LayerList* FindGroup(LayerList* list, string name)
+    {
+        for (int i = 0; i < list->count; i++)
+        {
+            LayerListEntry* entry = list->entries + i;
+            if (entry->group != null)
+            {
+                LayerList* found = new string(entry->name) == name ? entry->group : FindGroup(entry->group, name);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
     /// Adds a style or label override to the layer for this zoom range.
     /// </summary>
     public static VIEWLAYER_OVERRIDE* AddOverride(VIEWLAYER* layer, bool label, double minZoom, double maxZoom)
