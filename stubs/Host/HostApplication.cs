@@ -14,7 +14,6 @@ namespace MelsaNexHost
     {
         private readonly Dictionary<IntPtr, int> _callbacks = new Dictionary<IntPtr, int>();
         private readonly Dictionary<int, HostDockWindow> _dockWindows = new Dictionary<int, HostDockWindow>();
-        private int _lastDockWindowId;
 
         /// <summary>
         /// Every command the program sent through Do or RunCommand, in order.
@@ -98,11 +97,16 @@ namespace MelsaNexHost
 
         public int CallbackCount { get { return _callbacks.Count; } }
 
-        public object RegisterDockWindow(int hwnd, int domainid)
+        /// <summary>
+        /// The host's pane for the window joins the program's docking under an id the docking
+        /// manager hands out.
+        /// </summary>
+        public unsafe object RegisterDockWindow(int hwnd, int domainid)
         {
-            HostDockWindow window = new HostDockWindow(++_lastDockWindowId, domainid);
+            HostDockWindow window = new HostDockWindow(Module1.GetUniqueDockWindowId(), domainid);
             _dockWindows.Add(window.id, window);
-            Console.WriteLine("host: RegisterDockWindow hwnd={0} domain={1} -> id {2}", hwnd, domainid, window.id);
+            short registered = Module1.RegisterDockWindow((HWND__*)hwnd, window.id, 0, domainid);
+            Console.WriteLine("host: RegisterDockWindow hwnd={0} domain={1} -> id {2} ({3})", hwnd, domainid, window.id, registered);
             return window;
         }
 
@@ -111,7 +115,7 @@ namespace MelsaNexHost
             HostDockWindow window = dockWindow as HostDockWindow;
             if (window != null && _dockWindows.Remove(window.id))
             {
-                window.Registered = false;
+                Module1.UnregisterDockWindow(window.id);
                 Console.WriteLine("host: UnregisterDockWindow id {0}", window.id);
             }
         }

@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using MelsaNexHost;
 using TeltaTro;
+using TeltaTro.MelsaNex.Docking;
 using TeltaTro.MelsaNex.Interop;
 using Xunit;
 
@@ -105,6 +106,19 @@ namespace MelsaNex.Tests
             Assert.False(window.Registered);
             Assert.Equal(0, host.CallbackCount);
             Assert.Throws<KeyNotFoundException>(() => Call("ExampleAddIn.Tally", "Add", Simple(MBParamType.Integer, tally), Simple(MBParamType.Float, 1.0)));
+        }
+
+        [Fact]
+        public void AnAddInsDockWindowIsADockingPaneUntilItsDomainUnloads()
+        {
+            OnOwnThread(() => Call("ExampleAddIn.Tally", "Open", null, Simple(MBParamType.String, "Notes")));
+            HostDockWindow window = Program.Application.DockWindows.Single(w => w.Registered);
+            DockingManager docking = DockingManager.GetDockingManager();
+            Assert.Equal("Notes 1200", docking.GetPaneTitle(window.id));
+
+            AddInManager.Instance.UnregisterAddIn(AddIn);
+
+            Assert.False(docking.IsPaneInitialized(window.id));
         }
 
         [Fact]

@@ -49,11 +49,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The program unloaded one of its domains: the host drops what it kept for it.
+    /// The program unloaded one of its domains: the docking manager destroys its panes and the host
+    /// drops what it kept for it.
     /// </summary>
     internal static void UnloadDomains(int domainId)
     {
         Console.WriteLine("host: UnloadDomains {0}", domainId);
+        DomainUnloadCallbackProc(domainId);
         if (DomainUnloaded != null)
         {
             DomainUnloaded(domainId);
