@@ -334,9 +334,10 @@ namespace MelsaNexHost
 
         private static object ToValue(string token, Type type)
         {
+            // "ptr:N" is a pointer's word: the form that has a pointer there takes it.
             if (type == typeof(string))
             {
-                return token;
+                return token.StartsWith("ptr:") ? throw new ArgumentException("a pointer word") : token;
             }
             // A pointer argument goes as an IntPtr: Mono's Invoke refuses a boxed Pointer.
             if (type.IsPointer && token.StartsWith("ptr:"))
