@@ -844,13 +844,14 @@ namespace TeltaTro.MelsaNex.Controllers
         /// Puts the legends of a legend designer window (of map window map) on the page, at their
         /// places in the designer from (x, y) inches; false when it has none. The frames are the
         /// designer's (with its titles, text frames and edits) when it has a controller that shows
-        /// them on no page of its own; otherwise the layout makes its own of the designer's document.
+        /// them on no page of its own; otherwise the layout makes its own of the designer's document,
+        /// with the edits and text frames of the designer's controller when there is one.
         /// </summary>
         public unsafe bool CreateLegends(int winLegendDesigner, double x, double y, int map)
         {
             LegendDesignerController designer = LegendDesignerController.GetController(winLegendDesigner);
             MapLegendProvider provider = designer != null && designer.GetLegendDesignerView() == null
-                ? designer.GetLegendProvider() : NewLegendProvider(winLegendDesigner);
+                ? designer.GetLegendProvider() : NewLegendProvider(winLegendDesigner, designer);
             if (provider == null || provider.NumLegends() == 0)
             {
                 return false;
@@ -876,17 +877,15 @@ namespace TeltaTro.MelsaNex.Controllers
                 designer.GetTextFrameTextFont(&font, i);
                 item.Font = font;
                 AddLegendFrame(item);
-                item.Width = info.frameWidth;
-                _view.UpdateItem(item);
             }
             return true;
         }
 
         /// <summary>
-        /// The layout's own provider of the legends of the designer's document, kept until its
-        /// legends go; null when it makes none.
+        /// The layout's own provider of the legends of the designer's document (given the edits of
+        /// its controller designer, if any), kept until its legends go; null when it makes none.
         /// </summary>
-        private MapLegendProvider NewLegendProvider(int winLegendDesigner)
+        private MapLegendProvider NewLegendProvider(int winLegendDesigner, LegendDesignerController designer)
         {
             MapLegendProvider provider;
             try
@@ -901,6 +900,10 @@ namespace TeltaTro.MelsaNex.Controllers
             {
                 provider.Dispose();
                 return null;
+            }
+            if (designer != null)
+            {
+                designer.CopyFrames(provider);
             }
             MapLegendProvider previous;
             if (_legendProviders.TryGetValue(winLegendDesigner, out previous))

@@ -123,6 +123,61 @@ namespace TeltaTro.MelsaNex.Controllers
         }
 
         /// <summary>
+        /// Gives the legends of another provider of the designer's document (a layout's, as the
+        /// designer's own frames are on its page) the designer's edits: those it removed go, the
+        /// others take its places, visibility, titles, fonts, columns, height, order and rows (their
+        /// order, text and hiding); and it gets copies of the designer's text frames.
+        /// </summary>
+        public void CopyFrames(MapLegendProvider provider)
+        {
+            List<LegendInfo> designed = Enumerable.Range(0, _provider.NumLegends()).Select(i => _provider.GetLegendInfo(i)).Where(_frames.ContainsKey).ToList();
+            foreach (LegendInfo info in Enumerable.Range(0, provider.NumLegends()).Select(i => provider.GetLegendInfo(i)).ToList())
+            {
+                LegendInfo source = designed.FirstOrDefault(candidate => candidate.hMapLayer == info.hMapLayer);
+                if (source == null)
+                {
+                    provider.DestroyLegendInfo(info);
+                    continue;
+                }
+                designed.Remove(source);
+                LegendDesignerFrame frame = _frames[source];
+                LegendControl from = source.pLegendControl, to = info.pLegendControl;
+                DPNT position = Position(from, source.posX, source.posY);
+                info.posX = position.x;
+                info.posY = position.y;
+                to.Visibility = from.Visibility;
+                to.Title = from.Title;
+                to.Subtitle = from.Subtitle;
+                XFONT titleFont = frame.TitleFont, subtitleFont = frame.SubtitleFont, rowsFont = frame.RowsFont;
+                provider.SetTitleFont(to, &titleFont);
+                provider.SetSubtitleFont(to, &subtitleFont);
+                provider.SetRowsFont(to, &rowsFont);
+                to.ColumnsRequested = from.ColumnsRequested;
+                to.ContainerHeightRequested = from.ContainerHeightRequested;
+                to.LabelOrder = from.LabelOrder;
+                // Both legends' rows were made in the order of the layer's styles (frame.Rows).
+                List<LegendRowVm> rows = to.LegendRows.ToList();
+                if (rows.Count == frame.Rows.Count)
+                {
+                    to.LegendRows.Clear();
+                    foreach (LegendRowVm row in from.LegendRows)
+                    {
+                        LegendRowVm copy = rows[frame.Rows.IndexOf(row)];
+                        copy.Text = row.Text;
+                        copy.Visible = row.Visible;
+                        to.LegendRows.Add(copy);
+                    }
+                }
+            }
+            for (int i = 0; i < _provider.NumOfTextLegends(); i++)
+            {
+                TextFrameInfo text = _provider.GetTextFrameInfo(i);
+                DPNT position = Position(text.pLegendTitle, text.posX, text.posY);
+                NewTextFrame(provider, text.pLegendTitle.Text, _textFonts[text], position.x, position.y);
+            }
+        }
+
+        /// <summary>
         /// The map window whose layers the legends show.
         /// </summary>
         public IntPtr GetLegendMapWindow()
@@ -1497,27 +1552,36 @@ namespace TeltaTro.MelsaNex.Controllers
                 _frames.TryGetValue(above, out legend);
             }
             XFONT font = legend != null ? legend.TitleFont : Document->defaultFrame != null ? Document->defaultFrame->titleFont : new XFONT();
+            TextFrameInfo frame = NewTextFrame(_provider, text, font, above != null ? above.posX : Margin, above != null ? Math.Max(0, above.posY - Gap) : Margin);
+            _textFonts[frame] = font;
+            Show(frame.pLegendTitle, frame.posX, frame.posY);
+            RefreshAutoArrange();
+            return frame;
+        }
+
+        /// <summary>
+        /// Adds a title frame of the text in the font at (x, y) inches to the provider's text frames.
+        /// </summary>
+        private static TextFrameInfo NewTextFrame(MapLegendProvider provider, string text, XFONT font, double x, double y)
+        {
             TextFrameInfo frame = new TextFrameInfo
             {
                 bVisible = true,
                 bTitleFrame = true,
-                posX = above != null ? above.posX : Margin,
-                posY = above != null ? Math.Max(0, above.posY - Gap) : Margin,
+                posX = x,
+                posY = y,
                 pLegendTitle = new LegendTextFrame()
             };
             IntPtr value = Marshal.StringToHGlobalAnsi(text);
             try
             {
-                _provider.SetTextFrameText(frame.pLegendTitle, (sbyte*)value, &font);
+                provider.SetTextFrameText(frame.pLegendTitle, (sbyte*)value, &font);
             }
             finally
             {
                 Marshal.FreeHGlobal(value);
             }
-            _textFonts[frame] = font;
-            _provider.AddTextFrameInfo(frame);
-            Show(frame.pLegendTitle, frame.posX, frame.posY);
-            RefreshAutoArrange();
+            provider.AddTextFrameInfo(frame);
             return frame;
         }
 
