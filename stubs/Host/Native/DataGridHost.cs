@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 internal static unsafe class DataGridHost
@@ -80,12 +81,7 @@ internal static unsafe class DataGridHost
         {
             data.Rows.Add(rows[i].Split(';'));
         }
-        ALLTYPE_TYPE[] types = new ALLTYPE_TYPE[data.Columns.Count];
-        for (int i = 0; i < types.Length; i++)
-        {
-            types[i] = ALLTYPE_TYPE.ALLTYPE_STRING;
-        }
-        return OpenBrowser(CreateTable(data, types), 0).Win;
+        return OpenBrowser(CreateTable(data, Enumerable.Repeat(ALLTYPE_TYPE.ALLTYPE_STRING, data.Columns.Count).ToArray()), 0).Win;
     }
 
     public static DataGridHostDoc Doc(uint hDoc)

@@ -21,27 +21,16 @@ namespace TeltaTro.MelsaNex.Controls.MILegendDesigner
             {
                 return null;
             }
-            FrameworkElement page = view.FramesVisual;
-            RenderTargetBitmap bitmap = new RenderTargetBitmap((int)Math.Ceiling(width), (int)Math.Ceiling(height), hRes, vRes, PixelFormats.Pbgra32);
             view.ShowDesignMarks(false);
             try
             {
-                page.UpdateLayout();
-                DrawingVisual visual = new DrawingVisual();
-                using (DrawingContext dc = visual.RenderOpen())
-                {
-                    // The bitmap's dpi scales WPF units (1/96 inch) to its pixels.
-                    dc.DrawRectangle(Brushes.White, null, new Rect(0, 0, width * WpfHelper.GetWpfDeviceIndPixel / hRes, height * WpfHelper.GetWpfDeviceIndPixel / vRes));
-                    dc.DrawRectangle(new VisualBrush(page) { Stretch = Stretch.None, AlignmentX = AlignmentX.Left, AlignmentY = AlignmentY.Top }, null,
-                        new Rect(0, 0, page.ActualWidth, page.ActualHeight));
-                }
-                bitmap.Render(visual);
+                view.FramesVisual.UpdateLayout();
+                return Render(view.FramesVisual, 0, 0, width, height, hRes, vRes);
             }
             finally
             {
                 view.ShowDesignMarks(true);
             }
-            return bitmap;
         }
 
         /// <summary>
@@ -70,18 +59,26 @@ namespace TeltaTro.MelsaNex.Controls.MILegendDesigner
         /// </summary>
         public static RenderTargetBitmap GetNextTile(Visual visual, double x, double y, double width, double height, double hRes, double vRes, double zoom)
         {
-            FrameworkElement page = (FrameworkElement)visual;
-            double hScale = WpfHelper.GetWpfDeviceIndPixel / (hRes * zoom);
-            double vScale = WpfHelper.GetWpfDeviceIndPixel / (vRes * zoom);
-            RenderTargetBitmap bitmap = new RenderTargetBitmap((int)Math.Ceiling(width), (int)Math.Ceiling(height), hRes * zoom, vRes * zoom, PixelFormats.Pbgra32);
-            DrawingVisual tile = new DrawingVisual();
-            using (DrawingContext dc = tile.RenderOpen())
+            return Render((FrameworkElement)visual, x, y, width, height, hRes * zoom, vRes * zoom);
+        }
+
+        /// <summary>
+        /// width x height device pixels of the page from (x, y) at the resolutions given, on white.
+        /// </summary>
+        private static RenderTargetBitmap Render(FrameworkElement page, double x, double y, double width, double height, double hRes, double vRes)
+        {
+            // The bitmap's dpi scales WPF units (1/96 inch) to its pixels.
+            double hScale = WpfHelper.GetWpfDeviceIndPixel / hRes;
+            double vScale = WpfHelper.GetWpfDeviceIndPixel / vRes;
+            RenderTargetBitmap bitmap = new RenderTargetBitmap((int)Math.Ceiling(width), (int)Math.Ceiling(height), hRes, vRes, PixelFormats.Pbgra32);
+            DrawingVisual visual = new DrawingVisual();
+            using (DrawingContext dc = visual.RenderOpen())
             {
                 dc.DrawRectangle(Brushes.White, null, new Rect(0, 0, width * hScale, height * vScale));
                 dc.DrawRectangle(new VisualBrush(page) { Stretch = Stretch.None, AlignmentX = AlignmentX.Left, AlignmentY = AlignmentY.Top }, null,
                     new Rect(-x * hScale, -y * vScale, page.ActualWidth, page.ActualHeight));
             }
-            bitmap.Render(tile);
+            bitmap.Render(visual);
             return bitmap;
         }
 
