@@ -249,5 +249,39 @@ namespace MelsaNex.Tests
             controller.PreviewChanges();
             Assert.Equal(1, raised);
         }
+
+        /// <summary>
+        /// The layer properties' style button: both region layers take the chosen fill as their
+        /// style override, sent on preview.
+        /// </summary>
+        [Fact]
+        public void RegionStyleChosenInTheLayerPropertiesBecomesTheStyleOverrideOfEachRegionLayer()
+        {
+            uint hRivers = LayerControlHost.OpenTable("Rivers").Handle;
+            uint hLakes = LayerControlHost.OpenTable("Lakes").Handle;
+            int win = LayerControlHost.OpenMap("Water");
+            VIEWLAYER* rivers = LayerControlHost.AddLayer(win, null, hRivers);
+            LayerControlHost.AddLayer(win, null, hLakes);
+            Module1.GraphicBaseTable(hRivers)->layer.numArea = 3;
+            Module1.GraphicBaseTable(hLakes)->layer.numArea = 1;
+            MapDefinition map;
+            LcViewInfo viewInfo = Read(win, out map);
+            LcDisplayPropsController controller = new LcDisplayPropsController(new LayerDefinitionList { map.Layers[1], map.Layers[2] }, false);
+            controller.DisplayPropsDirtyChanged += (sender, e) => LcModelOps.ApplyChanges(viewInfo, false);
+            TOOL_SETTINGS chosen = *rivers->styles;
+            chosen.Brush.forecolor = 0xFF;
+            LayerControlHost.StylePickerAnswer = 1;
+            LayerControlHost.StylePickerResult = chosen;
+            LayerControlHost.StylePickerChangedTools = (uint)TOOL_NAME.TN_BRUSH;
+
+            Assert.True(controller.DisplayStylePicker(0));
+            DataGridHost.Commands.Clear();
+            controller.PreviewChanges();
+
+            int mb = InteropUtility.MapBasicWindowIDFromWindow(win);
+            string styleOverride = " Display Global Line (1,2,0) Global Pen (1,2,0) Global Brush (2,255,-1) Global Symbol (35,0,12)";
+            Assert.Equal(new[] { " Set Map Window " + mb + " Layer 1" + styleOverride + " Layer 2" + styleOverride }, DataGridHost.Commands);
+            Assert.Equal(new[] { DisplayMode.Restored, DisplayMode.Restored }, map.Layers.Skip(1).Select(l => l.DisplayProps.Display_Mode.Value).ToArray());
+        }
     }
 }

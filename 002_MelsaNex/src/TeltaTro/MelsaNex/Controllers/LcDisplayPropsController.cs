@@ -118,6 +118,63 @@ namespace TeltaTro.MelsaNex.Controllers
         }
 
         /// <summary>
+        /// The region, line or symbol picker (ST_Area, ST_Curve, ST_Point; the multi-pass dialog
+        /// when the layers draw in several passes) over the styles of the working copy's layers
+        /// of that kind; on OK those layers take them as their style override. True when it
+        /// changed them.
+        /// </summary>
+        public virtual bool DisplayStylePicker(int swatchType)
+        {
+            TeltaTro.MelsaNex.Interop.ToolSettingsWrapperList toolList = new TeltaTro.MelsaNex.Interop.ToolSettingsWrapperList();
+            int iPassCount = PopulateToolList(toolList, swatchType);
+            if (iPassCount < 1)
+            {
+                return false;
+            }
+            // the picker's list holds one block of passes per layer of the kind, in list order
+            int iLayerCount = toolList.Count / iPassCount;
+            StyleDialogType styleType = swatchType == ST_Area ? StyleDialogType.RegionPicker : swatchType == ST_Curve ? StyleDialogType.LinePicker : StyleDialogType.SymbolPicker;
+            bool bOK;
+            if (iPassCount > 1)
+            {
+                bOK = StyleInterop.ShowMultiPassDialog(toolList, iPassCount, styleType);
+            }
+            else if (styleType == StyleDialogType.RegionPicker)
+            {
+                bOK = StyleInterop.ShowRegionPicker(toolList, null);
+            }
+            else if (styleType == StyleDialogType.LinePicker)
+            {
+                bOK = StyleInterop.ShowLinePicker(toolList, null, true);
+            }
+            else
+            {
+                bOK = StyleInterop.ShowSymbolPicker(toolList, null);
+            }
+            // a cancel after a preview is reported as a change, the styles put back
+            if (!bOK || StyleInterop.UserCanceledStyleDialog())
+            {
+                return false;
+            }
+
+            int iLayerOffset = 0;
+            Dialogs.LayerDefinitionList layerDefList = GetLayerDefinitionList();
+            for (int i = 0; i < layerDefList.Count; i++)
+            {
+                Dialogs.LcDisplayPropsInfo displayProps = layerDefList[i].DisplayProps;
+                if ((swatchType == ST_Area && displayProps.HasRegionObj) || (swatchType == ST_Curve && displayProps.HasLineObj) || (swatchType == ST_Point && displayProps.HasPointObj))
+                {
+                    UpdateLayerDefToolList(layerDefList[i], toolList.Count / iLayerCount, toolList, iLayerOffset++);
+                    if (displayProps.Display_Mode.Value != Dialogs.DisplayMode.Max)
+                    {
+                        displayProps.Display_Mode.Value = Dialogs.DisplayMode.Restored;
+                    }
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Only the two clones are disposed; the caller's list belongs to the caller.
         /// </summary>
         private void DisposeLists() 
