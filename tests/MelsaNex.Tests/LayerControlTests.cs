@@ -180,7 +180,7 @@ namespace MelsaNex.Tests
             LcModelOps.ApplyChanges(viewInfo, false);
             Assert.Equal(new[]
             {
-                " Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(win) + " Layer 1 Display Global Line (1,2,0) Global Pen (1,2,0)"
+                " Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(win) + " Layer 1 Display Global Global Line (1,2,0) Global Pen (1,2,0)"
                     + " Global Brush (2,255,-1) Global Symbol (35,0,12) Layer 3 Display Graphic"
             }, DataGridHost.Commands);
         }
@@ -210,7 +210,7 @@ namespace MelsaNex.Tests
             Assert.Equal(win, (int)viewInfo.Maps[0].Id.ToPointer());
             Assert.Equal(new[]
             {
-                " Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(win) + " Layer 1 Display Global Line (1,2,0), (3,2,0)"
+                " Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(win) + " Layer 1 Display Global Global Line (1,2,0), (3,2,0)"
                     + " Global Pen (1,2,0), (1,2,0) Global Brush (2,16777215,-1), (2,16777215,-1) Global Symbol (35,0,12), (35,0,12)"
             }, DataGridHost.Commands);
         }

@@ -544,7 +544,7 @@ namespace TeltaTro.MelsaNex.Interop
 
     /// <summary>
     /// The style clauses of the style override, each after its own " Global", the passes of
-    /// each apart by commas; after " Display" with bDisplayGlobal.
+    /// each apart by commas; after " Display Global" with bDisplayGlobal.
     /// </summary>
     public static unsafe string GetMultipleStyleOverrideClauses(LcDisplayPropsInfo displayProps, bool bDisplayGlobal)
     {
@@ -560,7 +560,7 @@ namespace TeltaTro.MelsaNex.Interop
         brush += separator + string.Format(" ({0},{1},{2})", (object) pTools->Brush.pattern, (object) pTools->Brush.forecolor, (object) pTools->Brush.backcolor);
         symbol += separator + string.Format(" ({0},{1},{2})", (object) pTools->Symbol.code, (object) pTools->Symbol.color, (object) pTools->Symbol.size);
       }
-      return (bDisplayGlobal ? " Display" : "") + " Global Line" + line + " Global Pen" + pen + " Global Brush" + brush + " Global Symbol" + symbol;
+      return (bDisplayGlobal ? " Display Global" : "") + " Global Line" + line + " Global Pen" + pen + " Global Brush" + brush + " Global Symbol" + symbol;
     }
 
     /// <summary>
