@@ -12,7 +12,7 @@ namespace TeltaTro.MelsaNex.Dialogs
         private readonly LcHotlinkPropsInfo _info;
         private readonly ListBox _list = new ListBox { Dock = DockStyle.Fill };
         private readonly TextBox _expression = new TextBox { Width = 240 };
-        private readonly ComboBox _mode = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, DataSource = Enum.GetValues(typeof(HotlinkMode)) };
+        private readonly ComboBox _mode = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly CheckBox _relative = new CheckBox { Text = "Relative path", AutoSize = true };
         private readonly CheckBox _enabled = new CheckBox { Text = "On", AutoSize = true };
 
@@ -24,6 +24,10 @@ namespace TeltaTro.MelsaNex.Dialogs
             MinimizeBox = false;
             MaximizeBox = false;
             StartPosition = FormStartPosition.CenterParent;
+            foreach (HotlinkMode mode in Enum.GetValues(typeof(HotlinkMode)))
+            {
+                _mode.Items.Add(mode);
+            }
             Button add = new Button { Text = "Add" };
             Button remove = new Button { Text = "Remove" };
             Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
