@@ -47,7 +47,7 @@ namespace TeltaTro.MelsaNex.Dialogs
                 }
             };
             _list.SelectedIndexChanged += (sender, e) => ShowSelected();
-            _expression.TextChanged += (sender, e) => Edit(d => d.Expression.Value = _expression.Text);
+            _expression.TextChanged += (sender, e) => Edit(d => _list.Items[_list.SelectedIndex] = d.Expression.Value = _expression.Text);
             _mode.SelectedIndexChanged += (sender, e) => Edit(d => d.Mode.Value = (HotlinkMode)_mode.SelectedItem);
             _relative.CheckedChanged += (sender, e) => Edit(d => d.Relative.Value = _relative.Checked);
             _enabled.CheckedChanged += (sender, e) => Edit(d => d.Enabled.Value = _enabled.Checked);
