@@ -39,10 +39,10 @@ namespace TeltaTro.MelsaNex.Dialogs
             Button help = new Button { Text = "Help" };
             ok.Click += OK_Click;
             help.Click += (sender, e) => _controller.ShowHelp();
-            FlowLayoutPanel buttons = new FlowLayoutPanel { AutoSize = true };
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
             buttons.Controls.AddRange(new Control[] { ok, cancel, help });
-            panel.Controls.Add(buttons);
             Controls.Add(panel);
+            Controls.Add(buttons);
             AutoSize = true;
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
             AcceptButton = ok;
