@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
 using System.Linq;
 using System.Runtime.InteropServices;
 
@@ -82,6 +83,36 @@ internal static unsafe class DataGridHost
             data.Rows.Add(rows[i].Split(';'));
         }
         return OpenBrowser(CreateTable(data, Enumerable.Repeat(ALLTYPE_TYPE.ALLTYPE_STRING, data.Columns.Count).ToArray()), 0).Win;
+    }
+
+    /// <summary>
+    /// The line form of the reference grid picker's block: a bitmap of cols x rows tiles of
+    /// width x height pixels, each its own colour (red by column, green by row), and the grid's
+    /// counts; returns the block's address, for InitReferenceGrid's ptr: word.
+    /// </summary>
+    public static uint CreateReferenceGrid(int cols, int rows, int width, int height)
+    {
+        mi_matric_info_struct* block = LayerControlHost.Alloc<mi_matric_info_struct>();
+        using (Bitmap bitmap = new Bitmap(cols * width, rows * height))
+        using (Graphics graphics = Graphics.FromImage(bitmap))
+        {
+            for (int row = 0; row < rows; row++)
+            {
+                for (int col = 0; col < cols; col++)
+                {
+                    using (SolidBrush brush = new SolidBrush(Color.FromArgb(col * 255 / Math.Max(cols - 1, 1), row * 255 / Math.Max(rows - 1, 1), 128)))
+                    {
+                        graphics.FillRectangle(brush, col * width, row * height, width, height);
+                    }
+                }
+            }
+            block->hBitmap = (HBITMAP__*)bitmap.GetHbitmap().ToPointer();
+        }
+        block->iStyleType = cols;
+        block->iColor = rows;
+        block->iWindIdMap = width;
+        block->iFontSize = height;
+        return (uint)block;
     }
 
     public static DataGridHostDoc Doc(uint hDoc)
