@@ -208,9 +208,12 @@ namespace TeltaTro.MelsaNex.Controllers
 
         protected virtual void rgv_CellClick(object sender, DataGridViewCellEventArgs e)
         {
-            // Header clicks (index -1) are ignored. A click on a cell accepts it at once.
+            // Header clicks (index -1) are ignored. A click on a cell accepts it at once: the
+            // clicked cell is the choice, as under Mono the grid selects it only after this event.
             if ((e.ColumnIndex != -1) && (e.RowIndex != -1))
             {
+                this.m_selectedCol = e.ColumnIndex;
+                this.m_selectedRow = e.RowIndex;
                 this.m_parentForm.DialogResult = DialogResult.OK;
                 if (this.m_parentForm != null)
                 {
