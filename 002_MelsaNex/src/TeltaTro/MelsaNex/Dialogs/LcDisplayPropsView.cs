@@ -19,6 +19,7 @@ namespace TeltaTro.MelsaNex.Dialogs
         private readonly LcDisplayPropsController _controller;
         private readonly LayerDefinitionList _layers;
         private readonly TextBox _rasterAlpha = new TextBox { Width = 100 };
+        private short _rasterAlphaValue = 255;
         private readonly Button[] _styleButtons = new Button[3];
         private ComboBox _displayMode;
         private Label _fontSize;
@@ -66,11 +67,11 @@ namespace TeltaTro.MelsaNex.Dialogs
         {
             get
             {
-                short alpha;
-                return short.TryParse(_rasterAlpha.Text, out alpha) ? alpha : (short)255;
+                return _rasterAlphaValue;
             }
             set
             {
+                _rasterAlphaValue = value;
                 _rasterAlpha.Text = value.ToString(CultureInfo.CurrentCulture);
             }
         }
@@ -99,7 +100,16 @@ namespace TeltaTro.MelsaNex.Dialogs
             }
             if (bRaster)
             {
-                _rasterAlpha.TextChanged += (sender, e) => _controller.SetRasterTranslucency(RasterAlpha);
+                _rasterAlpha.TextChanged += (sender, e) =>
+                {
+                    // like the other boxes, a text that reads as no alpha changes nothing
+                    short alpha;
+                    if (short.TryParse(_rasterAlpha.Text, out alpha))
+                    {
+                        _rasterAlphaValue = alpha;
+                        _controller.SetRasterTranslucency(alpha);
+                    }
+                };
                 AddRow(translucency, "Alpha (0 transparent, 255 opaque)", _rasterAlpha);
                 Button imageStyle = new Button { Text = "Image Style...", AutoSize = true };
                 imageStyle.Click += (sender, e) => _controller.AdjustImageStylePicker(RasterAlpha, Handle);
