@@ -77,6 +77,7 @@ namespace TeltaTro.MelsaNex.Controllers
         public virtual void Reset()
         {
             _viewInfo?.Clear();
+            _viewInfo = null;
             _currentAddress = "";
             _selectedLocation = null;
         }
