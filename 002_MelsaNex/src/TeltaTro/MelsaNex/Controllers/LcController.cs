@@ -220,10 +220,10 @@ namespace TeltaTro.MelsaNex.Controllers
                 if (layerDef != null) 
                 {                   
                     _lcView.LcLayerContainer.SelectItem(itemId, layerDef, false, false, false, false);
-                    // A selected layer inside a group gets its group toggled, so the item is
+                    // A selected layer inside a group gets its group expanded, so the item is
                     // visible after the selection is copied over.
                     if (layerDef.ParentGroup > 0)
-                        _lcView.LcLayerContainer.ToggleGroupCollapse(layerDef.mapDef, layerDef.ParentGroup);
+                        _lcView.LcLayerContainer.SetItemIsExpanded(new ItemId(layerDef.MapId, 0, layerDef.ParentGroup), true);
                 }
             }
 
@@ -902,8 +902,8 @@ namespace TeltaTro.MelsaNex.Controllers
                         }
                     }
                 }
-                SubscribeViewInfoDirtyChanged(true);
             }
+            SubscribeViewInfoDirtyChanged(true);
         }   
      
         public virtual void InvokeLabelPriorityView()
@@ -1156,9 +1156,8 @@ namespace TeltaTro.MelsaNex.Controllers
                 ItemId item = (ItemId)itemIdList[i];
                 LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
 
-                // This dereferences layerDef without a null check, so every selected item is
-                // expected to resolve to a layer definition here.
-                if (layerDef.Type == LayerType.Vector && ((Observable)layerDef.LabelProps).Dirty == true)
+                // Items that do not resolve to a layer definition are skipped.
+                if (layerDef != null && layerDef.Type == LayerType.Vector && ((Observable)layerDef.LabelProps).Dirty == true)
                 {
                     LcModelOps.ApplyChanges(_viewInfo, _bFreezeMap);
                 }
@@ -2610,7 +2609,7 @@ namespace TeltaTro.MelsaNex.Controllers
                     layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
                     if (layerDef == null)
                         break;
-                    if ((layerDef.Type == LayerType.Vector)
+                    if ((layerDef.Type == LayerType.Vector && layerDef.DisplayProps.Display_Mode.Value != DisplayMode.Max)
                         || ((layerDef.Type == LayerType.Tab3d || layerDef.Type == LayerType.Seamless) && layerDef.Visible.Value))
                     {
                         if (checkLayerContainsType == false ||
