@@ -137,13 +137,14 @@ namespace TeltaTro.MelsaNex.Controllers
             List<ItemId> selectedLayers = _lcView.SelectionCollection;
 
             // With several items selected it is unclear which dialog applies, so a double click
-            // does nothing. Map rows (LayerId < 0) are ignored as well.
+            // does nothing. Map rows, which have no layer definition, are ignored as well.
             if (selectedLayers.Count == 1) // any more than this and we won't know which dialog we should show.
             {
                 ItemId itemId = selectedLayers[0];
                 if (itemId.LayerId >= 0)
                 {
                     LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, itemId);
+                    if (null != layerDef)
                     switch (layerDef.Type)
                     {
                         // show the display props:
@@ -636,7 +637,7 @@ namespace TeltaTro.MelsaNex.Controllers
         public virtual void RenameLayer(UIntPtr winID, Int32 lyrID, System.String s)
         {
             LayerDefinition layerDef = 
-                LcModelOps.GetLayerDefinition(_viewInfo, new ItemId(winID, 0, lyrID));
+                LcModelOps.GetLayerDefinition(_viewInfo, new ItemId(winID, lyrID, 0));
 
             if (null != layerDef)
                 layerDef.FriendlyName.Value = s;
@@ -645,7 +646,7 @@ namespace TeltaTro.MelsaNex.Controllers
         public virtual void DeleteFriendlyName(UIntPtr winID, Int32 lyrID)
         {
             LayerDefinition layerDef =
-                LcModelOps.GetLayerDefinition(_viewInfo, new ItemId(winID, 0, lyrID));
+                LcModelOps.GetLayerDefinition(_viewInfo, new ItemId(winID, lyrID, 0));
 
             if (null != layerDef)
             {
