@@ -418,15 +418,18 @@ namespace TeltaTro.MelsaNex.Controllers
                 bool bSuccess = tableUpdateInfo.LibraryServiceInfo.EndUpdateRecordById(iAsyncResult);
                 if (bSuccess == true)
                 {
-                    tableUpdateInfo.TableUpdatedCount = tableUpdateInfo.TableUpdatedCount + 1;
-                    if (tableUpdateInfo.TableIDs.Count == tableUpdateInfo.TableUpdatedCount)
+                    lock (tableUpdateInfo)
                     {
-                        tableUpdateInfo.OperationCompletedSuccessfully = true;
-                    }
-                    else
-                    {
-                        // The window stays open while other updates are still pending.
-                        return;
+                        tableUpdateInfo.TableUpdatedCount = tableUpdateInfo.TableUpdatedCount + 1;
+                        if (tableUpdateInfo.TableIDs.Count == tableUpdateInfo.TableUpdatedCount)
+                        {
+                            tableUpdateInfo.OperationCompletedSuccessfully = true;
+                        }
+                        else
+                        {
+                            // The window stays open while other updates are still pending.
+                            return;
+                        }
                     }
                 }
                 else
