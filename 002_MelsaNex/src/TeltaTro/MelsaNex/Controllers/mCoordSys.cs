@@ -104,7 +104,7 @@ namespace TeltaTro.MelsaNex.Controllers
             CSYS* pmCoordSys;
             sbyte* cMapCsysString;
             // A null string throws here, before any native allocation.
-            int len = pchMbString.Length;
+            int len = pchMbString.Length + 1;
             cMapCsysString = (sbyte*)Module1.bcx((uint)len);
             InteropUtility.StringToChar(pchMbString, cMapCsysString, (uint)len, true);
 
