@@ -1261,7 +1261,7 @@ namespace TeltaTro.MelsaNex.Interop
         LayerDefinition layerDefinition = LcModelOps.GetLayerDefinition(viewInfo, new ItemId(changedMapId, lowestLayerId, 0));
         if (layerDefinition == null)
           return;
-        lcView.LcLayerContainer.SelectItem(changedMap, layerDefinition.ParentGroup, lowestLayerId, true, true, false);
+        lcView.LcLayerContainer.SelectItem(changedMap, lowestLayerId, layerDefinition.ParentGroup, true, true, false);
       }
       else
         lcView.LcLayerContainer.SelectItem(changedMap, lowestLayerId, 0, true, true, false);
