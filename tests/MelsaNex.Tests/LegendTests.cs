@@ -32,7 +32,7 @@ namespace MelsaNex.Tests
         {
             Assert.Equal(5, LegendDesignerInterop.InRangeFromInRow(2, 4));
             Assert.Equal(1, LegendDesignerInterop.InRangeFromInRow(3, 0));
-            Assert.Equal(4, LegendDesignerInterop.InRangeFromInRow(4, 4));
+            Assert.Equal(5, LegendDesignerInterop.InRangeFromInRow(4, 4));
             Assert.Equal(4, LegendDesignerInterop.InRangeFromInRow(7, 4));
             Assert.True(LegendDesignerInterop.ThemeHasAllOthers(1));
             Assert.True(LegendDesignerInterop.ThemeHasAllOthers(4));

@@ -69,6 +69,7 @@ namespace TeltaTro.MelsaNex.Interop
          int inRange = inRow;
          switch (themtype)
          {
+            case Module1.lbThemeStringIndividuals:       // 4
             case Module1.lbThemeStringRanges:            // 3
             case (int)Module1.BUCKET:                    // 2
             case (int)Module1.NUMERIC_RANGE:             // 1 
@@ -89,8 +90,8 @@ namespace TeltaTro.MelsaNex.Interop
       /// <returns>True if the them has an other bucket</returns>
       public static Boolean ThemeHasAllOthers(Byte themtype)
       {
-         // Unlike InRangeFromInRow, this also counts string individual themes (4) as having an
-         // "other" entry, yet that function does not shift their row.
+         // Like InRangeFromInRow, this also counts string individual themes (4) as having an
+         // "other" entry, and that function shifts their row.
          switch (themtype)
          {
             case Module1.lbThemeStringIndividuals:       // 4
