@@ -253,7 +253,7 @@ internal partial class Module1
         // is this group.
         TeltaTro.MelsaNex.Interop.LcModelOps.UpdateGroupLayerDefinition(mapDef, parentGroup);
         LayerDefinition layerDef;
-        for (int i = 1; i < mapDef.Layers.Count - 1; i++)
+        for (int i = 0; i < mapDef.Layers.Count; i++)
         {
             layerDef = mapDef.Layers[i];
             if (layerDef != null && layerDef.Type == LayerType.Group && 

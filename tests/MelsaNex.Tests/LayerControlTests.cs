@@ -70,6 +70,22 @@ namespace MelsaNex.Tests
         }
 
         [Fact]
+        public void AGroupsUpdateReachesTheGroupsInsideItDownToTheLastEntry()
+        {
+            int win = LayerControlHost.OpenMap("Nested");
+            LayerList* outer = LayerControlHost.AddGroup(win, null, "Outer");
+            LayerControlHost.AddGroup(win, outer, "Inner");
+            MapDefinition map;
+            Read(win, out map);
+
+            outer->entries->visible = 0;
+            Module1.bak(map, 1);
+
+            Assert.Equal(new[] { 0, 1 }, map.Layers.Skip(1).Select(l => l.ParentGroup).ToArray());
+            Assert.False(map.Layers[2].Visible.Value);
+        }
+
+        [Fact]
         public void ChangedSettingsReachTheMapInOneCommandAndLeaveTheModelClean()
         {
             VIEWLAYER* roads;
