@@ -1708,7 +1708,7 @@ namespace TeltaTro.MelsaNex.Controls
                                               Math.Ceiling(dgc.ActualWidth * dScale));
                 // When bIgnoreUserModifiedColumns is set, widths the user dragged keep their
                 // UserSet state but still scale with the font.
-                if (bIgnoreUserModifiedColumns && _columnWidth[i] == TeltaTroColumnWidthType.UserSet)
+                if (bIgnoreUserModifiedColumns && _columnWidth[actualIndex] == TeltaTroColumnWidthType.UserSet)
                 {
                     dgc.Width = newActualWidth;
                     continue;
@@ -1725,7 +1725,7 @@ namespace TeltaTro.MelsaNex.Controls
                         if (dgc.Width.IsAuto)
                         {
                             dgc.Width = newActualWidth;
-                            _columnWidth[i] = TeltaTroColumnWidthType.ResizeNeeded;
+                            _columnWidth[actualIndex] = TeltaTroColumnWidthType.ResizeNeeded;
                             continue;
                         }
                     }
@@ -1733,7 +1733,7 @@ namespace TeltaTro.MelsaNex.Controls
                 // Everything else, including all columns when the font grows, goes back to Auto
                 // and re-measures.
                 dgc.Width = DataGridLength.Auto;
-                _columnWidth[i] = TeltaTroColumnWidthType.Auto;
+                _columnWidth[actualIndex] = TeltaTroColumnWidthType.Auto;
             }
             // One layout pass runs with the pinned widths before they are released.
             UpdateGridLayout(dataGrid);
@@ -1744,10 +1744,10 @@ namespace TeltaTro.MelsaNex.Controls
             {
                 int actualIndex;
                 var dgc = GetColumnAtDisplayIndex(columns, i, out actualIndex);
-                if (_columnWidth[i] == TeltaTroColumnWidthType.ResizeNeeded)
+                if (_columnWidth[actualIndex] == TeltaTroColumnWidthType.ResizeNeeded)
                 {
                     dgc.Width = DataGridLength.Auto;
-                    _columnWidth[i] = TeltaTroColumnWidthType.Auto;
+                    _columnWidth[actualIndex] = TeltaTroColumnWidthType.Auto;
                 }
             }
 
@@ -1803,8 +1803,8 @@ namespace TeltaTro.MelsaNex.Controls
             foreach (DataGridColumn dgc in dataGrid.Columns)
             {
                 int actualColumn;
-                GetColumnAtDisplayIndex(dataGrid.Columns, i++, out actualColumn);
-                dgc.IsReadOnly = Controller.IsReadOnlyColumn(actualColumn);
+                var col = GetColumnAtDisplayIndex(dataGrid.Columns, i++, out actualColumn);
+                col.IsReadOnly = Controller.IsReadOnlyColumn(actualColumn);
             }
         }
 
