@@ -92,9 +92,15 @@ namespace TeltaTro.MelsaNex.Controls
 
 			for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
 			{
-				Button ctrl = MIVisualTreeHelper.FindChild<Button>(parent);
+				DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+				Button ctrl = child as Button;
 				if (null == ctrl)
-					return null;
+				{
+					ctrl = MIVisualTreeHelper.FindButtonByCommand(child, command);
+					if (null != ctrl)
+						return ctrl;
+					continue;
+				}
 
 				RoutedUICommand routedCmd = ctrl.Command as RoutedUICommand;
 				if (null != routedCmd)
