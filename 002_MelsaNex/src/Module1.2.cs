@@ -215,7 +215,7 @@ partial class Module1
             LPNT* pLongPNT = *(LPNT**)((Byte*)pPoly + 0x18/*polygon.pnt*/);
             // The expression reduces to npnt - 1 + 1, so the point count is the int stored at
             // offset 0 of the polygon. For example, npnt = 5 gives ((5*8 - 8) >> 3) + 1 = 5.
-            int nNumPoints = (int)((((int)*(int*)pPoly * 8 + (Byte*)pLongPNT - 8 - (Byte*)pLongPNT) >> 3) + 1);/*polygon.npnt*/
+            int nNumPoints = (int)(((*(int*)pPoly * 8 + (Byte*)pLongPNT - 8 - (Byte*)pLongPNT) >> 3) + 1);/*polygon.npnt*/
 
             bRetVal = WriteGmlRing(a, pLongPNT, nNumPoints, pXML, lineStringTree);
         }
@@ -251,7 +251,7 @@ partial class Module1
             LPNT* pLongPNT = *(LPNT**)((Byte*)pPolygon + 0x18/*polygon.pnt*/);
             // Same reduction as in WriteGmlSimpleLineString: the result equals the int at offset 0
             // of the polygon, and the pointer terms cancel.
-            int nNumPoints = (int)((((int)*(int*)pPolygon * 8 + (Byte*)pLongPNT - 8 - (Byte*)pLongPNT) >> 3) + 1);/*polygon.npnt*/
+            int nNumPoints = (int)(((*(int*)pPolygon * 8 + (Byte*)pLongPNT - 8 - (Byte*)pLongPNT) >> 3) + 1);/*polygon.npnt*/
 
             bRetVal = WriteGmlRing(a, pLongPNT, nNumPoints, pXML, linearRingTree);
         }
@@ -366,7 +366,7 @@ partial class Module1
 
             // Coordinates are converted from system to user space into the scratch buffer before
             // formatting. The conversion type is read from the writer at offset 4.
-            SysToUser(pNodeArray, pUserData, (int)*(int*)((Byte*)a + 4/*a.m_convType*/), nNumPoints);
+            SysToUser(pNodeArray, pUserData, *(int*)((Byte*)a + 4/*a.m_convType*/), nNumPoints);
 
             AppendGmlCoordinates(a, pUserData, nNumPoints, strCoords);
 
@@ -398,22 +398,22 @@ partial class Module1
         {
             // The swap flag is re-read for every point, but it does not change during the loop, so
             // every tuple uses the same axis order.
-            if (*(byte*)((Byte*)a + 12/*a.m_bSwapAxesOut*/) != 0)
+            if (*((Byte*)a + 12/*a.m_bSwapAxesOut*/) != 0)
             {
                 // write the y-axis first
-                strCoords.Append(((DPNT*)pDoublePNT)->y.ToString(
+                strCoords.Append(pDoublePNT->y.ToString(
                             CultureInfo.InvariantCulture));
                 strCoords.Append(",");
-                strCoords.Append(((DPNT*)pDoublePNT)->x.ToString(
+                strCoords.Append(pDoublePNT->x.ToString(
                             CultureInfo.InvariantCulture));
             }
             else
             {
                 // write the x-axis first
-                strCoords.Append(((DPNT*)pDoublePNT)->x.ToString(
+                strCoords.Append(pDoublePNT->x.ToString(
                             CultureInfo.InvariantCulture));
                 strCoords.Append(",");
-                strCoords.Append(((DPNT*)pDoublePNT)->y.ToString(
+                strCoords.Append(pDoublePNT->y.ToString(
                             CultureInfo.InvariantCulture));
             }
 
@@ -476,7 +476,7 @@ partial class Module1
         if (!string.IsNullOrEmpty(pszCoordinateSystemOut))
         {
             InteropUtility.StringToChar(pszCoordinateSystemOut, szCoordSysOut,
-                (uint)szCoordSysOutLen);
+                szCoordSysOutLen);
             return 1;
         }
 
@@ -503,7 +503,7 @@ partial class Module1
         {
             // Drawing is attempted only when the image is already seamless or ang(a) succeeds. The
             // flag is then set so a later call skips ang.
-            if (0 != *(byte*)((Byte*)a + 33/*a.isSeamless*/) || ang(a))
+            if (0 != *((Byte*)a + 33/*a.isSeamless*/) || ang(a))
             {
                 *(sbyte*)((Byte*)a + 33/*a.isSeamless*/) = 1;
 
@@ -536,7 +536,7 @@ partial class Module1
         if (0 != WindowHasAdornments(*(int*)((Byte*)a + 4/*a.wind*/)))
         {
             // Returns false when the image is not seamless and cannot be made seamless.
-            if (0 == *(byte*)((Byte*)a + 33/*a.isSeamless*/) && !ang(a))
+            if (0 == *((Byte*)a + 33/*a.isSeamless*/) && !ang(a))
             {
                 return false;
             }
@@ -1034,7 +1034,7 @@ partial class Module1
                 {
                     double x = *(double*)((Byte*)data + 8)/*data.x*/;
                     double y = *(double*)((Byte*)data + 16)/*data.y*/;
-                    *rc = (short)((controller.SetItemPosition((int)(*(int*)((Byte*)data + 4))/*data.itemId*/, ref x, ref y) ? 1 : 0));
+                    *rc = (short)((controller.SetItemPosition(*(int*)((Byte*)data + 4)/*data.itemId*/, ref x, ref y) ? 1 : 0));
                 }
             }
             return 0;
@@ -1063,7 +1063,7 @@ partial class Module1
                 {
                     double width = *(double*)((Byte*)data + 8)/*data.width*/;
                     double height = *(double*)((Byte*)data + 16)/*data.height*/;
-                    *rc = (short)((controller.SetItemWidthAndHeight((int)(*(int*)((Byte*)data + 4))/*data.itemId*/, ref width, ref height) ? 1 : 0));
+                    *rc = (short)((controller.SetItemWidthAndHeight(*(int*)((Byte*)data + 4)/*data.itemId*/, ref width, ref height) ? 1 : 0));
                 }
             }
             return 0;
@@ -1090,7 +1090,7 @@ partial class Module1
                 }
                 else
                 {
-                    *rc = (short)((controller.SetItemWidth((int)(*(int*)((Byte*)data + 4))/*data.itemId*/, (double)(*(double*)((Byte*)data + 8))/*data.width*/) ? 1 : 0));
+                    *rc = (short)((controller.SetItemWidth(*(int*)((Byte*)data + 4)/*data.itemId*/, (double)(*(double*)((Byte*)data + 8))/*data.width*/) ? 1 : 0));
                 }
             }
             return 0;
@@ -1117,7 +1117,7 @@ partial class Module1
                 }
                 else
                 {
-                    *rc = (short)((controller.SetItemHeight((int)(*(int*)((Byte*)data + 4))/*data.itemId*/, (double)(*(double*)((Byte*)data + 16))/*data.height*/) ? 1 : 0));
+                    *rc = (short)((controller.SetItemHeight(*(int*)((Byte*)data + 4)/*data.itemId*/, (double)(*(double*)((Byte*)data + 16))/*data.height*/) ? 1 : 0));
                 }
             }
             return 0;
@@ -1145,7 +1145,7 @@ partial class Module1
                 }
                 else
                 {
-                    *rc = (short)((controller.ItemUpdate((int)(*(int*)((Byte*)data + 4))/*data.itemId*/) ? 1 : 0));
+                    *rc = (short)((controller.ItemUpdate(*(int*)((Byte*)data + 4)/*data.itemId*/) ? 1 : 0));
                 }
             }
             return 0;
@@ -1172,7 +1172,7 @@ partial class Module1
                 }
                 else
                 {
-                    IntPtr itemHandle = controller.GetItemWin((int)(*(int*)((Byte*)data + 4))/*data.itemId*/);
+                    IntPtr itemHandle = controller.GetItemWin(*(int*)((Byte*)data + 4)/*data.itemId*/);
                     *win = itemHandle.ToInt32();
                 }
             }
@@ -1241,8 +1241,8 @@ partial class Module1
             {
                 // The data holds: window at 0, frame id at 4, buffer pointer read as a 32-bit int
                 // at 8, buffer length at 12, rc at 16. This assumes a 32-bit process.
-                rc = controller.GetFrameName((int)((*(int*)((Byte*)data + 4)))/*data.frameId*/,
-                            (sbyte*)(*(int*)((Byte*)data + 8))/*data.szNameBuf*/, (int)(*(int*)((Byte*)data + 12))/*data.nBufLen*/) ? 1 : 0;
+                rc = controller.GetFrameName((*(int*)((Byte*)data + 4))/*data.frameId*/,
+                            (sbyte*)(*(int*)((Byte*)data + 8))/*data.szNameBuf*/, *(int*)((Byte*)data + 12)/*data.nBufLen*/) ? 1 : 0;
             }
             else
             {
@@ -1269,7 +1269,7 @@ partial class Module1
             {
                 // The name pointer at 8 is read as a 32-bit int, so the same 32-bit layout
                 // applies. The rc at 16 is written even when there is no controller.
-                rc = controller.SetFrameName((int)((*(int*)((Byte*)data + 4)))/*data.frameId*/,
+                rc = controller.SetFrameName((*(int*)((Byte*)data + 4))/*data.frameId*/,
                             (sbyte*)(*(int*)((Byte*)data + 8))/*data.szName*/) ? 1 : 0;
             }
             else

@@ -675,7 +675,7 @@ internal partial class Module1
         {
             // Only a true result from the controller gives 1. Every other path returns 0.
             if (controller.AddImageFrame(hImageFrameSpec))
-                return (short)(1);
+                return 1;
         }
         return 0;
     }
@@ -791,7 +791,7 @@ internal partial class Module1
         if (null != controller)
         {
             // A controller whose view does not implement ILayoutView is treated as not visible.
-            TeltaTro.MelsaNex.Controls.Layout.ILayoutView view = controller.GetLayoutView() as TeltaTro.MelsaNex.Controls.Layout.ILayoutView;
+            TeltaTro.MelsaNex.Controls.Layout.ILayoutView view = controller.GetLayoutView();
             if (view != null)
             {
                 visible = view.RefreshItem(id);
@@ -1028,7 +1028,7 @@ internal partial class Module1
             #region Input Validation
             // Window type 36 is the one labelled as a layout window. Any other window type is
             // rejected before a controller is looked up.
-            if (WindowIsType(pFrameProps->win, 36) == (short)0) // MI_WINDOW_TYPE_LAYOUT
+            if (WindowIsType(pFrameProps->win, 36) == 0) // MI_WINDOW_TYPE_LAYOUT
                 return false;
 
             if (control == null)
@@ -1281,7 +1281,7 @@ internal partial class Module1
     {
         // Controllers that are not the concrete LegendDesignerController type are treated the same
         // as having no controller.
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if (lcController == null)
             return 0;
 
@@ -1299,7 +1299,7 @@ internal partial class Module1
     {
         // A result of -1 means no legend designer is registered for the window, which tells it
         // apart from a designer with zero frames.
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if (lcController == null)
             return -1;
 
@@ -1314,7 +1314,7 @@ internal partial class Module1
     /// <returns>The number of title frames or minus one on error</returns>
     internal static int GetLegendDesignerTextFramesCount(int win)
     {
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if(lcController == null)
             return -1;
 
@@ -1329,7 +1329,7 @@ internal partial class Module1
     /// <returns>The number of frames or minus one on error</returns>
     internal static int GetAllFramesCountOnLegdDesigner(int win)
     {
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if (lcController == null)
             return -1;
 
@@ -1347,7 +1347,7 @@ internal partial class Module1
     /// <returns>non-zero on success</returns>
     internal static unsafe short GetLegendDesignerTextFrameCommands(int win, _iobuf* buf, int TextIDIndex, int* worVersion)
     {
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if (lcController == null)
             return 0;
 
@@ -1366,7 +1366,7 @@ internal partial class Module1
     internal static unsafe short GetLegendDesignerTextFrameText(int win, int frameID, sbyte* text, int lenBuf)
     {
         // Get the controller
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if (lcController == null)
             return 0;
 
@@ -1384,7 +1384,7 @@ internal partial class Module1
     internal static unsafe short GetLegendDesignerTextFrameTextFont(int win, XFONT* font, int frameID)
     {
         // Get the controller
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if (lcController == null)
             return 0;
 
@@ -1401,7 +1401,7 @@ internal partial class Module1
     internal static double GetLegendDesignerTextFrameHeight(int win, int frameID)
     {
         // Get the controller
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         
         // Get the title height
         return lcController == null ? 0 : lcController.GetTextFrameHeight(frameID);
@@ -1416,7 +1416,7 @@ internal partial class Module1
     internal static double GetLegendDesignerTextFrameWidth(int win, int frameID)
     {
         // Get the controller
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
 
         // Get the title width
         return lcController == null ? 0 : lcController.GetTextFrameWidth(frameID);
@@ -1432,7 +1432,7 @@ internal partial class Module1
     internal static unsafe short GetLegendDesignerTextFramePosition(int win, int frameID, DPNT* pPosition)
     {
         // Get the controller
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if (lcController == null)
             return 0;
 
@@ -1449,7 +1449,7 @@ internal partial class Module1
     internal static short IsLegendDesignerThemeLayer(int win, int frameID)
     {
         // Get the controller
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if (lcController == null)
             return 0;
 
@@ -1466,7 +1466,7 @@ internal partial class Module1
     internal static int GetLegendDesignerFrameStylesCount(int win, int FrameID)
     {
         // Get the controller
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         // A result of -1 means no controller was found. Any other value comes unchanged from the
         // controller.
         if (lcController == null)
@@ -1484,7 +1484,7 @@ internal partial class Module1
     internal static int GetLegendDesignerFrameRowCount(int win, int FrameID)
     {
         // Get the controller
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if (lcController == null)
             return -1;
 
@@ -1502,7 +1502,7 @@ internal partial class Module1
     internal static int GetLegendDesignerFrameVisibleRowCount(int win, int FrameID)
     {
         // Get the controller
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if (lcController == null)
             return -1;
 
@@ -1520,7 +1520,7 @@ internal partial class Module1
     internal static int GetLegendDesignerFrameColumnsNumber(int win, int FrameID)
     {
         // Get the controller
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         if (lcController == null)
             return -1;
 
@@ -1540,7 +1540,7 @@ internal partial class Module1
     internal static unsafe bool GetLegendDesignerFrameTitle(int win, int FrameID, sbyte* title, int lenBuf)
     {
         // Get the controller
-        LegendDesignerController lcController = LegendDesignerController.GetController(win) as LegendDesignerController;
+        LegendDesignerController lcController = LegendDesignerController.GetController(win);
         // Unlike the other legend queries, this one returns a bool rather than a short flag.
         if (lcController == null)
             return false;

@@ -388,7 +388,7 @@ internal partial class Module1
             // If the controller has no way to toggle, flipping the current state is what gives
             // toggle behaviour. Calling ShowHideGuidelines with a constant would only show or only
             // hide.
-            bool bVisible = !((bool)controller.GetGuidelineVisibility());
+            bool bVisible = !controller.GetGuidelineVisibility();
             controller.ShowHideGuidelines(bVisible);
         }
     }

@@ -43,7 +43,7 @@ internal partial class Module1
             }
         }
 
-        return (short)0;
+        return 0;
     }
 
     /// <summary>
@@ -61,7 +61,7 @@ internal partial class Module1
             return (short)(controller.GetVisibleSize(plWidth, plHeight) ? 1 : 0);
         }
 
-        return (short)0;
+        return 0;
     }
 
     /// <summary>
@@ -357,7 +357,7 @@ internal partial class Module1
         {
             // Scales to 96 DPI units; 300 pixels at 150 DPI give 192. A resolution of zero or less
             // returns 0 instead of dividing by it.
-            returnValue = (double)lDevicePixels / (double)lDeviceRes * 96;
+            returnValue = lDevicePixels / (double)lDeviceRes * 96;
         }
 
         return returnValue;
@@ -875,7 +875,7 @@ internal partial class Module1
 
                 var hWnd = new IntPtr(InteropUtility.GetApplicationHWND());
                 // The value at offset 0 of the timeouts is passed separately from the summed pair.
-                var communicate = new TeltaTro.MelsaNex.MiWFS.WfsCommunicate(null, url, hWnd, (int)*(int*)((byte*)Timeouts + 0), sendTimeout + connectTimeout);
+                var communicate = new TeltaTro.MelsaNex.MiWFS.WfsCommunicate(null, url, hWnd, *(int*)((byte*)Timeouts + 0), sendTimeout + connectTimeout);
 
                 // For POST the URL is passed in the second slot and the first is null; GET swaps
                 // them.
@@ -888,7 +888,7 @@ internal partial class Module1
                 int sendTimeout = *((int*)((byte*)Timeouts + 8));
 
                 var hWnd = new IntPtr(InteropUtility.GetApplicationHWND());
-                var communicate = new TeltaTro.MelsaNex.MiWFS.WfsCommunicate(url, null, hWnd, (int)*(int*)((byte*)Timeouts + 0), sendTimeout + connectTimeout);
+                var communicate = new TeltaTro.MelsaNex.MiWFS.WfsCommunicate(url, null, hWnd, *(int*)((byte*)Timeouts + 0), sendTimeout + connectTimeout);
 
                 communicate.Get(new string(pResponseFile));
                 returnValue = true;

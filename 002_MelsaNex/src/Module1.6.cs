@@ -27,7 +27,7 @@ internal partial class Module1
         {
             if (DialogControllers.LibraryServiceController.LibServicePrefController != null)
             {
-                IntPtr hWndOwner = InteropUtility.ObtainDialogOwner((TeltaTro.Engine.e_win_type)TeltaTro.Engine.e_win_type.WIN_MDI);
+                IntPtr hWndOwner = InteropUtility.ObtainDialogOwner(e_win_type.WIN_MDI);
                 // The dialog is owned by the MDI frame window.
                 DialogControllers.LibraryServiceController.LibServicePrefController.InvokeView(hWndOwner);
                 // save Library Service Preferences
@@ -206,7 +206,7 @@ internal partial class Module1
         ClearWorkspaceErrors();
 
         // Can be owner by task pane, master dialog or MDI frame.
-        var hWndOwner = new IntPtr((void*)obtain_dialog_owner(Engine.e_win_type.WIN_MDI));
+        var hWndOwner = new IntPtr(obtain_dialog_owner(Engine.e_win_type.WIN_MDI));
 
         bool result = controller.ShowWorkspaceErrorDialog(hWndOwner);
 

@@ -84,7 +84,7 @@ internal partial class Module1
     /// </summary>
     internal static void CreateCursorTypeManager()
     {
-        InputUtility.CursorType = (ICursorType)TeltaTro.MelsaNex.Cursor.CursorType.GetInstance();
+        InputUtility.CursorType = TeltaTro.MelsaNex.Cursor.CursorType.GetInstance();
     }
 
     /// <summary>

@@ -285,7 +285,7 @@ internal partial class Module1
                 else if (layerDef.ParentGroup == groupId)
                 {
                     dirty = TeltaTro.MelsaNex.Interop.InteropUtility.GetLayerNeedsSaveDiscardPrompt(
-                        (UIntPtr)mapDef.Id, layerDef.Id);
+                        mapDef.Id, layerDef.Id);
                     if (dirty == true)
                         break;
                 }
@@ -337,7 +337,7 @@ internal partial class Module1
     {
         int	type = -1;
         if (DialogControllers.LcController != null)
-            type = DialogControllers.LcController.SelectionType((int)index);
+            type = DialogControllers.LcController.SelectionType(index);
         return type;
     }
 
@@ -347,7 +347,7 @@ internal partial class Module1
     {
         uint MapId = uint.MaxValue;
         if (DialogControllers.LcController != null)
-            MapId = (uint)DialogControllers.LcController.SelectionMapId((int)index);
+            MapId = (uint)DialogControllers.LcController.SelectionMapId(index);
         return MapId;
     }
 
@@ -357,7 +357,7 @@ internal partial class Module1
     {
         int layerId = -1;
         if (DialogControllers.LcController != null)
-            layerId = DialogControllers.LcController.SelectionLayerId((int)index);
+            layerId = DialogControllers.LcController.SelectionLayerId(index);
         return layerId;
     }
 
@@ -377,7 +377,7 @@ internal partial class Module1
     {
         int name = 0;
         if (DialogControllers.LcController != null)
-            name = (int)InteropUtility.StringToChar(DialogControllers.LcController.SelectionName((int)index));
+            name = (int)InteropUtility.StringToChar(DialogControllers.LcController.SelectionName(index));
         return (uint)name;
     }
 
@@ -390,7 +390,7 @@ internal partial class Module1
         uint convertedHotlinks = 0;
         // The native hotlinks are destroyed as soon as they have been converted, so the dialog
         // works only on the managed copy.
-        nativeHotlinks = (uint)InteropUtility.ReadHotlinkMetaData(hTable);
+        nativeHotlinks = InteropUtility.ReadHotlinkMetaData(hTable);
         hotlinkPropsController = new LcHotlinkPropsController(LcModelOps.HotlinksToHotlinkPropInfo(nativeHotlinks), new string((sbyte*)hTable + 4));
         Module1.HotlinkDestroy(nativeHotlinks);
         // With this set, confirming the dialog writes metadata whenever it is writable and the
@@ -407,7 +407,7 @@ internal partial class Module1
                     // Converted hotlinks are written and then destroyed right away, so no native
                     // hotlink list outlives this call.
                     convertedHotlinks = LcModelOps.HotlinkPropInfoToHotlinks(
-                        hotlinkPropsController.GetHotlinkInfo(), (uint)hTable);
+                        hotlinkPropsController.GetHotlinkInfo(), hTable);
                     Module1.HotlinkWriteMetadata(convertedHotlinks);
                     Module1.HotlinkDestroy(convertedHotlinks);
                 }
@@ -1034,7 +1034,7 @@ internal partial class Module1
                         (((TileServerRequestProxyWaitData *)data)->MaxX),
                         (((TileServerRequestProxyWaitData *)data)->MaxY),
                         (((TileServerRequestProxyWaitData *)data)->pTSViewLayer),
-                        (uint)(((TileServerRequestProxyWaitData *)data)->fHandle),
+                        ((TileServerRequestProxyWaitData*)data)->fHandle,
                         (((TileServerRequestProxyWaitData *)data)->MaxTiles),
                         (((TileServerRequestProxyWaitData *)data)->pTileServerDrawTiles));
                         // The tile request result goes back through the wait-data struct; the

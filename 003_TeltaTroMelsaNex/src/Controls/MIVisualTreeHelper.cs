@@ -30,7 +30,7 @@ namespace TeltaTro.MelsaNex.Controls
 
 					// Didn't find a matching object.
 					// Look further down the visual tree for a match.
-					child = FindChild<T>(child) as DependencyObject;
+					child = FindChild<T>(child);
 
 					// Found a match. Break out of the loop.
 					if (child != null && child.GetType() == typeof(T))

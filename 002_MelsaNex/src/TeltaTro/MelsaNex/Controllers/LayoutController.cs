@@ -1177,7 +1177,7 @@ namespace TeltaTro.MelsaNex.Controllers
         internal static uint? ToNativeColor(Brush brush)
         {
             SolidColorBrush solid = brush as SolidColorBrush;
-            return solid != null && solid.Color.A != 0 ? InteropUtility.ClrToNativeColor(solid.Color) : (uint?)null;
+            return solid != null && solid.Color.A != 0 ? InteropUtility.ClrToNativeColor(solid.Color) : null;
         }
 
         internal static Brush ToBrush(uint? color)

@@ -134,7 +134,7 @@ namespace TeltaTro.MelsaNex.Controllers
       /// </summary>
       internal static uint? PatternColor( int pattern, uint color )
       {
-         return pattern == PatternNone ? (uint?)null : color;
+         return pattern == PatternNone ? null : color;
       }
 
       private const int PatternNone = 1, PatternSolid = 2;

@@ -490,7 +490,7 @@ namespace TeltaTro.MelsaNex.Controllers
                         }
                     }
 
-                    dragItemZero = (ItemId)dragItemIdList[0];
+                    dragItemZero = dragItemIdList[0];
 
                     string statement = null;
                     // Decide whether we are doing a reorder in same map or a drag copy to wholly different map.
@@ -556,7 +556,7 @@ namespace TeltaTro.MelsaNex.Controllers
             
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId itemId = (ItemId)itemIdList[i];                
+                ItemId itemId = itemIdList[i];                
                 
                 layerDef = LcModelOps.GetLayerDefinition(_viewInfo, itemId);
                 if (layerDef != null && layerDef.MapId != UIntPtr.Zero && layerDef.Type == LayerType.Vector)
@@ -654,14 +654,14 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId itemId = (ItemId)itemIdList[i];
+                ItemId itemId = itemIdList[i];
 
                 layerDef = LcModelOps.GetLayerDefinition(_viewInfo, itemId);
                 if (layerDef != null)
                 {
                     displayList.Add(layerDef);
                     if (mapId == (UIntPtr)0xffffffff)
-                        mapId = (UIntPtr)itemId.MapId;
+                        mapId = itemId.MapId;
                     else if (itemId.MapId != mapId)
                         bMultipleMaps = true;
                 }
@@ -811,7 +811,7 @@ namespace TeltaTro.MelsaNex.Controllers
                     }
                     else if (item.LayerId > 0)
                     {
-                        if (InteropUtility.GetLayerNeedsSaveDiscardPrompt((UIntPtr)item.MapId, item.LayerId))
+                        if (InteropUtility.GetLayerNeedsSaveDiscardPrompt(item.MapId, item.LayerId))
                         {
                             bDoWarning = true;
                             break;
@@ -835,7 +835,7 @@ namespace TeltaTro.MelsaNex.Controllers
             // entries, which have layer 0 and are not groups, are skipped.
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId == 0 && !item.IsGroup) // ignore map default - do not remove maps using this
                     continue;
 
@@ -879,7 +879,7 @@ namespace TeltaTro.MelsaNex.Controllers
             if (itemIdList.Count == 1)
             {
                 ShowSelectionCount(1);
-                ItemId itemId = (ItemId)itemIdList[0];    
+                ItemId itemId = itemIdList[0];    
                 LayerDefinition layerDef;
                 layerDef = LcModelOps.GetLayerDefinition(_viewInfo, itemId);
                 if (layerDef != null)
@@ -1047,7 +1047,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 bool bAdded = false;
 
                 SubscribeViewInfoDirtyChanged(false);
-                ItemId item = (ItemId)itemlist[0];
+                ItemId item = itemlist[0];
                 int groupNumber;
 
                 MapDefinition mapDef = LcModelOps.GetMapDefinition(_viewInfo, item.MapId.ToPointer());
@@ -1064,7 +1064,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 }
                 else if (item.IsGroup)
                 {
-                    LcModelOps.AddEmptyGroup(item.MapId.ToPointer(), (int)item.GroupId);
+                    LcModelOps.AddEmptyGroup(item.MapId.ToPointer(), item.GroupId);
                     bAdded = true;
                     groupNumber = item.GroupId + 1;
                     if (mapDef != null)
@@ -1121,7 +1121,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
            {
-               ItemId item = (ItemId)itemIdList[i];
+               ItemId item = itemIdList[i];
                if (item.LayerId > 0)
                {
                    layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -1153,11 +1153,11 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
 
                 // Items that do not resolve to a layer definition are skipped.
-                if (layerDef != null && layerDef.Type == LayerType.Vector && ((Observable)layerDef.LabelProps).Dirty == true)
+                if (layerDef != null && layerDef.Type == LayerType.Vector && layerDef.LabelProps.Dirty == true)
                 {
                     LcModelOps.ApplyChanges(_viewInfo, _bFreezeMap);
                 }
@@ -1171,7 +1171,7 @@ namespace TeltaTro.MelsaNex.Controllers
             List<ItemId> itemIdList = _lcView.SelectionCollection;
             if (itemIdList.Count == 1)
             {
-                ItemId item = (ItemId)itemIdList[0];
+                ItemId item = itemIdList[0];
                 LayerDefinition layerDef;
                 layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
 
@@ -1190,7 +1190,7 @@ namespace TeltaTro.MelsaNex.Controllers
             List<ItemId> itemIdList = _lcView.SelectionCollection;
             if (itemIdList!=null  &&  itemIdList.Count == 1)
             {
-                ItemId item = (ItemId)itemIdList[0];
+                ItemId item = itemIdList[0];
                 LayerDefinition layerDef;
                 layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
                 if (layerDef !=null  &&  layerDef.TableName != null)
@@ -1221,7 +1221,7 @@ namespace TeltaTro.MelsaNex.Controllers
                  
                     if (itemIdList.Count == 1)
                     {
-                        ItemId item = (ItemId)itemIdList[0];
+                        ItemId item = itemIdList[0];
                         if (null == item)
                         {
                             InteropUtility.DisplayContextMenu(CONTEXT_MENU_LAYER);
@@ -1523,7 +1523,7 @@ namespace TeltaTro.MelsaNex.Controllers
             List<ItemId> itemIdList = _lcView.SelectionCollection;
             if (itemIdList.Count == 1)
             {
-                ItemId item = (ItemId)itemIdList[0];
+                ItemId item = itemIdList[0];
                 LayerDefinition overrideDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
                 SplitOverrideHelper(item, item.OverrideId, overrideDef, true);
             }
@@ -1566,7 +1566,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 if( ( index < 0 ) || index >= itemIdList.Count )  
                     return -1;
 
-                ItemId itemId = ( ItemId ) itemIdList[ index ];
+                ItemId itemId = itemIdList[index];
                 
                 // no test for vector -- if not mapdef or group must be vector
 
@@ -1601,7 +1601,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 if( ( index < 0 ) || index >= itemIdList.Count )  
                     return unchecked((UIntPtr)(-1));
 
-                ItemId itemId = ( ItemId ) itemIdList[ index ];
+                ItemId itemId = itemIdList[index];
 
                 wid = itemId.MapId;
             }
@@ -1622,7 +1622,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 if( ( index < 0 ) || index >= itemIdList.Count )  
                     return -1;
 
-                ItemId itemId = ( ItemId ) itemIdList[ index ];
+                ItemId itemId = itemIdList[index];
                 // Maps give -1; groups give their group id instead of a layer id.
                 if (itemId.IsMap)
                 {
@@ -1653,7 +1653,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 if( ( index < 0 ) || index >= itemIdList.Count )  
                     return -1;
 
-                ItemId itemId = ( ItemId ) itemIdList[ index ];
+                ItemId itemId = itemIdList[index];
                 if (!itemId.IsOverride && !itemId.IsLabelOverride)
                 {
                     lyrId = -1;
@@ -1680,7 +1680,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 // returns null.
                 if( nIndex < itemIdList.Count ) 
                 {
-                    ItemId itemId = ( ItemId ) itemIdList[ nIndex ];
+                    ItemId itemId = itemIdList[nIndex];
                     if( itemId.IsMap )
                         name = string.Copy( LcModelOps.GetMapDefinition( _viewInfo, itemId.MapId.ToPointer() ).Title.Value );
                     else
@@ -2603,7 +2603,7 @@ namespace TeltaTro.MelsaNex.Controllers
             int nMapCount;
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -2706,7 +2706,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
                         for (int i = 0, j = 0; i < itemIdList.Count; i++)
                         {
-                            ItemId item = (ItemId)itemIdList[i];
+                            ItemId item = itemIdList[i];
                             if (item.LayerId > 0)
                             {
                                 layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -2738,7 +2738,7 @@ namespace TeltaTro.MelsaNex.Controllers
                                             {
                                                 layerDef.DisplayProps.ToolSettingsList.Add((ToolSettingsWrapper)toolSettingsList[tempIndex + start].Clone());
                                             }
-                                            else if ((object)layerDef.DisplayProps.ToolSettingsList[tempIndex] != (object)toolSettingsList[start + tempIndex])
+                                            else if (layerDef.DisplayProps.ToolSettingsList[tempIndex] != toolSettingsList[start + tempIndex])
                                             {
                                                 layerDef.DisplayProps.ToolSettingsList[tempIndex].Merge(toolSettingsList[start + tempIndex]);
                                             }
@@ -2783,7 +2783,7 @@ namespace TeltaTro.MelsaNex.Controllers
                         LayerDefinition definition;
                         for (int i = 0; i < resetables.Count; i++)
                         {
-                            ItemId item = (ItemId)resetables[i];
+                            ItemId item = resetables[i];
                             if (item.LayerId > 0)
                             {
                                 definition = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -2852,7 +2852,7 @@ namespace TeltaTro.MelsaNex.Controllers
             int nMapCount;
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -2932,7 +2932,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
                         for (int i = 0, j = 0; i < itemIdList.Count; i++)
                         {
-                            ItemId item = (ItemId)itemIdList[i];
+                            ItemId item = itemIdList[i];
                             if (item.LayerId > 0)
                             {
                                 layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -2959,7 +2959,7 @@ namespace TeltaTro.MelsaNex.Controllers
                                             {
                                                 layerDef.DisplayProps.ToolSettingsList.Add((ToolSettingsWrapper)toolSettingsList[tempIndex + start].Clone());
                                             }
-                                            else if ((object)layerDef.DisplayProps.ToolSettingsList[tempIndex] != (object)toolSettingsList[start + tempIndex])
+                                            else if (layerDef.DisplayProps.ToolSettingsList[tempIndex] != toolSettingsList[start + tempIndex])
                                             {
                                                 layerDef.DisplayProps.ToolSettingsList[tempIndex].Merge(toolSettingsList[start + tempIndex]);
                                             }
@@ -2979,7 +2979,7 @@ namespace TeltaTro.MelsaNex.Controllers
                             LayerDefinition definition;
                             for (int i = 0; i < resetables.Count; i++)
                             {
-                                ItemId item = (ItemId)resetables[i];
+                                ItemId item = resetables[i];
                                 if (item.LayerId > 0)
                                 {
                                     definition = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3027,7 +3027,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
 
                 LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
                 if (layerDef != null)
@@ -3061,7 +3061,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3089,7 +3089,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3119,7 +3119,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3145,7 +3145,7 @@ namespace TeltaTro.MelsaNex.Controllers
             bool isGrayScale = false;
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3180,7 +3180,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3218,7 +3218,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3235,7 +3235,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3253,7 +3253,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3283,7 +3283,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 hasoverride = true;
                 for (int i = 0; i < itemIdList.Count; i++)
                 {
-                    ItemId item = (ItemId)itemIdList[i];
+                    ItemId item = itemIdList[i];
                     if (item.LayerId > 0)
                     {
                         layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3327,7 +3327,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 hasoverride = true;
                 for (int i = 0; i < itemIdList.Count; i++)
                 {
-                    ItemId item = (ItemId)itemIdList[i];
+                    ItemId item = itemIdList[i];
                     if (item.LayerId > 0)
                     {
                         layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3367,7 +3367,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 hasoverride = true;
                 for (int i = 0; i < itemIdList.Count; i++)
                 {
-                    ItemId item = (ItemId)itemIdList[i];
+                    ItemId item = itemIdList[i];
                     if (item.LayerId > 0)
                     {
                         LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3402,7 +3402,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 hasoverride = true;
                 for (int i = 0; i < itemIdList.Count; i++)
                 {
-                    ItemId item = (ItemId)itemIdList[i];
+                    ItemId item = itemIdList[i];
                     if (item.LayerId > 0)
                     {
                         LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3437,7 +3437,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 hasoverride = true;
                 for (int i = 0; i < itemIdList.Count; i++)
                 {
-                    ItemId item = (ItemId)itemIdList[i];
+                    ItemId item = itemIdList[i];
                     if (item.LayerId > 0)
                     {
                         LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3466,7 +3466,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3500,7 +3500,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             for (int i = 0; i < itemIdList.Count; i++)
             {
-                ItemId item = (ItemId)itemIdList[i];
+                ItemId item = itemIdList[i];
                 if (item.LayerId > 0)
                 {
                     layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
@@ -3593,13 +3593,13 @@ namespace TeltaTro.MelsaNex.Controllers
             if (itemIdList.Count > 0)
             {
 
-                ItemId item = (ItemId)itemIdList[0];
+                ItemId item = itemIdList[0];
 
                 mapDef = LcModelOps.GetMapDefinition(_viewInfo, item.MapId.ToPointer());
 
                 for (i = 0; i < itemIdList.Count; i++)
                 {
-                    item = (ItemId)itemIdList[i];
+                    item = itemIdList[i];
 
                     if (item.LayerId == 0)  //Default Map, can't move
                         break;
@@ -3738,7 +3738,7 @@ namespace TeltaTro.MelsaNex.Controllers
                     overrideType = "Style";
 
 
-                ItemId item = (ItemId)itemIdList[0];
+                ItemId item = itemIdList[0];
 
                 LayerDefinition layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
                 if (layerDef != null)
@@ -3809,7 +3809,7 @@ namespace TeltaTro.MelsaNex.Controllers
             // The split statements run in the order given, each as a separate command.
             for (int i = 0; i < splitStatementList.Count; i++)
             {
-                InteropUtility.RunMapBasicCommand((string)(splitStatementList[i]), false, false);
+                InteropUtility.RunMapBasicCommand(splitStatementList[i], false, false);
             }
         }
         #endregion

@@ -267,7 +267,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 {
                     // When both slots hold the same object there is nothing to merge, so the merge
                     // is skipped.
-                    if ( (object)layerDef.DisplayProps.ToolSettingsList[i] != (object)toolList[iallStylesOffset + i] )
+                    if (layerDef.DisplayProps.ToolSettingsList[i] != toolList[iallStylesOffset + i])
                     {
                         layerDef.DisplayProps.ToolSettingsList[i].Merge( toolList[iallStylesOffset + i] );
                     }
@@ -288,7 +288,7 @@ namespace TeltaTro.MelsaNex.Controllers
             layerDef = GetLayerDefinitionList()[0];
             
             pLayer = InteropUtility.GetViewLayerHandle((uint)layerDef.MapId, layerDef.Id);
-            pStyle = (UIntPtr)( (TeltaTro.MelsaNex.Interop.FHandleWrapper) layerDef.DisplayProps.DefToolSettings).FHandle;
+            pStyle = layerDef.DisplayProps.DefToolSettings.FHandle;
             pStyleType = layerDef.DisplayProps.SpecifiedStyleChar;
 
             return InteropUtility.StoreMetaData(pLayer, (uint)pStyle, pStyleType);
@@ -665,7 +665,7 @@ namespace TeltaTro.MelsaNex.Controllers
             }
 
             TeltaTro.MelsaNex.Interop.ImageStylesWrapper imgStyle = imgStyleList[0];
-            TeltaTro.MelsaNex.Interop.InteropRaster.SetRasterTranslucency((UIntPtr)uiLayerHandle, imgStyle, (short)sAlpha);
+            TeltaTro.MelsaNex.Interop.InteropRaster.SetRasterTranslucency((UIntPtr)uiLayerHandle, imgStyle, sAlpha);
 
         }
         
@@ -766,7 +766,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
                 for (i = 0; i < layDefList.Count; i++ )
                 {
-                    pLineFill = (TOOL_SETTINGS*)(void*)(UIntPtr)layDefList[i].LabelProps.ToolSettings.FHandle;
+                    pLineFill = (TOOL_SETTINGS*)(void*)layDefList[i].LabelProps.ToolSettings.FHandle;
                     // A layer with a null handle is skipped and does not count as differing.
                     if (pLineFill != null)
                     {

@@ -401,7 +401,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 }
             }
 
-            return (bool)(tableUpdateInfo.OperationCompletedSuccessfully && result);
+            return tableUpdateInfo.OperationCompletedSuccessfully && result;
         }
 
         /// <summary>

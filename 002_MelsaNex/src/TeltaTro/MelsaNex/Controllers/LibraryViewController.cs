@@ -93,7 +93,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
                     // Both the post-upload step and the service result must succeed. The
                     // post-upload step is evaluated first, so it always runs.
-                    bTemp = (bool)(tableUploadInfo.LibraryViewController.AfterUploadOperation(tableUploadInfo) && tableUploadInfo.OperationCompletedSuccessfully) ? (byte)1 : (byte)0;
+                    bTemp = tableUploadInfo.LibraryViewController.AfterUploadOperation(tableUploadInfo) && tableUploadInfo.OperationCompletedSuccessfully ? (byte)1 : (byte)0;
                     tableUploadInfo.OperationCompletedSuccessfully = (bTemp != 0);
                     return (bTemp != 0) ;
                 }

@@ -79,7 +79,7 @@ namespace TeltaTro.MelsaNex.Controllers
         {
             int originalPassCount = this._passCount;
             this._multiPassStyleView = new TeltaTro.MelsaNex.Dialogs.MultiPassStyleView(this);
-            ((TeltaTro.MelsaNex.Base.WpfModalDialog) this._multiPassStyleView).ShowModalDialog(new IntPtr((void*) hParent), true);
+            _multiPassStyleView.ShowModalDialog(new IntPtr(hParent), true);
             if (this._bOK)
             {
                 int layerCount = this._layerCount;

@@ -167,7 +167,7 @@ namespace TeltaTro.MelsaNex.Controllers
             UpdateTlvViewInfo();       
             if (_TlvView != null)
             {
-                ITlvView view = _TlvView as ITlvView;
+                ITlvView view = _TlvView;
                 // Cleared first, then set again only when the service is enabled and the mode is
                 // eElaborate.
                 view.IsLibraryServiceEnabled = false;
@@ -471,7 +471,7 @@ namespace TeltaTro.MelsaNex.Controllers
                             strMapBasic = "Browse * from Selection";
                             InteropUtility.RunMapBasicCommand(strMapBasic, false, false);
                             // Assumes the list holds at least one entry at this point.
-                            TlvTableDefinition tableSelect = (TlvTableDefinition)m_TlvViewInfo.TableCollection[0];
+                            TlvTableDefinition tableSelect = m_TlvViewInfo.TableCollection[0];
                             if (tableSelect.Name != m_strSelection)
                             {
                                 m_TlvViewInfo.TableCollection.RemoveAt(0);

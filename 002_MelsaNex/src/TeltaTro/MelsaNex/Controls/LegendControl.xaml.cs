@@ -142,7 +142,7 @@ namespace TeltaTro.MelsaNex.Controls
         /// </summary>
         public IList<LegendRowVm> DisplayRows
         {
-            get { return _labelOrder == Order.LD_SORT_NUMERIC_DESCEND ? LegendRows.Reverse().ToList() : (IList<LegendRowVm>)LegendRows; }
+            get { return _labelOrder == Order.LD_SORT_NUMERIC_DESCEND ? LegendRows.Reverse().ToList() : LegendRows; }
         }
 
         private void Changed(string name)

@@ -214,9 +214,9 @@ namespace TeltaTro.MelsaNex.Controls
             }
             if (hBMP != null)
             {
-                IntPtr hbitmap = new IntPtr((void*) hBMP);
+                IntPtr hbitmap = new IntPtr(hBMP);
                 // The Bitmap is a GDI+ copy, and the handle stays owned by the caller.
-                this.m_bitmap = (Bitmap) Image.FromHbitmap(hbitmap);
+                this.m_bitmap = Image.FromHbitmap(hbitmap);
             }
             else
             {

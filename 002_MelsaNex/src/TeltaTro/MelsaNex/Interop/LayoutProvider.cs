@@ -44,9 +44,9 @@ namespace TeltaTro.MelsaNex.Interop
             item.Y = spec->y;
             item.Width = spec->width;
             item.Height = spec->height;
-            item.BorderColor = spec->pen.pattern == PatternNone ? (uint?)null : spec->pen.color;
+            item.BorderColor = spec->pen.pattern == PatternNone ? null : spec->pen.color;
             item.BorderWidth = spec->pen.penwidth;
-            item.FillColor = spec->brush.pattern == PatternNone || item.Shape == LayoutShapeKind.Line ? (uint?)null : spec->brush.forecolor;
+            item.FillColor = spec->brush.pattern == PatternNone || item.Shape == LayoutShapeKind.Line ? null : spec->brush.forecolor;
             return item;
         }
 

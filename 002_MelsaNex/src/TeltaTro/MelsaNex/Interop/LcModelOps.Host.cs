@@ -447,9 +447,9 @@ namespace TeltaTro.MelsaNex.Interop
           if (layerDef.Type == LayerType.Group)
           {
             if (layerDef.Title.Dirty)
-              layerClauses += string.Format(" GroupLayer {0} Title \"{1}\"", (object) layerDef.Id, (object) layerDef.Title.Value.Replace("\"", "\"\""));
+              layerClauses += string.Format(" GroupLayer {0} Title \"{1}\"", layerDef.Id, layerDef.Title.Value.Replace("\"", "\"\""));
             if (layerDef.Visible.Dirty)
-              layerClauses += string.Format(" GroupLayer {0} Display {1}", (object) layerDef.Id, (object) (layerDef.Visible.Value ? "On" : "Off"));
+              layerClauses += string.Format(" GroupLayer {0} Display {1}", layerDef.Id, layerDef.Visible.Value ? "On" : "Off");
           }
           else
           {
@@ -457,21 +457,21 @@ namespace TeltaTro.MelsaNex.Interop
             foreach (LayerDefinition styleOverride in layerDef.StyleOverrides)
             {
               if (styleOverride.Dirty)
-                layerClauses += string.Format(" Layer {0} Style", (object) layerDef.Id) + LcModelOps.GetMBCommandForStyleOverride(styleOverride).Replace(" Override Add ", string.Format(" Override {0} ", (object) styleOverride.Id));
+                layerClauses += string.Format(" Layer {0} Style", layerDef.Id) + LcModelOps.GetMBCommandForStyleOverride(styleOverride).Replace(" Override Add ", string.Format(" Override {0} ", styleOverride.Id));
             }
             foreach (LayerDefinition labelOverride in layerDef.LabelOverrides)
             {
               if (labelOverride.Dirty)
-                layerClauses += string.Format(" Layer {0} Label", (object) layerDef.Id) + LcModelOps.GetMBCommandForLabelOverride(labelOverride).Replace(" Override Add ", string.Format(" Override {0} ", (object) labelOverride.Id));
+                layerClauses += string.Format(" Layer {0} Label", layerDef.Id) + LcModelOps.GetMBCommandForLabelOverride(labelOverride).Replace(" Override Add ", string.Format(" Override {0} ", labelOverride.Id));
             }
           }
           layerDef.DeleteFriendlyName = false;
           layerDef.PreviewCanceled = false;
         }
         if (layerClauses.Length > 0)
-          InteropUtility.RunMapBasicCommand(string.Format(" Set Map Window {0}", (object) InteropUtility.MapBasicWindowIDFromWindow(win)) + layerClauses, false, false);
+          InteropUtility.RunMapBasicCommand(string.Format(" Set Map Window {0}", InteropUtility.MapBasicWindowIDFromWindow(win)) + layerClauses, false, false);
         if (hasAlpha)
-          InteropUtility.RunMapBasicCommand(string.Format(" Set Window {0} Enhanced On ", (object) InteropUtility.MapBasicWindowIDFromWindow(win)), false, false);
+          InteropUtility.RunMapBasicCommand(string.Format(" Set Window {0} Enhanced On ", InteropUtility.MapBasicWindowIDFromWindow(win)), false, false);
       }
     }
 
@@ -501,7 +501,7 @@ namespace TeltaTro.MelsaNex.Interop
           clauses += " Display Graphic";
       }
       if (bSendAll || displayProps.DisplayZoomRange.Dirty || displayProps.DisplayMinZoom.Dirty || displayProps.DisplayMaxZoom.Dirty || displayProps.ZoomUnit.Dirty)
-        clauses += string.Format(" Zoom ({0}, {1}) Units \"{2}\" {3}", (object) InteropUtility.DoubleToMBString(displayProps.DisplayMinZoom.Value, true), (object) InteropUtility.DoubleToMBString(displayProps.DisplayMaxZoom.Value, true), (object) displayProps.ZoomUnit.Value, (object) (displayProps.DisplayZoomRange.Value ? "On" : "Off"));
+        clauses += string.Format(" Zoom ({0}, {1}) Units \"{2}\" {3}", InteropUtility.DoubleToMBString(displayProps.DisplayMinZoom.Value, true), InteropUtility.DoubleToMBString(displayProps.DisplayMaxZoom.Value, true), displayProps.ZoomUnit.Value, displayProps.DisplayZoomRange.Value ? "On" : "Off");
       if (bSendAll || displayProps.ShowLineDirection.Dirty)
         clauses += " Arrows " + (displayProps.ShowLineDirection.Value ? "On" : "Off");
       if (bSendAll || displayProps.ShowCentroids.Dirty)
@@ -510,7 +510,7 @@ namespace TeltaTro.MelsaNex.Interop
         clauses += " Nodes " + (displayProps.ShowNodes.Value ? "On" : "Off");
       if (bSendAll || displayProps.TranslucencyFactor.Dirty)
       {
-        clauses += string.Format(" Alpha {0}", (object) displayProps.TranslucencyFactor.Value);
+        clauses += string.Format(" Alpha {0}", displayProps.TranslucencyFactor.Value);
         hasAlpha |= displayProps.TranslucencyFactor.Value < 255;
       }
       if (displayProps.RasterStyles.FHandle != UIntPtr.Zero && (bSendAll || displayProps.RasterStyles.Dirty))
@@ -524,7 +524,7 @@ namespace TeltaTro.MelsaNex.Interop
         else if (labelProps.Visibility_Mode.Value == 2)
           labelClauses += " Visibility Off";
         else
-          labelClauses += string.Format(" Visibility Zoom ({0}, {1}) Units \"{2}\"", (object) InteropUtility.DoubleToMBString(labelProps.LabelMinZoom.Value, true), (object) InteropUtility.DoubleToMBString(labelProps.LabelMaxZoom.Value, true), (object) labelProps.ZoomUnit.Value);
+          labelClauses += string.Format(" Visibility Zoom ({0}, {1}) Units \"{2}\"", InteropUtility.DoubleToMBString(labelProps.LabelMinZoom.Value, true), InteropUtility.DoubleToMBString(labelProps.LabelMaxZoom.Value, true), labelProps.ZoomUnit.Value);
       }
       if (labelProps.ToolSettings.FHandle != UIntPtr.Zero && (bSendAll || labelProps.ToolSettings.Dirty))
         labelClauses += LcModelOps.GetFontClause(labelProps.ToolSettings);
@@ -539,7 +539,7 @@ namespace TeltaTro.MelsaNex.Interop
       }
       if (clauses.Length == 0)
         return "";
-      return layerId != -1 ? string.Format(" Layer {0}", (object) layerId) + clauses : clauses;
+      return layerId != -1 ? string.Format(" Layer {0}", layerId) + clauses : clauses;
     }
 
     /// <summary>
@@ -555,10 +555,10 @@ namespace TeltaTro.MelsaNex.Interop
         if (pTools == null)
           continue;
         string separator = line.Length > 0 ? "," : "";
-        line += separator + string.Format(" ({0},{1},{2})", (object) pTools->Pen.penwidth, (object) pTools->Pen.pattern, (object) pTools->Pen.color);
-        pen += separator + string.Format(" ({0},{1},{2})", (object) pTools->Border.penwidth, (object) pTools->Border.pattern, (object) pTools->Border.color);
-        brush += separator + string.Format(" ({0},{1},{2})", (object) pTools->Brush.pattern, (object) pTools->Brush.forecolor, (object) pTools->Brush.backcolor);
-        symbol += separator + string.Format(" ({0},{1},{2})", (object) pTools->Symbol.code, (object) pTools->Symbol.color, (object) pTools->Symbol.size);
+        line += separator + string.Format(" ({0},{1},{2})", pTools->Pen.penwidth, pTools->Pen.pattern, pTools->Pen.color);
+        pen += separator + string.Format(" ({0},{1},{2})", pTools->Border.penwidth, pTools->Border.pattern, pTools->Border.color);
+        brush += separator + string.Format(" ({0},{1},{2})", pTools->Brush.pattern, pTools->Brush.forecolor, pTools->Brush.backcolor);
+        symbol += separator + string.Format(" ({0},{1},{2})", pTools->Symbol.code, pTools->Symbol.color, pTools->Symbol.size);
       }
       return (bDisplayGlobal ? " Display Global" : "") + " Global Line" + line + " Global Pen" + pen + " Global Brush" + brush + " Global Symbol" + symbol;
     }
@@ -570,7 +570,7 @@ namespace TeltaTro.MelsaNex.Interop
     public static string GetMBCommandForLabelOverride(LayerDefinition ld, double minZoom, double maxZoom)
     {
       string mbString = " Override Add ";
-      mbString += string.Format(" Zoom ({0},{1}) Units \"{2}\" ", (object) InteropUtility.DoubleToMBString(minZoom, true), (object) InteropUtility.DoubleToMBString(maxZoom, true), (object) ld.LabelProps.ZoomUnit.Value);
+      mbString += string.Format(" Zoom ({0},{1}) Units \"{2}\" ", InteropUtility.DoubleToMBString(minZoom, true), InteropUtility.DoubleToMBString(maxZoom, true), ld.LabelProps.ZoomUnit.Value);
       mbString += " Enable ";
       mbString = !ld.Visible.Value ? mbString + "Off " : mbString + "On ";
       if (ld.LabelProps.IsSetFont.Value && ld.LabelProps.ToolSettings.FHandle != UIntPtr.Zero)
@@ -581,7 +581,7 @@ namespace TeltaTro.MelsaNex.Interop
     private static unsafe string GetFontClause(ToolSettingsWrapper toolSettings)
     {
       XFONT* pFont = &((TOOL_SETTINGS*) toolSettings.FHandle.ToPointer())->__FONT;
-      return string.Format(" Font (\"{0}\",{1},{2},{3})", (object) new string(pFont->szFontName), (object) pFont->b1s.bits, (object) pFont->itsPointsHigh, (object) pFont->col);
+      return string.Format(" Font (\"{0}\",{1},{2},{3})", new string(pFont->szFontName), pFont->b1s.bits, pFont->itsPointsHigh, pFont->col);
     }
 
     #endregion

@@ -43,7 +43,7 @@ namespace TeltaTro.MelsaNex.Interop
 
     public static void ActivateWindow(int win)
     {
-      InteropUtility.RunMapBasicCommand(string.Format("Set Window {0} Front", (object) InteropUtility.MapBasicWindowIDFromWindow(win)), false, false);
+      InteropUtility.RunMapBasicCommand(string.Format("Set Window {0} Front", InteropUtility.MapBasicWindowIDFromWindow(win)), false, false);
     }
 
     /// <summary>
@@ -53,9 +53,9 @@ namespace TeltaTro.MelsaNex.Interop
     public static void SetWindowTitle(int winID, string s)
     {
       if (s != null && s.Length != 0)
-        InteropUtility.RunMapBasicCommand(string.Format("Set Window {0} Title \"{1}\" ", (object) InteropUtility.MapBasicWindowIDFromWindow(winID), (object) s.Replace("\"", "\"\"")), false, false);
+        InteropUtility.RunMapBasicCommand(string.Format("Set Window {0} Title \"{1}\" ", InteropUtility.MapBasicWindowIDFromWindow(winID), s.Replace("\"", "\"\"")), false, false);
       else
-        InteropUtility.RunMapBasicCommand(string.Format("Set Window {0} Title \" \" ", (object) InteropUtility.MapBasicWindowIDFromWindow(winID), (object) s), false, false);
+        InteropUtility.RunMapBasicCommand(string.Format("Set Window {0} Title \" \" ", InteropUtility.MapBasicWindowIDFromWindow(winID), s), false, false);
     }
 
     /// <summary>
@@ -63,7 +63,7 @@ namespace TeltaTro.MelsaNex.Interop
     /// </summary>
     public static string GetSelectableLabelsCommand(int winID, [MarshalAs(UnmanagedType.U1)] bool b)
     {
-      return string.Format("Set Map Window {0} Label Selection {1} ", (object) InteropUtility.MapBasicWindowIDFromWindow(winID), (object) (b ? "On" : "Off"));
+      return string.Format("Set Map Window {0} Label Selection {1} ", InteropUtility.MapBasicWindowIDFromWindow(winID), b ? "On" : "Off");
     }
 
     public static void ShowMapOptions()
@@ -73,7 +73,7 @@ namespace TeltaTro.MelsaNex.Interop
 
     public static void RunMenuCommand(int menuID)
     {
-      InteropUtility.RunMapBasicCommand(string.Format("Run Menu Command {0} ", (object) menuID), false, false);
+      InteropUtility.RunMapBasicCommand(string.Format("Run Menu Command {0} ", menuID), false, false);
     }
 
     public static void AddMapDefinition(LcViewInfo viewInfo, int win)
@@ -89,7 +89,7 @@ namespace TeltaTro.MelsaNex.Interop
       string resString = InteropUtility.GetResString(3287);
       if (resString == null)
         resString = "";
-      InteropUtility.RunMapBasicCommand(string.Format(" Add Map Window {0} GroupLayer(\"{1}\") DestGroupLayer {2} ", (object) InteropUtility.MapBasicWindowIDFromWindow(win), (object) resString, (object) destGroup), false, false);
+      InteropUtility.RunMapBasicCommand(string.Format(" Add Map Window {0} GroupLayer(\"{1}\") DestGroupLayer {2} ", InteropUtility.MapBasicWindowIDFromWindow(win), resString, destGroup), false, false);
     }
 
     /// <summary>
@@ -254,7 +254,7 @@ namespace TeltaTro.MelsaNex.Interop
           if (str != null)
             str += ", ";
           else
-            str = string.Format(" Add Map Window {0} {1}Layer ", (object) InteropUtility.MapBasicWindowIDFromWindow((int) mapDef.Id.ToPointer()), (object) autoClause);
+            str = string.Format(" Add Map Window {0} {1}Layer ", InteropUtility.MapBasicWindowIDFromWindow((int)mapDef.Id.ToPointer()), autoClause);
           str += newLayer.Name;
           ++newLayerId;
           for (int otherIndex = 1; otherIndex < layers.Count; ++otherIndex)
@@ -267,7 +267,7 @@ namespace TeltaTro.MelsaNex.Interop
         }
       }
       if (str != null && destinationGroup > 0)
-        str += string.Format(" DestGroupLayer {0} ", (object) destinationGroup);
+        str += string.Format(" DestGroupLayer {0} ", destinationGroup);
       return str;
     }
 
@@ -278,7 +278,7 @@ namespace TeltaTro.MelsaNex.Interop
     /// </summary>
     public static unsafe string GetMBForReorder(MapDefinition mapDef)
     {
-      string str = string.Format(" Set Map Window {0} Order ", (object) InteropUtility.MapBasicWindowIDFromWindow((int) mapDef.Id.ToPointer()));
+      string str = string.Format(" Set Map Window {0} Order ", InteropUtility.MapBasicWindowIDFromWindow((int)mapDef.Id.ToPointer()));
       bool addComma = false;
       PropertyCollection<LayerDefinition> layers = mapDef.Layers;
       int index = 1;
@@ -289,7 +289,7 @@ namespace TeltaTro.MelsaNex.Interop
           LayerDefinition layerDefinition = layers[index];
           if (addComma)
             str += ", ";
-          str = str + (object) layerDefinition.Id;
+          str = str + layerDefinition.Id;
           addComma = true;
           ++index;
         }
@@ -319,29 +319,29 @@ namespace TeltaTro.MelsaNex.Interop
           {
             if (!orderStarted)
             {
-              str = str + string.Format(" Set Map Window {0} Order", (object) InteropUtility.MapBasicWindowIDFromWindow(mapId));
+              str = str + string.Format(" Set Map Window {0} Order", InteropUtility.MapBasicWindowIDFromWindow(mapId));
               orderStarted = true;
             }
             if (itemId.IsGroup)
             {
               if (inGroupList)
               {
-                str = str + ", " + (object) itemId.GroupId;
+                str = str + ", " + itemId.GroupId;
               }
               else
               {
-                str = str + " GroupLayers " + (object) itemId.GroupId;
+                str = str + " GroupLayers " + itemId.GroupId;
                 inGroupList = true;
                 inLayerList = false;
               }
             }
             else if (inLayerList)
             {
-              str = str + ", " + (object) itemId.LayerId;
+              str = str + ", " + itemId.LayerId;
             }
             else
             {
-              str = str + " Layers " + (object) itemId.LayerId;
+              str = str + " Layers " + itemId.LayerId;
               inGroupList = false;
               inLayerList = true;
             }
@@ -349,11 +349,11 @@ namespace TeltaTro.MelsaNex.Interop
         }
         if (orderStarted)
         {
-          str = str + " DestGroupLayer " + (object) destinationGroup;
+          str = str + " DestGroupLayer " + destinationGroup;
           // Position is emitted only above 1, the value GetPositionInGroup yields for the first
           // slot or when nothing is found.
           if (position > 1)
-            str = str + " Position " + (object) position + " ";
+            str = str + " Position " + position + " ";
         }
       }
       return str;
@@ -402,46 +402,46 @@ namespace TeltaTro.MelsaNex.Interop
                 }
                 else
                 {
-                  str = str + string.Format(" Add Map Window {0} Layer ", (object) InteropUtility.MapBasicWindowIDFromWindow(targetWin));
-                  layerPropCommand = string.Format(" Set Map Window {0} ", (object) InteropUtility.MapBasicWindowIDFromWindow(targetWin));
+                  str = str + string.Format(" Add Map Window {0} Layer ", InteropUtility.MapBasicWindowIDFromWindow(targetWin));
+                  layerPropCommand = string.Format(" Set Map Window {0} ", InteropUtility.MapBasicWindowIDFromWindow(targetWin));
                   hotlinksMetaData = new List<LcHotlinksMetaDataStruct>();
                   usingCopyLayerCommand = true;
                 }
                 str = str + layerTableDef.Name;
                 bool hasAlpha = false;
                 if (layerDefinition.FriendlyName.Value != "")
-                  layerPropCommand += string.Format(" Layer {0} FriendlyName \"{1}\" ", (object) layerDefinition.Id, (object) layerDefinition.FriendlyName.Value.Replace("\"", "\"\""));
+                  layerPropCommand += string.Format(" Layer {0} FriendlyName \"{1}\" ", layerDefinition.Id, layerDefinition.FriendlyName.Value.Replace("\"", "\"\""));
                 else
-                  layerPropCommand += string.Format(" Layer {0} ", (object) layerDefinition.Id);
+                  layerPropCommand += string.Format(" Layer {0} ", layerDefinition.Id);
                 layerPropCommand += LcModelOps.GetMBForDispSettings(layerDefinition, targetWin, -1, ref hasAlpha, hotlinksMetaData, true);
                 if (layerDef.LabelOverrides != null)
                 {
                   for (int overrideIndex = 0; overrideIndex < layerDef.LabelOverrides.Count; ++overrideIndex)
-                    layerPropCommand += " Label Override Add Using Window " + InteropUtility.MapBasicWindowIDFromWindow((int) layerDef.MapId.ToPointer()) + " Layer " + (object) layerDef.Id + " Override " + (object) (overrideIndex + 1) + " ";
+                    layerPropCommand += " Label Override Add Using Window " + InteropUtility.MapBasicWindowIDFromWindow((int) layerDef.MapId.ToPointer()) + " Layer " + layerDef.Id + " Override " + (overrideIndex + 1) + " ";
                 }
                 if (layerDef.StyleOverrides != null)
                 {
                   for (int overrideIndex = 0; overrideIndex < layerDef.StyleOverrides.Count; ++overrideIndex)
-                    layerPropCommand += " Style Override Add Using Window " + InteropUtility.MapBasicWindowIDFromWindow((int) layerDef.MapId.ToPointer()) + " Layer " + (object) layerDef.Id + " Override " + (object) (overrideIndex + 1) + " ";
+                    layerPropCommand += " Style Override Add Using Window " + InteropUtility.MapBasicWindowIDFromWindow((int) layerDef.MapId.ToPointer()) + " Layer " + layerDef.Id + " Override " + (overrideIndex + 1) + " ";
                 }
                 bOverrideShade = hasAlpha | bOverrideShade;
                 ++insertionIndex;
                 if (layerTableDef.HasDefaultTheme && InteropUtility.GetAutoDefaultThemePreference())
-                  lpostfix += string.Format(" Shade Window {0} {1} With Metadata", (object) InteropUtility.MapBasicWindowIDFromWindow(targetWin), (object) layerTableDef.Name);
+                  lpostfix += string.Format(" Shade Window {0} {1} With Metadata", InteropUtility.MapBasicWindowIDFromWindow(targetWin), layerTableDef.Name);
               }
             }
           }
         }
         if (usingCopyLayerCommand)
         {
-          str = str + " DestGroupLayer " + (object) destinationGroup;
+          str = str + " DestGroupLayer " + destinationGroup;
           if (position > 1)
-            str = str + " Position " + (object) position + " ";
+            str = str + " Position " + position + " ";
           str += layerPropCommand;
           if (lpostfix != null)
             str += lpostfix;
           if (bOverrideShade)
-            str += string.Format(" Set Window {0} Enhanced On ", (object) InteropUtility.MapBasicWindowIDFromWindow((int) targetMapId.ToPointer()));
+            str += string.Format(" Set Window {0} Enhanced On ", InteropUtility.MapBasicWindowIDFromWindow((int)targetMapId.ToPointer()));
         }
       }
       return str;
@@ -503,12 +503,12 @@ namespace TeltaTro.MelsaNex.Interop
           {
             if (!commandStarted)
             {
-              str = str + string.Format(" Set Map Window {0} ", (object) InteropUtility.MapBasicWindowIDFromWindow(mapId));
+              str = str + string.Format(" Set Map Window {0} ", InteropUtility.MapBasicWindowIDFromWindow(mapId));
               commandStarted = true;
             }
             // Example result: " Set Map Window 5 Layer 2 Style Override Remove 3 Layer 2 Style
             // Override Remove 1 ".
-            str = itemId.IsLabelOverride ? str + string.Format("Layer {0} Label Override Remove {1} ", (object) itemId.LayerId, (object) itemId.OverrideId) : str + string.Format("Layer {0} Style Override Remove {1} ", (object) itemId.LayerId, (object) itemId.OverrideId);
+            str = itemId.IsLabelOverride ? str + string.Format("Layer {0} Label Override Remove {1} ", itemId.LayerId, itemId.OverrideId) : str + string.Format("Layer {0} Style Override Remove {1} ", itemId.LayerId, itemId.OverrideId);
           }
         }
         commandStarted = false;
@@ -523,7 +523,7 @@ namespace TeltaTro.MelsaNex.Interop
             }
             else
             {
-              str = str + string.Format(" Remove Map Window {0} Layer ", (object) InteropUtility.MapBasicWindowIDFromWindow(mapId));
+              str = str + string.Format(" Remove Map Window {0} Layer ", InteropUtility.MapBasicWindowIDFromWindow(mapId));
               commandStarted = true;
             }
             str += itemId.LayerId;
@@ -546,7 +546,7 @@ namespace TeltaTro.MelsaNex.Interop
             }
             else
             {
-              str = str + string.Format(" Remove Map Window {0} GroupLayer ", (object) InteropUtility.MapBasicWindowIDFromWindow(mapId));
+              str = str + string.Format(" Remove Map Window {0} GroupLayer ", InteropUtility.MapBasicWindowIDFromWindow(mapId));
               groupCommandStarted = true;
             }
             str += itemId.GroupId;
@@ -611,7 +611,7 @@ namespace TeltaTro.MelsaNex.Interop
     {
       ImageStyles* imageStylesPtr = (ImageStyles*) (void*) imgStyle.FHandle;
       // transColor is written as an unsigned number.
-      return string.Format(" contrast {0} brightness {1} alpha {2} transparency {3} color {4} grayscale {5}", (object) imageStylesPtr->contrast, (object) imageStylesPtr->brightness, (object) imageStylesPtr->alpha, (object) (imageStylesPtr->fTransparent != 0 ? "on" : "off"), (object) (uint) imageStylesPtr->transColor, (object) (imageStylesPtr->fGrayscale != 0 ? "on" : "off"));
+      return string.Format(" contrast {0} brightness {1} alpha {2} transparency {3} color {4} grayscale {5}", imageStylesPtr->contrast, imageStylesPtr->brightness, imageStylesPtr->alpha, imageStylesPtr->fTransparent != 0 ? "on" : "off", imageStylesPtr->transColor, imageStylesPtr->fGrayscale != 0 ? "on" : "off");
     }
 
     public static LayerDefinition CreateLayerDefinition(string tableAlias, string friendlyName, int destWin)
@@ -629,26 +629,26 @@ namespace TeltaTro.MelsaNex.Interop
     {
       string str = "";
       string mbString = str + " Override Add ";
-      mbString += string.Format(" Zoom ({0},{1}) Units \"{2}\" ", (object) InteropUtility.DoubleToMBString(minZoom, true), (object) InteropUtility.DoubleToMBString(maxZoom, true), (object) ld.DisplayProps.ZoomUnit.Value);
+      mbString += string.Format(" Zoom ({0},{1}) Units \"{2}\" ", InteropUtility.DoubleToMBString(minZoom, true), InteropUtility.DoubleToMBString(maxZoom, true), ld.DisplayProps.ZoomUnit.Value);
       mbString += " Enable ";
       mbString = !ld.Visible.Value ? mbString + "Off " : mbString + "On ";
       if (ld.DisplayProps.IsSetShowCentroids.Value)
       {
         string onOff = ld.DisplayProps.ShowCentroids.Value ? "On" : "Off";
-        mbString += string.Format(" Centroids {0}", (object) onOff);
+        mbString += string.Format(" Centroids {0}", onOff);
       }
       if (ld.DisplayProps.IsSetShowNodes.Value)
       {
         string onOff = ld.DisplayProps.ShowNodes.Value ? "On" : "Off";
-        mbString += string.Format(" Nodes {0}", (object) onOff);
+        mbString += string.Format(" Nodes {0}", onOff);
       }
       if (ld.DisplayProps.IsSetShowLineDirection.Value)
       {
         string onOff = ld.DisplayProps.ShowLineDirection.Value ? "On" : "Off";
-        mbString += string.Format(" Arrows {0}", (object) onOff);
+        mbString += string.Format(" Arrows {0}", onOff);
       }
       if (ld.DisplayProps.IsSetAlpha.Value)
-        mbString += string.Format(" Alpha {0}", (object) ld.DisplayProps.TranslucencyFactor.Value);
+        mbString += string.Format(" Alpha {0}", ld.DisplayProps.TranslucencyFactor.Value);
       if (ld.DisplayProps.IsSetStyleOverride.Value)
         mbString += LcModelOps.GetMultipleStyleOverrideClauses(ld.DisplayProps, false);
       return mbString;
@@ -736,10 +736,10 @@ namespace TeltaTro.MelsaNex.Interop
       }
       if (lblPropsInfo.AutoSizes.Dirty)
       {
-        options = options + " AutoSizes " + (lblPropsInfo.AutoSizes.Value == 0 ? (object) "Default" : (object) lblPropsInfo.AutoSizes.Value) + " ";
+        options = options + " AutoSizes " + (lblPropsInfo.AutoSizes.Value == 0 ? "Default" : lblPropsInfo.AutoSizes.Value) + " ";
       }
       if (lblPropsInfo.AutoSizeStep.Dirty)
-        options = options + " AutoSizeStep " + (object) lblPropsInfo.AutoSizeStep.Value + " ";
+        options = options + " AutoSizeStep " + lblPropsInfo.AutoSizeStep.Value + " ";
       if (lblPropsInfo.SuppressIfNoFit.Dirty)
       {
         string onOff = lblPropsInfo.SuppressIfNoFit.Value ? "On " : "Off ";
@@ -757,7 +757,7 @@ namespace TeltaTro.MelsaNex.Interop
     {
       string str = "";
       if (ld.FriendlyName.Value.Length > 0)
-        str = string.Format(" FriendlyName \"{0}\"", (object) ld.FriendlyName.Value.Replace("\"", "\"\""));
+        str = string.Format(" FriendlyName \"{0}\"", ld.FriendlyName.Value.Replace("\"", "\"\""));
       return str;
     }
 
@@ -797,7 +797,7 @@ namespace TeltaTro.MelsaNex.Interop
     /// </summary>
     public static string GetMBForUngroup(int mapId, int groupId, [MarshalAs(UnmanagedType.U1)] bool bUngroupAll)
     {
-      string str = string.Format(" Set Map Window {0} GroupLayer {1} Ungroup ", (object) InteropUtility.MapBasicWindowIDFromWindow(mapId), (object) groupId);
+      string str = string.Format(" Set Map Window {0} GroupLayer {1} Ungroup ", InteropUtility.MapBasicWindowIDFromWindow(mapId), groupId);
       if (bUngroupAll)
         str += "All ";
       return str;
@@ -1275,7 +1275,7 @@ namespace TeltaTro.MelsaNex.Interop
       string format = "Set Map Window {0} Redraw ";
       string str = !bFreezeMap ? format + "On" : format + "Suspended";
       for (int index = 0; index < viewInfo.Maps.Count; ++index)
-        InteropUtility.RunMapBasicCommand(string.Format(str, (object) InteropUtility.MapBasicWindowIDFromWindow((int) viewInfo.Maps[index].Id.ToPointer())), false, false);
+        InteropUtility.RunMapBasicCommand(string.Format(str, InteropUtility.MapBasicWindowIDFromWindow((int)viewInfo.Maps[index].Id.ToPointer())), false, false);
     }
 
     /// <summary>
@@ -1328,7 +1328,7 @@ namespace TeltaTro.MelsaNex.Interop
         }
         double midZoom = (maxZoom - minZoom) * 0.5 + minZoom;
         string command = "Set Map Window";
-        command = command + string.Format(" {0} Layer {1} {2} ", (object) InteropUtility.MapBasicWindowIDFromWindow((int) item.MapId.ToPointer()), (object) item.LayerId, (object) overrideKind);
+        command = command + string.Format(" {0} Layer {1} {2} ", InteropUtility.MapBasicWindowIDFromWindow((int)item.MapId.ToPointer()), item.LayerId, overrideKind);
         if (carryProperties)
         {
           command = overrideDefinition.Type != LayerType.StyleOverride ? command + LcModelOps.GetMBCommandForLabelOverride(overrideDefinition, minZoom, midZoom) : command + LcModelOps.GetMBCommandForStyleOverride(overrideDefinition, minZoom, midZoom);
@@ -1337,7 +1337,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
           string minZoomString = InteropUtility.DoubleToMBString(minZoom, true);
           string midZoomString = InteropUtility.DoubleToMBString(midZoom, true);
-          command = command + string.Format(" Override Add Zoom({0}, {1}) Units \"{2}\"", (object) minZoomString, (object) midZoomString, (object) zoomUnit);
+          command = command + string.Format(" Override Add Zoom({0}, {1}) Units \"{2}\"", minZoomString, midZoomString, zoomUnit);
         }
         list.Add(command);
       }
@@ -1356,11 +1356,11 @@ namespace TeltaTro.MelsaNex.Interop
       {
         ItemId itemId = itemIdList[index];
         if (itemId.IsLabelOverride)
-          labelOverrides = labelOverrides + " Label Override Add Using Window " + InteropUtility.MapBasicWindowIDFromWindow((int) itemId.MapId.ToPointer()) + " Layer " + (object) itemId.LayerId + " Override " + (object) itemId.OverrideId + " ";
+          labelOverrides = labelOverrides + " Label Override Add Using Window " + InteropUtility.MapBasicWindowIDFromWindow((int) itemId.MapId.ToPointer()) + " Layer " + itemId.LayerId + " Override " + itemId.OverrideId + " ";
         else if (itemId.IsOverride)
-          styleOverrides = styleOverrides + " Style Override Add Using Window " + InteropUtility.MapBasicWindowIDFromWindow((int) itemId.MapId.ToPointer()) + " Layer " + (object) itemId.LayerId + " Override " + (object) itemId.OverrideId + " ";
+          styleOverrides = styleOverrides + " Style Override Add Using Window " + InteropUtility.MapBasicWindowIDFromWindow((int) itemId.MapId.ToPointer()) + " Layer " + itemId.LayerId + " Override " + itemId.OverrideId + " ";
       }
-      return " Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(mapId) + " Layer " + (object) layerId + labelOverrides + styleOverrides;
+      return " Set Map Window " + InteropUtility.MapBasicWindowIDFromWindow(mapId) + " Layer " + layerId + labelOverrides + styleOverrides;
     }
 
     public static unsafe void RefreshStyleSamplesForLayers(LayerDefinitionList layerDefList, [MarshalAs(UnmanagedType.U1)] bool bSkipObjectFetch)
@@ -1436,21 +1436,21 @@ namespace TeltaTro.MelsaNex.Interop
         System.IDisposable regionSample = displayProps.RegionAndLabelSample;
         if (regionSample != null)
           regionSample.Dispose();
-        displayProps.RegionAndLabelSample = (Bitmap) null;
+        displayProps.RegionAndLabelSample = null;
       }
       if (displayProps.LineAndLabelSample != null)
       {
         System.IDisposable lineSample = displayProps.LineAndLabelSample;
         if (lineSample != null)
           lineSample.Dispose();
-        displayProps.LineAndLabelSample = (Bitmap) null;
+        displayProps.LineAndLabelSample = null;
       }
       if (displayProps.SymbolAndLabelSample == null)
         return;
       System.IDisposable symbolSample = displayProps.SymbolAndLabelSample;
       if (symbolSample != null)
         symbolSample.Dispose();
-      displayProps.SymbolAndLabelSample = (Bitmap) null;
+      displayProps.SymbolAndLabelSample = null;
     }
 
     private static List<uint> GetToolSettingHandles(LcDisplayPropsInfo displayProps)
@@ -1529,8 +1529,8 @@ namespace TeltaTro.MelsaNex.Interop
       if (layerDef.ThemeDefinition == null)
         return;
       // Bits 11 and 12 of StatisticsComputed carry the modified and legend-modified states.
-      layerDef.ThemeDefinition.IsModified.Value = Convert.ToBoolean((uint) (pViewLayer->StatisticsComputed >> 11 & 1));
-      layerDef.ThemeDefinition.IsLegendModified.Value = Convert.ToBoolean((uint) (pViewLayer->StatisticsComputed >> 12 & 1));
+      layerDef.ThemeDefinition.IsModified.Value = Convert.ToBoolean(pViewLayer->StatisticsComputed >> 11 & 1);
+      layerDef.ThemeDefinition.IsLegendModified.Value = Convert.ToBoolean(pViewLayer->StatisticsComputed >> 12 & 1);
     }
 
     private static LayerDefinition GetStyleOverrideDefinition(LayerDefinition layerDef, int id)
@@ -1568,7 +1568,7 @@ namespace TeltaTro.MelsaNex.Interop
       uint tableDef = (uint) pViewLayer->TableDef;
       if (tableDef != 0U)
       {
-        uint labelDef = (uint) pViewLayer->LabelDef;
+        uint labelDef = pViewLayer->LabelDef;
         if (labelDef != 0U)
         {
           UNIT_INFO* unitInfo = (UNIT_INFO*) (labelDef + 1056U);

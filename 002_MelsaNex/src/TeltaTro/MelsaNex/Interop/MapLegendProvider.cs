@@ -238,7 +238,7 @@ namespace TeltaTro.MelsaNex.Interop
                         legendDocPtr = (LEGEND_DESIGNER_DOC*) hLegendDoc;
                         // The document's default-smoothing flag at offset 0x34 counts as on only
                         // when it equals exactly 1.
-                        bDefaultSmoothing = *((short*) ((byte*) legendDocPtr + 0x34)) == ((short) 1);
+                        bDefaultSmoothing = *((short*) ((byte*) legendDocPtr + 0x34)) == 1;
                         if (this._bDefaultSmoothing != bDefaultSmoothing)
                         {
                             this._bDefaultSmoothing = bDefaultSmoothing;
@@ -503,7 +503,7 @@ namespace TeltaTro.MelsaNex.Interop
                 // Style bit 0 is underline and bit 1 is italic; other style bits are ignored.
                 bUnderline = (((byte) styleFlags) & 1) != 0;
                 bItalics = ((styleFlags >> 1) & 1) != 0;
-                legend.SetTitleFont(fontName, (double) *((short*) ((byte*) pFont + 42)), bItalics, bUnderline, fontColor);
+                legend.SetTitleFont(fontName, *((short*)((byte*)pFont + 42)), bItalics, bUnderline, fontColor);
                 result = true;
             }
             return result;
@@ -573,7 +573,7 @@ namespace TeltaTro.MelsaNex.Interop
                 styleFlags = (uint) *((int*) pFont);
                 bUnderline = (((byte) styleFlags) & 1) != 0;
                 bItalics = ((styleFlags >> 1) & 1) != 0;
-                legend.SetSubtitleFont(fontName, (double) *((short*) ((byte*) pFont + 42)), bItalics, bUnderline, fontColor);
+                legend.SetSubtitleFont(fontName, *((short*)((byte*)pFont + 42)), bItalics, bUnderline, fontColor);
                 result = true;
             }
             return result;
@@ -631,7 +631,7 @@ namespace TeltaTro.MelsaNex.Interop
                 styleFlags = (uint) *((int*) pFont);
                 bUnderline = (((byte) styleFlags) & 1) != 0;
                 bItalics = ((styleFlags >> 1) & 1) != 0;
-                legend.SetRowsFont(fontName, (double) *((short*) ((byte*) pFont + 42)), bItalics, bUnderline, fontColor);
+                legend.SetRowsFont(fontName, *((short*)((byte*)pFont + 42)), bItalics, bUnderline, fontColor);
                 result = true;
             }
             // Sample sizes are recomputed from the row font on every call, after the font is
@@ -714,7 +714,7 @@ namespace TeltaTro.MelsaNex.Interop
                 bUnderline = (((byte) styleFlags) & 1) != 0;
                 bItalics = ((styleFlags >> 1) & 1) != 0;
                 // Text frames take their font through the frame's title font setter.
-                legend.SetTitleFont(fontName, (double) *((short*) ((byte*) pFont + 42)), bItalics, bUnderline, fontColor);
+                legend.SetTitleFont(fontName, *((short*)((byte*)pFont + 42)), bItalics, bUnderline, fontColor);
                 result = true;
             }
             return result;
@@ -855,8 +855,8 @@ namespace TeltaTro.MelsaNex.Interop
             // Aspect ratio is the document's height field (offset 28) divided by its width field
             // (offset 24); for example, 20 over 40 gives 0.5. A zero width gives infinity or NaN
             // rather than 0, which the zero check below does not catch.
-            this._regionAspectRatio = ((double) *((int*) ((byte*) hLegendDoc + 28))) / ((double) *((int*) ((byte*) hLegendDoc + 24)));
-            this._bDefaultSmoothing = *((short*) ((byte*) hLegendDoc + 0x34)) == ((short) 1);
+            this._regionAspectRatio = *((int*)((byte*)hLegendDoc + 28)) / ((double) *((int*) ((byte*) hLegendDoc + 24)));
+            this._bDefaultSmoothing = *((short*) ((byte*) hLegendDoc + 0x34)) == 1;
             if (this._regionAspectRatio == 0.0)
             {
                 Module1.SetError(4, 0x5ab, null, null);
@@ -1004,7 +1004,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// </summary>
         private unsafe void GetEnhancedRenderingInfo(LegendInfo pLegendInfo, ENHANCED_RENDERING_INFO* pEnhancedRenderingInfo)
         {
-            *((short*) pEnhancedRenderingInfo) = (short) (pLegendInfo.bEnhancedRendering ? ((byte) 1) : ((byte) 0));
+            *((short*) pEnhancedRenderingInfo) = pLegendInfo.bEnhancedRendering ? ((byte)1) : ((byte)0);
             *((int*) ((byte*) pEnhancedRenderingInfo + 4)) = pLegendInfo.nTextSmoothing;
             *((int*) ((byte*) pEnhancedRenderingInfo + 8)) = pLegendInfo.nImageSmoothing;
             *((int*) ((byte*) pEnhancedRenderingInfo + 12)) = pLegendInfo.nVectorSmoothing;

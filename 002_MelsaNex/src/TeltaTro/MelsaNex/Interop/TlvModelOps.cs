@@ -74,14 +74,14 @@ namespace TeltaTro.MelsaNex.Interop
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool IsSelectionNewSet()
         {
-            bool bIsSelectionNewSet = (bool)(0 != global::Module1.sel_selection_is_new_set()) ? true : false;
+            bool bIsSelectionNewSet = 0 != global::Module1.sel_selection_is_new_set() ? true : false;
             return bIsSelectionNewSet;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool IsSelectionEmpty()
         {
-            bool bIsSelectionEmpty = (bool)(0 != global::Module1.sel_isempty()) ? true : false;
+            bool bIsSelectionEmpty = 0 != global::Module1.sel_isempty() ? true : false;
             return bIsSelectionEmpty;
         }
 

@@ -14,7 +14,7 @@ namespace TeltaTro.MelsaNex.Mws
       public MwsController(string fileName) 
       {
          m_fileName = fileName;
-         m_mwsWorkSpaceReader = new MwsWorkSpaceReader(fileName, (IMwsController)this);
+         m_mwsWorkSpaceReader = new MwsWorkSpaceReader(fileName, this);
       }
       //------------------------------------------------------------------------
       // Read the Mws file and run the generated MapBasic commands

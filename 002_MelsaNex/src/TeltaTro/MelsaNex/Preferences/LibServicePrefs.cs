@@ -83,7 +83,7 @@ namespace TeltaTro.MelsaNex.Preferences
             }
             set
             {
-                this.m_bViewMetadataOfManagedTable = (bool)value;
+                this.m_bViewMetadataOfManagedTable = value;
             }
         }
         private bool m_bOpenManagedTable = true;
@@ -95,7 +95,7 @@ namespace TeltaTro.MelsaNex.Preferences
             }
             set
             {
-                this.m_bOpenManagedTable = (bool)value;
+                this.m_bOpenManagedTable = value;
             }
         }
         #endregion

@@ -91,7 +91,7 @@ namespace TeltaTro.MelsaNex.Controls.Layout
         /// </summary>
         public double? AspectRatio
         {
-            get { return Height > 0 ? Width / Height : (double?)null; }
+            get { return Height > 0 ? Width / Height : null; }
         }
 
         public LayoutItem Copy()
