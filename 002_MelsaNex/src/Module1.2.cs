@@ -108,7 +108,7 @@ partial class Module1
                 double dFrameXAdjusted = dFrameX - border.BorderThickness.Left;
                 double dFrameYAdjusted = dFrameY - border.BorderThickness.Top;
 
-                amd(border, outputWin, resX, resY
+                PrintElement(border, outputWin, resX, resY
                     , dFrameXAdjusted, dFrameYAdjusted, false, false, pt, designerItem.RotationAngle);
             }
         }

@@ -90,18 +90,4 @@ internal partial class Module1
             }
         }
     }
-
-    /// <summary>
-    /// HasModifiedLayers and UpdateGroupLayerDefinition2 (module1.7.cs) under the names
-    /// LcController calls them by.
-    /// </summary>
-    internal static bool bal(MapDefinition mapDef, int groupId)
-    {
-        return HasModifiedLayers(mapDef, groupId);
-    }
-
-    internal static void bak(MapDefinition mapDef, int groupId)
-    {
-        UpdateGroupLayerDefinition2(mapDef, groupId);
-    }
 }

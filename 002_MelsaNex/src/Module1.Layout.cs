@@ -48,7 +48,7 @@ internal partial class Module1
     /// centre, its top left at (x, y) (1/96 inch), in grey for a printer that prints grey. False
     /// when it has no size or the host drew nothing.
     /// </summary>
-    internal static unsafe bool amd(UIElement element, int outputWin, double resX, double resY, double x, double y,
+    internal static unsafe bool PrintElement(UIElement element, int outputWin, double resX, double resY, double x, double y,
         bool flipX, bool flipY, PrintTicket printTicket, double angle)
     {
         if (element.RenderSize.Width <= 0 || element.RenderSize.Height <= 0)

@@ -247,7 +247,7 @@ internal partial class Module1
     /// Return Type: void
     ///mapDef: MapDefinition*
     ///parentGroup: int
-    static internal void UpdateGroupLayerDefinition2(MapDefinition mapDef, int parentGroup)
+    static internal void UpdateGroupLayerDefinitions(MapDefinition mapDef, int parentGroup)
     {
         // The group itself is updated before the loop recurses into each child group whose parent
         // is this group.
@@ -258,7 +258,7 @@ internal partial class Module1
             layerDef = mapDef.Layers[i];
             if (layerDef != null && layerDef.Type == LayerType.Group && 
                 layerDef.ParentGroup == parentGroup)
-                UpdateGroupLayerDefinition2(mapDef, layerDef.Id);
+                UpdateGroupLayerDefinitions(mapDef, layerDef.Id);
         }
     }
 

@@ -79,7 +79,7 @@ namespace MelsaNex.Tests
             Read(win, out map);
 
             outer->entries->visible = 0;
-            Module1.bak(map, 1);
+            Module1.UpdateGroupLayerDefinitions(map, 1);
 
             Assert.Equal(new[] { 0, 1 }, map.Layers.Skip(1).Select(l => l.ParentGroup).ToArray());
             Assert.False(map.Layers[2].Visible.Value);

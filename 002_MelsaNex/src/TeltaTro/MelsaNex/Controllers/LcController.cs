@@ -804,7 +804,7 @@ namespace TeltaTro.MelsaNex.Controllers
                         MapDefinition md = LcModelOps.GetMapDefinition(_viewInfo, (item.MapId).ToPointer());
                         if (md != null)
                         {
-                            bDoWarning = Methods.bal(md, item.GroupId);
+                            bDoWarning = Methods.HasModifiedLayers(md, item.GroupId);
                             if (bDoWarning)
                                 break;
                         }
@@ -2031,7 +2031,7 @@ namespace TeltaTro.MelsaNex.Controllers
             MapDefinition mapDef = LcModelOps.GetMapDefinition(_viewInfo, nWinID);
             if (mapDef != null)
             {
-                Methods.bak(mapDef, layerID);
+                Methods.UpdateGroupLayerDefinitions(mapDef, layerID);
 
                 mapDef.Reset();
             }

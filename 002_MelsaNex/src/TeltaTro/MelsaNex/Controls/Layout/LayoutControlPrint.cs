@@ -56,7 +56,7 @@ namespace TeltaTro.MelsaNex.Controls.Layout
                 }
                 else if (frame.Content is UIElement)
                 {
-                    printed &= Module1.amd((UIElement)frame.Content, outputWin, resX, resY, x, y, false, false, ticket, frame.RotationAngle);
+                    printed &= Module1.PrintElement((UIElement)frame.Content, outputWin, resX, resY, x, y, false, false, ticket, frame.RotationAngle);
                 }
                 Module1.PrintDesignerItemBorder(frame, outputWin, resX, resY, x, y, ticket);
             }
