@@ -150,7 +150,7 @@ partial class Module1
                             "http://www.opengis.net/gml");
                 member.AppendChild(mpointTree);
 
-                bRetVal = amu(a, pMpointObj, pXML, mpointTree);
+                bRetVal = WriteGmlMultiPoint(a, pMpointObj, pXML, mpointTree);
             }
             if (bRetVal && CollectionHasPline(pObject) != 0)
             {
@@ -162,7 +162,7 @@ partial class Module1
                             "http://www.opengis.net/gml");
                 member.AppendChild(polylineTree);
 
-                bRetVal = amp(a, pPolylineObj, pXML, polylineTree);
+                bRetVal = WriteGmlMultiLineString(a, pPolylineObj, pXML, polylineTree);
             }
             if (bRetVal && CollectionHasRegion(pObject) != 0)
             {
@@ -175,7 +175,7 @@ partial class Module1
                             "http://www.opengis.net/gml");
                 member.AppendChild(regionTree);
 
-                bRetVal = amo(a, pRegionObj, pXML, regionTree);
+                bRetVal = WriteGmlMultiPolygon(a, pRegionObj, pXML, regionTree);
             }
         }
         catch (Exception)
@@ -362,7 +362,7 @@ partial class Module1
             // Each DPNT takes 16 bytes, two doubles. Counts above 0x0FFFFFFF, and negative counts
             // seen as uint, would overflow nNumPoints * 16, so the request becomes 0xFFFFFFFF
             // instead of a wrapped small size. For example, 1000 points ask for 16000 bytes.
-            pUserData = (DPNT*)bcx((uint)nNumPoints > 0x0FFFFFFFu ? unchecked((uint)-1) : (uint)(nNumPoints * 16));
+            pUserData = (DPNT*)@new((uint)nNumPoints > 0x0FFFFFFFu ? unchecked((uint)-1) : (uint)(nNumPoints * 16));
 
             // Coordinates are converted from system to user space into the scratch buffer before
             // formatting. The conversion type is read from the writer at offset 4.
@@ -501,9 +501,9 @@ partial class Module1
         if (0 != *(int*)((Byte*)pFrameViewDoc + 5516/*pFrameViewDoc.m_viewpan*/)
             && HaveVisibleVLWithTileServer(pFrameViewDoc) != 0)
         {
-            // Drawing is attempted only when the image is already seamless or ang(a) succeeds. The
-            // flag is then set so a later call skips ang.
-            if (0 != *((Byte*)a + 33/*a.isSeamless*/) || ang(a))
+            // Drawing is attempted only when the image is already seamless or
+            // MakeInactiveImageSeamless(a) succeeds. The flag is then set so a later call skips it.
+            if (0 != *((Byte*)a + 33/*a.isSeamless*/) || MakeInactiveImageSeamless(a))
             {
                 *(sbyte*)((Byte*)a + 33/*a.isSeamless*/) = 1;
 
@@ -536,7 +536,7 @@ partial class Module1
         if (0 != WindowHasAdornments(*(int*)((Byte*)a + 4/*a.wind*/)))
         {
             // Returns false when the image is not seamless and cannot be made seamless.
-            if (0 == *((Byte*)a + 33/*a.isSeamless*/) && !ang(a))
+            if (0 == *((Byte*)a + 33/*a.isSeamless*/) && !MakeInactiveImageSeamless(a))
             {
                 return false;
             }
@@ -628,7 +628,7 @@ partial class Module1
     #region LayoutControlCreate
     unsafe internal static short LayoutControlCreate(int win, uint hDoc)
     {
-        var source = ann(get_value(win, 602));
+        var source = CreateLayoutHwndSource(get_value(win, 602));
         source.RootVisual = new LayoutControl();
         var controller = new LayoutController(source, (ILayoutView)source.RootVisual, win);
 

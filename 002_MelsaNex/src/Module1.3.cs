@@ -726,7 +726,7 @@ internal partial class Module1
             LayoutUpdateImageFrame* pUpdateImageFrame = (LayoutUpdateImageFrame*) data;
             // The image rectangle and the flip flag are passed by address, so the callee can read
             // or write them in place inside the caller's block.
-            apb(pUpdateImageFrame->win, &pUpdateImageFrame->imageRect, &pUpdateImageFrame->bFlippedX);
+            UpdateImageFrame(pUpdateImageFrame->win, &pUpdateImageFrame->imageRect, &pUpdateImageFrame->bFlippedX);
             errorCode = S_OK;
         }
         return errorCode;
@@ -1127,7 +1127,7 @@ internal partial class Module1
         // The window handle is fetched from the native window using option 602, and the view is
         // attached as the root visual before the provider is built. If the provider constructor
         // throws, the call returns 0, but the view stays attached and no controller is registered.
-        HwndSource hwndSource = apl(get_value(win, MI_CONNECT_OPTION_WINDOWHANDLE));
+        HwndSource hwndSource = CreateLegendDesignerHwndSource(get_value(win, MI_CONNECT_OPTION_WINDOWHANDLE));
         hwndSource.RootVisual = new LegendDesignerControl();
 
         try 

@@ -833,7 +833,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool create_WFSGetFeature_pszTable_selection(ProWFSClient* outThis, WFSGetFeature** pGetFeature, WFSGetFeatureXml* pTableXml, char* pFile)
     {
-        WFSGetFeature* pMaxOccur = avs((WFSClient*)outThis, pTableXml, pFile);
+        WFSGetFeature* pMaxOccur = CreateWFSGetFeature((WFSClient*)outThis, pTableXml, pFile);
         *pGetFeature = pMaxOccur;
 
         return pMaxOccur != (void*)0;

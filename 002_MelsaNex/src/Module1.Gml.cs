@@ -10,7 +10,7 @@ internal partial class Module1
     /// Writes a multipoint's points as pointMember/Point elements under its MultiPoint element;
     /// stops at the first point that fails.
     /// </summary>
-    internal static unsafe bool amu(Gml2Writer* a, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
+    internal static unsafe bool WriteGmlMultiPoint(Gml2Writer* a, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
     {
         bool bRetVal = true;
         polygon* sections = (polygon*)(uint)pObject->polygons;
@@ -32,7 +32,7 @@ internal partial class Module1
     /// Writes a polyline's sections as lineStringMember/LineString elements under its
     /// MultiLineString element; stops at the first section that fails.
     /// </summary>
-    internal static unsafe bool amp(Gml2Writer* a, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
+    internal static unsafe bool WriteGmlMultiLineString(Gml2Writer* a, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
     {
         bool bRetVal = true;
         polygon* sections = (polygon*)(uint)pObject->polygons;
@@ -49,7 +49,7 @@ internal partial class Module1
     /// outer ring that holds it; the others begin polygons (outerBoundaryIs). Stops at the first
     /// ring that fails.
     /// </summary>
-    internal static unsafe bool amo(Gml2Writer* a, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
+    internal static unsafe bool WriteGmlMultiPolygon(Gml2Writer* a, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
     {
         bool bRetVal = true;
         polygon* rings = (polygon*)(uint)pObject->polygons;

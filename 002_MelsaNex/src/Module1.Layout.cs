@@ -11,15 +11,15 @@ internal partial class Module1
     /// <summary>
     /// The window that holds a layout's page: a visible child of the layout window, which sizes it.
     /// </summary>
-    internal static HwndSource ann(int hwndParent)
+    internal static HwndSource CreateLayoutHwndSource(int hwndParent)
     {
         return CreateChildHwndSource("Layout", hwndParent);
     }
 
     /// <summary>
-    /// The window that holds a legend designer's page, as ann's.
+    /// The window that holds a legend designer's page, as CreateLayoutHwndSource's.
     /// </summary>
-    internal static HwndSource apl(int hwndParent)
+    internal static HwndSource CreateLegendDesignerHwndSource(int hwndParent)
     {
         return CreateChildHwndSource("LegendDesigner", hwndParent);
     }

@@ -82,7 +82,7 @@ internal partial class Module1
     /// <summary>
     /// The C++ library's operator new: throws when the size can't be had.
     /// </summary>
-    internal static unsafe void* bcx(uint size)
+    internal static unsafe void* @new(uint size)
     {
         if (size > int.MaxValue)
         {
@@ -117,7 +117,7 @@ internal partial class Module1
     /// The host updates its image frame of window win to the rectangle and mirroring it is given
     /// (printed).
     /// </summary>
-    internal static unsafe void apb(int win, LRECT* imageRect, short* bFlippedX)
+    internal static unsafe void UpdateImageFrame(int win, LRECT* imageRect, short* bFlippedX)
     {
         Console.WriteLine("host: image frame of window {0} ({1}, {2}, {3}, {4}){5}", win, imageRect->left, imageRect->top,
             imageRect->right, imageRect->bottom, *bFlippedX != 0 ? " flipped" : "");
@@ -157,7 +157,7 @@ internal partial class Module1
     /// <summary>
     /// The image can be drawn seamless when its viewport is not empty.
     /// </summary>
-    internal static unsafe bool ang(InactiveImage* image)
+    internal static unsafe bool MakeInactiveImageSeamless(InactiveImage* image)
     {
         return image->m_ViewportTeltaTroCoordRect.getWidth() > 0 && image->m_ViewportTeltaTroCoordRect.getHeight() > 0;
     }

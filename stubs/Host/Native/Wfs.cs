@@ -82,7 +82,7 @@ internal partial class Module1
     /// The request of featureXml with the filter of the selection file (an ogc:Filter) in its query;
     /// the request as it is when there is no such file. Null when the file holds no filter.
     /// </summary>
-    internal static unsafe WFSGetFeature* avs(WFSClient* client, WFSGetFeatureXml* featureXml, char* selectionFile)
+    internal static unsafe WFSGetFeature* CreateWFSGetFeature(WFSClient* client, WFSGetFeatureXml* featureXml, char* selectionFile)
     {
         XmlDocument request = new XmlDocument();
         request.LoadXml(new string(featureXml->request));

@@ -105,7 +105,7 @@ namespace TeltaTro.MelsaNex.Controllers
             sbyte* cMapCsysString;
             // A null string throws here, before any native allocation.
             int len = pchMbString.Length + 1;
-            cMapCsysString = (sbyte*)Module1.bcx((uint)len);
+            cMapCsysString = (sbyte*)Module1.@new((uint)len);
             InteropUtility.StringToChar(pchMbString, cMapCsysString, (uint)len, true);
 
             pmCoordSys = (CSYS*)Module1.@new(880);
@@ -115,7 +115,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 csys = new mCoordSys(pmCoordSys);
             }
             // The temporary buffer is freed whether or not the CSYS allocation succeeded.
-            Module1.bcw((void*)cMapCsysString);
+            Module1.@delete((void*)cMapCsysString);
             return csys;
         }
 
