@@ -123,7 +123,7 @@ partial class Module1
     /// <param name="pObject">This is OBJECT* used to refer to the internal Obj</param>
     /// <param name="pXML">XmlDocument used for creating, updating and saving XML</param>
     /// <param name="pRootNode">root node for this object</param>
-    unsafe internal static bool WriteGmlCollection(Gml2Writer* a, OBJECT* pObject, XmlDocument pXML
+    unsafe internal static bool WriteGmlCollection(Gml2Writer* writer, OBJECT* pObject, XmlDocument pXML
                         , XmlElement pRootNode)
     {
         // Geometry members are written in a fixed order: multipoint, polyline, region. Each later
@@ -135,7 +135,7 @@ partial class Module1
         {
             // The srsName is set on the collection root from the writer's string, whose 32-bit
             // address is at offset 8. The child writers are called without setting it again.
-            pRootNode.SetAttribute("srsName", new string((sbyte*)*(uint*)((Byte*)a + 8/*a.m_szsrsName*/)));
+            pRootNode.SetAttribute("srsName", new string((sbyte*)*(uint*)((Byte*)writer + 8/*writer.m_szsrsName*/)));
 
             //Create the subtree for all possible gemoetries in the object
             if (CollectionHasMpoint(pObject) != 0)
@@ -150,7 +150,7 @@ partial class Module1
                             "http://www.opengis.net/gml");
                 member.AppendChild(mpointTree);
 
-                bRetVal = WriteGmlMultiPoint(a, pMpointObj, pXML, mpointTree);
+                bRetVal = WriteGmlMultiPoint(writer, pMpointObj, pXML, mpointTree);
             }
             if (bRetVal && CollectionHasPline(pObject) != 0)
             {
@@ -162,7 +162,7 @@ partial class Module1
                             "http://www.opengis.net/gml");
                 member.AppendChild(polylineTree);
 
-                bRetVal = WriteGmlMultiLineString(a, pPolylineObj, pXML, polylineTree);
+                bRetVal = WriteGmlMultiLineString(writer, pPolylineObj, pXML, polylineTree);
             }
             if (bRetVal && CollectionHasRegion(pObject) != 0)
             {
@@ -175,7 +175,7 @@ partial class Module1
                             "http://www.opengis.net/gml");
                 member.AppendChild(regionTree);
 
-                bRetVal = WriteGmlMultiPolygon(a, pRegionObj, pXML, regionTree);
+                bRetVal = WriteGmlMultiPolygon(writer, pRegionObj, pXML, regionTree);
             }
         }
         catch (Exception)
@@ -197,7 +197,7 @@ partial class Module1
     /// <param name="pPoly">This is polygon* used to refer to the internal Obj</param>
     /// <param name="pXML">XmlDocument used for creating, updating and saving XML</param>
     /// <param name="pRootNode">root node for this object</param>
-    unsafe internal static bool WriteGmlSimpleLineString(Gml2Writer* a, polygon* pPoly, XmlDocument pXML,
+    unsafe internal static bool WriteGmlSimpleLineString(Gml2Writer* writer, polygon* pPoly, XmlDocument pXML,
                              XmlElement pRootNode)
     {
         bool bRetVal = true;
@@ -217,7 +217,7 @@ partial class Module1
             // offset 0 of the polygon. For example, npnt = 5 gives ((5*8 - 8) >> 3) + 1 = 5.
             int nNumPoints = (int)(((*(int*)pPoly * 8 + (Byte*)pLongPNT - 8 - (Byte*)pLongPNT) >> 3) + 1);/*polygon.npnt*/
 
-            bRetVal = WriteGmlRing(a, pLongPNT, nNumPoints, pXML, lineStringTree);
+            bRetVal = WriteGmlRing(writer, pLongPNT, nNumPoints, pXML, lineStringTree);
         }
         catch (Exception)
         {
@@ -236,7 +236,7 @@ partial class Module1
     /// <param name="pPolygon">This is polygon* used to refer to the internal Obj</param>
     /// <param name="pXML">XmlDocument used for creating, updating and saving XML</param>
     /// <param name="pRootNode">root node for this object</param>
-    unsafe internal static bool WriteGmlLinearRing(Gml2Writer* a, polygon* pPolygon, XmlDocument pXML,
+    unsafe internal static bool WriteGmlLinearRing(Gml2Writer* writer, polygon* pPolygon, XmlDocument pXML,
                          XmlElement pRootNode)
     {
         bool bRetVal = true;
@@ -253,7 +253,7 @@ partial class Module1
             // of the polygon, and the pointer terms cancel.
             int nNumPoints = (int)(((*(int*)pPolygon * 8 + (Byte*)pLongPNT - 8 - (Byte*)pLongPNT) >> 3) + 1);/*polygon.npnt*/
 
-            bRetVal = WriteGmlRing(a, pLongPNT, nNumPoints, pXML, linearRingTree);
+            bRetVal = WriteGmlRing(writer, pLongPNT, nNumPoints, pXML, linearRingTree);
         }
         catch (Exception)
         {
@@ -276,7 +276,7 @@ partial class Module1
     /// under the tag of "LinearRing", "Polygon", etc.</para>
     /// <param name="pXML">XmlDocument used for creating, updating and saving XML</param>
     /// <param name="pRootNode">root node for this object</param>
-    unsafe internal static bool WriteGmlRing(Gml2Writer* a, LPNT* pLongPNT,
+    unsafe internal static bool WriteGmlRing(Gml2Writer* writer, LPNT* pLongPNT,
                         int nNumPoints, XmlDocument pXML, XmlElement pRootNode)
     {
         bool bRetVal = true;
@@ -288,7 +288,7 @@ partial class Module1
             pRootNode.AppendChild(posNode);
             // The tuple writer's bool result is discarded here. This method returns false only
             // when an exception escapes.
-            WriteGmlTuple(a, nNumPoints, pLongPNT, pXML, posNode);
+            WriteGmlTuple(writer, nNumPoints, pLongPNT, pXML, posNode);
         }
         catch (Exception)
         {
@@ -308,7 +308,7 @@ partial class Module1
     /// <param name="pXML">XmlDocument used for creating, updating and saving XML</param>
     /// <param name="pRootNode">root node for this object</param>
     /// <param name="bSetSRS">A BOOL variable used to set attribute "srsName"</param>
-    unsafe internal static bool WriteGmlPoint(Gml2Writer* a, LPNT* pLongPNT, XmlDocument pXML,
+    unsafe internal static bool WriteGmlPoint(Gml2Writer* writer, LPNT* pLongPNT, XmlDocument pXML,
                                     XmlElement pRootNode, bool bSetSRS)
     {
         bool bRetVal = true;
@@ -319,13 +319,13 @@ partial class Module1
             // so the attribute is not repeated.
             if (bSetSRS)
             {
-                pRootNode.SetAttribute("srsName", new string((sbyte*)*(uint*)((Byte*)a + 8/*a.m_szsrsName*/)));
+                pRootNode.SetAttribute("srsName", new string((sbyte*)*(uint*)((Byte*)writer + 8/*writer.m_szsrsName*/)));
             }
             XmlElement posNode = pXML.CreateElement("gml", "coordinates",
                         "http://www.opengis.net/gml");
             pRootNode.AppendChild(posNode);
             // A point is written as a single tuple.
-            bRetVal = WriteGmlTuple(a, 1, pLongPNT, pXML, posNode);
+            bRetVal = WriteGmlTuple(writer, 1, pLongPNT, pXML, posNode);
         }
         catch (Exception)
         {
@@ -348,7 +348,7 @@ partial class Module1
     /// under the tag of "Point","LinearRing" or "LineString"</para>
     /// <param name="pXML">XmlDocument used for creating, updating and saving XML</param>
     /// <param name="pNode">root node for this object</param>
-    unsafe internal static bool WriteGmlTuple(Gml2Writer* a, int nNumPoints, LPNT* pNodeArray,
+    unsafe internal static bool WriteGmlTuple(Gml2Writer* writer, int nNumPoints, LPNT* pNodeArray,
                                     XmlDocument pXML, XmlNode pNode)
     {
         // pUserData starts as null so that delete after a failed allocation gets null and not a
@@ -366,9 +366,9 @@ partial class Module1
 
             // Coordinates are converted from system to user space into the scratch buffer before
             // formatting. The conversion type is read from the writer at offset 4.
-            SysToUser(pNodeArray, pUserData, *(int*)((Byte*)a + 4/*a.m_convType*/), nNumPoints);
+            SysToUser(pNodeArray, pUserData, *(int*)((Byte*)writer + 4/*writer.m_convType*/), nNumPoints);
 
-            AppendGmlCoordinates(a, pUserData, nNumPoints, strCoords);
+            AppendGmlCoordinates(writer, pUserData, nNumPoints, strCoords);
 
             XmlText textNode = pXML.CreateTextNode(strCoords.ToString());
             pNode.AppendChild(textNode);
@@ -390,7 +390,7 @@ partial class Module1
     /// decimal point, so ',' stays unambiguous as the separator inside a tuple. With zero points
     /// nothing is appended.
     /// </summary>
-    unsafe internal static void AppendGmlCoordinates(Gml2Writer* a, DPNT* pDoublePNT,
+    unsafe internal static void AppendGmlCoordinates(Gml2Writer* writer, DPNT* pDoublePNT,
                                     int nNumPoints, StringBuilder strCoords)
     {
         int i;
@@ -398,7 +398,7 @@ partial class Module1
         {
             // The swap flag is re-read for every point, but it does not change during the loop, so
             // every tuple uses the same axis order.
-            if (*((Byte*)a + 12/*a.m_bSwapAxesOut*/) != 0)
+            if (*((Byte*)writer + 12/*writer.m_bSwapAxesOut*/) != 0)
             {
                 // write the y-axis first
                 strCoords.Append(pDoublePNT->y.ToString(
@@ -493,7 +493,7 @@ partial class Module1
     #endregion
 
     #region inactive image calls
-    unsafe internal static bool DrawInactiveImageAttributions(InactiveImage* a, VIEW_DOC* pFrameViewDoc)
+    unsafe internal static bool DrawInactiveImageAttributions(InactiveImage* image, VIEW_DOC* pFrameViewDoc)
     {
         bool bRetVal = false;
         // Attributions are drawn only when the view pans and a visible layer uses a tile server.
@@ -502,23 +502,23 @@ partial class Module1
             && HaveVisibleVLWithTileServer(pFrameViewDoc) != 0)
         {
             // Drawing is attempted only when the image is already seamless or
-            // MakeInactiveImageSeamless(a) succeeds. The flag is then set so a later call skips it.
-            if (0 != *((Byte*)a + 33/*a.isSeamless*/) || MakeInactiveImageSeamless(a))
+            // MakeInactiveImageSeamless(image) succeeds. The flag is then set so a later call skips it.
+            if (0 != *((Byte*)image + 33/*image.isSeamless*/) || MakeInactiveImageSeamless(image))
             {
-                *(sbyte*)((Byte*)a + 33/*a.isSeamless*/) = 1;
+                *(sbyte*)((Byte*)image + 33/*image.isSeamless*/) = 1;
 
-                if (0 != osbm_begindrawing(*(int*)((Byte*)a + 4/*a.wind*/), 0))
+                if (0 != osbm_begindrawing(*(int*)((Byte*)image + 4/*image.wind*/), 0))
                 {
                     // Attributions are drawn up to the last layer, index m_lastdrawlayer - 1, with
                     // the viewport rectangle passed as both rectangles. A zero result from the
                     // native call means failure.
-                    bRetVal = (0 == ViewDrawAllAttributions(*(int*)((Byte*)a + 4/*a.wind*/), pFrameViewDoc,
-                        0, (s_rct*)((Byte*)a + 8/*a.m_ViewportTeltaTroCoordRect*/),
-                        (s_rct*)((Byte*)a + 8/*a.m_ViewportTeltaTroCoordRect*/),
+                    bRetVal = (0 == ViewDrawAllAttributions(*(int*)((Byte*)image + 4/*image.wind*/), pFrameViewDoc,
+                        0, (s_rct*)((Byte*)image + 8/*image.m_ViewportTeltaTroCoordRect*/),
+                        (s_rct*)((Byte*)image + 8/*image.m_ViewportTeltaTroCoordRect*/),
                         (short)(*(short*)((Byte*)pFrameViewDoc + 1272/*pFrameViewDoc.m_lastdrawlayer*/) - 1), 0)) ? false : true;
                     // Every successful begindrawing is matched by this enddrawing, whatever the
                     // draw result.
-                    osbm_enddrawing(*(int*)((Byte*)a + 4/*a.wind*/), 0);
+                    osbm_enddrawing(*(int*)((Byte*)image + 4/*image.wind*/), 0);
                 }
             }
         }
@@ -530,22 +530,22 @@ partial class Module1
         return bRetVal;
     }
 
-    unsafe internal static bool DrawInactiveImageAdornments(InactiveImage* a, VIEW_DOC* pFrameViewDoc)
+    unsafe internal static bool DrawInactiveImageAdornments(InactiveImage* image, VIEW_DOC* pFrameViewDoc)
     {
         // A window without adornments counts as success.
-        if (0 != WindowHasAdornments(*(int*)((Byte*)a + 4/*a.wind*/)))
+        if (0 != WindowHasAdornments(*(int*)((Byte*)image + 4/*image.wind*/)))
         {
             // Returns false when the image is not seamless and cannot be made seamless.
-            if (0 == *((Byte*)a + 33/*a.isSeamless*/) && !MakeInactiveImageSeamless(a))
+            if (0 == *((Byte*)image + 33/*image.isSeamless*/) && !MakeInactiveImageSeamless(image))
             {
                 return false;
             }
             else
             {
-                *(sbyte*)((Byte*)a + 33/*a.isSeamless*/) = 1;
+                *(sbyte*)((Byte*)image + 33/*image.isSeamless*/) = 1;
 
                 bool bRetVal = true;
-                if (0 != osbm_begindrawing(*(int*)((Byte*)a + 4/*a.wind*/), 0))
+                if (0 != osbm_begindrawing(*(int*)((Byte*)image + 4/*image.wind*/), 0))
                 {
                     uint hAdornment = (uint)(*((int*)((Byte*)pFrameViewDoc + 5508/*pFrameViewDoc.m_pAdornments*/)));
 
@@ -556,15 +556,15 @@ partial class Module1
                         do
                         {
                             bRetVal = (0 == Adornment_Print(hAdornment,
-                                *(int*)((Byte*)a + 4/*a.wind*/),
-                                (s_rct*)((Byte*)a + 8/*a.m_ViewportTeltaTroCoordRect*/), 0)) ? false : true;
+                                *(int*)((Byte*)image + 4/*image.wind*/),
+                                (s_rct*)((Byte*)image + 8/*image.m_ViewportTeltaTroCoordRect*/), 0)) ? false : true;
 
                             hAdornment = QueueNext(hAdornment);
                         }
                         while (bRetVal && 0 != hAdornment);
                     }
 
-                    osbm_enddrawing(*(int*)((Byte*)a + 4/*a.wind*/), 0);
+                    osbm_enddrawing(*(int*)((Byte*)image + 4/*image.wind*/), 0);
                 }
                 else
                 {

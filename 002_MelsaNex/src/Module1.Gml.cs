@@ -10,7 +10,7 @@ internal partial class Module1
     /// Writes a multipoint's points as pointMember/Point elements under its MultiPoint element;
     /// stops at the first point that fails.
     /// </summary>
-    internal static unsafe bool WriteGmlMultiPoint(Gml2Writer* a, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
+    internal static unsafe bool WriteGmlMultiPoint(Gml2Writer* writer, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
     {
         bool bRetVal = true;
         polygon* sections = (polygon*)(uint)pObject->polygons;
@@ -22,7 +22,7 @@ internal partial class Module1
                 pRootNode.AppendChild(member);
                 XmlElement point = pXML.CreateElement("gml", "Point", GmlNamespace);
                 member.AppendChild(point);
-                bRetVal = WriteGmlPoint(a, sections[s].pnt + i, pXML, point, false);
+                bRetVal = WriteGmlPoint(writer, sections[s].pnt + i, pXML, point, false);
             }
         }
         return bRetVal;
@@ -32,13 +32,13 @@ internal partial class Module1
     /// Writes a polyline's sections as lineStringMember/LineString elements under its
     /// MultiLineString element; stops at the first section that fails.
     /// </summary>
-    internal static unsafe bool WriteGmlMultiLineString(Gml2Writer* a, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
+    internal static unsafe bool WriteGmlMultiLineString(Gml2Writer* writer, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
     {
         bool bRetVal = true;
         polygon* sections = (polygon*)(uint)pObject->polygons;
         for (int s = 0; bRetVal && s < pObject->npolygons; s++)
         {
-            bRetVal = WriteGmlSimpleLineString(a, sections + s, pXML, pRootNode);
+            bRetVal = WriteGmlSimpleLineString(writer, sections + s, pXML, pRootNode);
         }
         return bRetVal;
     }
@@ -49,7 +49,7 @@ internal partial class Module1
     /// outer ring that holds it; the others begin polygons (outerBoundaryIs). Stops at the first
     /// ring that fails.
     /// </summary>
-    internal static unsafe bool WriteGmlMultiPolygon(Gml2Writer* a, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
+    internal static unsafe bool WriteGmlMultiPolygon(Gml2Writer* writer, OBJECT* pObject, XmlDocument pXML, XmlElement pRootNode)
     {
         bool bRetVal = true;
         polygon* rings = (polygon*)(uint)pObject->polygons;
@@ -83,7 +83,7 @@ internal partial class Module1
                 outerRings.Add(r);
                 polygons.Add(polygonNode);
             }
-            bRetVal = WriteGmlLinearRing(a, rings + r, pXML, boundary);
+            bRetVal = WriteGmlLinearRing(writer, rings + r, pXML, boundary);
         }
         return bRetVal;
     }
