@@ -655,13 +655,11 @@ partial class Module1
             // return a disposed controller.
             TeltaTro.MelsaNex.Controllers.LayoutController.UnregisterWindow(win);
 
-            //MBG-36507 add interface IDisposable
             if (controller is IDisposable)
             {
                 ((IDisposable)controller).Dispose();
             }
         }
-        //PART Of FIX MBG-14362, MBG-14363
         // Force collection and processing of finalise queue to prevent access violations
         // being triggered.
         GC.Collect();

@@ -1077,7 +1077,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 {
                     _lcView.StatusText = InteropUtility.GetResString((int)e_tablemgr_string.STRING_CTRL_ADD_GROUP);
 
-                    // 3698 -- allow precipitous renaming of newly added group.
+                    // Allow precipitous renaming of newly added group.
                     _lcView.LcLayerContainer.EditItemName();
                 }
 
@@ -2584,7 +2584,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             bool bDialogAccepted = false;
 
-            // 3932     Account for Overrides situation
+            // Account for Overrides situation
             bool hasLayerTypeDefined = false;
             toolSettingsList = new ToolSettingsWrapperList();
 
@@ -2695,7 +2695,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
                     if (bDialogAccepted)
                     {
-                        // 3932 decrease list if overrides
+                        // decrease list if overrides
                         int numberToShow = 1;
                         if (nTotalLayers > 0)
                         {
@@ -2833,7 +2833,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
             bool bDialogAccepted = false;
 
-            // 3932     Account for Overrides situation
+            // Account for Overrides situation
             bool hasLayerTypeDefined = false;
             toolSettingsList = new ToolSettingsWrapperList();
 
@@ -2923,7 +2923,7 @@ namespace TeltaTro.MelsaNex.Controllers
 
                     if (bDialogAccepted)
                     {
-                        // 3932 decrease list if overrides
+                        // decrease list if overrides
                         int numberToShow = 1;
                         if (nTotalLayers > 0)
                         {
@@ -3065,7 +3065,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 if (item.LayerId > 0)
                 {
                     layerDef = LcModelOps.GetLayerDefinition(_viewInfo, item);
-                    // 3932    account for overrides in tab3d types.
+                    // account for overrides in tab3d types.
                     if (layerDef != null && (layerDef.Type == LayerType.Vector || layerDef.Type == LayerType.Tab3d))
                     {
                         if ((_styleDialogType == StyleDialogType.SymbolPicker && layerDef.DisplayProps.HasPointObj) ||
@@ -3507,7 +3507,7 @@ namespace TeltaTro.MelsaNex.Controllers
                     if (layerDef == null)
                         break;
 
-                    // 3932   account for tab3d type ids setting rotation
+                    // account for tab3d type ids setting rotation
                     
                     if ( (layerDef.Type == LayerType.Vector && layerDef.DisplayProps.Display_Mode.Value != DisplayMode.Max) ||
                          ((layerDef.Type == LayerType.Tab3d || layerDef.Type == LayerType.Seamless) && layerDef.Visible.Value         ))
@@ -3585,7 +3585,7 @@ namespace TeltaTro.MelsaNex.Controllers
             // Layer add, remove and reorder events are detached while the list is rebuilt here, so
             // the engine's echo of this reorder does not rebuild the map definition mid-move. They
             // are reattached at the end of the method on every path, so any early return added
-            // above line 3445 would leave them detached.
+            // before that would leave them detached.
             _eventBroker.LayerAdded   -= new LayerEventHandler(   EventBroker_LayerAdded        );
             _eventBroker.LayerRemoved -= new LayerEventHandler(   EventBroker_LayerRemoved      );
             _eventBroker.LayerReordered -= new LayerEventHandler( EventBroker_LayerReordered    );

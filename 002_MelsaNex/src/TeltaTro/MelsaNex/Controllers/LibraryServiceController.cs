@@ -174,7 +174,7 @@ namespace TeltaTro.MelsaNex.Controllers
                     // The failure is read through the global controller rather than this instance.
                     Exception ex = DialogControllers.LibraryServiceController.LibServiceInfo.Exception;
 
-                    //#44473: Ignore the cancel exception
+                    // Ignore the cancel exception
                     if (null != ex && ex.GetType() != typeof(OperationCanceledException))
                     {
                         InteropUtility.SetMIMBError((int)e_mb_error.mb_e_general_error, (int)e_mb_error_other_resource_id.mb_strid_wfs_no_getcapabilities,

@@ -115,7 +115,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 csys = new mCoordSys(pmCoordSys);
             }
             // The temporary buffer is freed whether or not the CSYS allocation succeeded.
-            Module1.@delete((void*)cMapCsysString);
+            Module1.delete((void*)cMapCsysString);
             return csys;
         }
 
