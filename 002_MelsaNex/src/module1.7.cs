@@ -300,7 +300,7 @@ internal partial class Module1
     ///e: DockingPaneEventArgs
     static internal void DockingManager_PaneClosed(object sender, DockingPaneEventArgs e)
     {
-        if (e.Id == 31)
+        if (e.Id == LcPaneId)
         {
             if (DialogControllers.LcController != null)
                 DialogControllers.LcController.Suspend();
