@@ -36,7 +36,7 @@ internal partial class Module1
                 source.RootVisual = view;
                 LcController controller = new LcController(EventBroker.GetEventBroker(), source, view, true, ControllerIdentifier.LayerControl);
                 DialogControllers.LcController = controller;
-                // Closing the pane suspends its controller (module1.7).
+                // Closing the pane suspends its controller.
                 DockingManager.GetDockingManager().PaneClosed += DockingManager_PaneClosed;
                 RegisterDockWindow((HWND__*)source.Handle.ToPointer(), LcPaneId, 1, 1);
                 DockingManager.GetDockingManager().SetPaneTitle(LcPaneId, "Layer Control");

@@ -41,7 +41,7 @@ namespace TeltaTro.MelsaNex.Docking
             if (_dockingManager == null)
             {
                 _dockingManager = new DockingManager();
-                // The program's pane tracking (module1.7) keeps the panes' visibility preferences
+                // The program's pane tracking keeps the panes' visibility preferences
                 // in step with the panes.
                 _dockingManager.PaneCreated += Module1.TrackDockingPanesCreated;
                 _dockingManager.PaneOpened += Module1.TrackDockingPanesOpened;
