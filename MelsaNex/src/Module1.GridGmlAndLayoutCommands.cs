@@ -86,7 +86,7 @@ partial class Module1
     static internal void PrintDesignerItemBorder(DesignerItem designerItem, int outputWin, double resX, double resY
                 , double dFrameX, double dFrameY, PrintTicket pt)
     {
-        Border border1 = MiVisualTreeHelper.FindVisualChildByName<Border>(designerItem, "DesignerItemBorder");
+        Border border1 = MIVisualTreeHelper.FindVisualChildByName<Border>(designerItem, "DesignerItemBorder");
 
         if (border1 != null)
         {
