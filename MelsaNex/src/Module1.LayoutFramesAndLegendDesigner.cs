@@ -1167,8 +1167,7 @@ internal partial class Module1
         if (controller != null)
         {
             // The parent handle is widened to UIntPtr before it is passed to swatch generation.
-            UIntPtr vl = (UIntPtr)hParentVL;
-            return (short)(controller.UpdateSwatches(vl) ? 1 : 0);
+            return (short)(controller.UpdateSwatches((UIntPtr)hParentVL) ? 1 : 0);
         }
 
         return 0;

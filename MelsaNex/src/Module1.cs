@@ -253,8 +253,7 @@ internal partial class Module1
 
         if (null != dataGridView)
         {
-            bool visibility = bVisible == 1 ? true : false;
-            dataGridView.ShowToolBar = visibility;
+            dataGridView.ShowToolBar = bVisible == 1;
             // Keeps the native menu check mark in step with the toolbar state. It is only updated
             // when a view exists.
             CheckMenu((int)WIN_MENUITEM.WIN_BROWSE_TOOLBAR, bVisible);
@@ -389,8 +388,7 @@ internal partial class Module1
         IDataGridView dataGridView = GetDataGridView(win);
         if (null != dataGridView)
         {
-            bool bSave = (1 == save) ? true : false;
-            dataGridView.CloseEdit(bSave);
+            dataGridView.CloseEdit(1 == save);
         }
     }
 

@@ -108,16 +108,11 @@ namespace TeltaTro.MelsaNex.Controllers
             _lcView.LcController = this;
 
             // apply user preferences
-            bool bShowToolTips = ProPrefs.LayerControl.ShowToolTips;
-            _lcView.LcLayerContainer.ShowToolTips = bShowToolTips;
-            bool bConfirmLayerRemoval = ProPrefs.LayerControl.ConfirmLayerRemoval;
-            _lcView.ShowRemovalConfirmations = bConfirmLayerRemoval;
-            bool bShowLayerTypeIcons = ProPrefs.LayerControl.ShowLayerTypeIcons;
-            _lcView.LcLayerContainer.ShowLayerTypeIcons = bShowLayerTypeIcons;
-            bool bShowFriendlyNames = ProPrefs.LayerControl.ShowFriendlyNames;
-            _lcView.LcLayerContainer.ShowFriendlyNames = bShowFriendlyNames;
-            bool bReadFriendlyNameFromTabFile = ProPrefs.LayerControl.ReadFriendlyNameFromTabFile; 
-            _lcView.LcLayerContainer.ReadFriendlyNamesFromTabFile = bReadFriendlyNameFromTabFile;
+            _lcView.LcLayerContainer.ShowToolTips = ProPrefs.LayerControl.ShowToolTips;
+            _lcView.ShowRemovalConfirmations = ProPrefs.LayerControl.ConfirmLayerRemoval;
+            _lcView.LcLayerContainer.ShowLayerTypeIcons = ProPrefs.LayerControl.ShowLayerTypeIcons;
+            _lcView.LcLayerContainer.ShowFriendlyNames = ProPrefs.LayerControl.ShowFriendlyNames;
+            _lcView.LcLayerContainer.ReadFriendlyNamesFromTabFile = ProPrefs.LayerControl.ReadFriendlyNameFromTabFile;
 
 
             bool bHideInactive = ProPrefs.LayerControl.HideInactiveMaps;
@@ -735,8 +730,7 @@ namespace TeltaTro.MelsaNex.Controllers
                         LayerDefinition newLayerDef;
                         for (int ii = 0; ii < tableDefs.Count; ii++)
                         {
-                            UIntPtr wId = mapDef.Id;
-                            newLayerDef = LcModelOps.CreateLayerDefinition(tableDefs[ii].Name, wId.ToPointer());
+                            newLayerDef = LcModelOps.CreateLayerDefinition(tableDefs[ii].Name, mapDef.Id.ToPointer());
 
                             if (newLayerDef != null)
                             {
@@ -746,8 +740,7 @@ namespace TeltaTro.MelsaNex.Controllers
                                 mapDef.Layers.Insert(1, newLayerDef);
                                 if (tableDefs[ii].HasDefaultTheme && InteropUtility.GetAutoDefaultThemePreference())
                                 {
-                                    UIntPtr nMapId = mapDef.Id;
-                                    autoShade = autoShade + " Shade Window " + InteropUtility.MapBasicWindowIDFromWindow(nMapId.ToPointer()) + 
+                                    autoShade = autoShade + " Shade Window " + InteropUtility.MapBasicWindowIDFromWindow(mapDef.Id.ToPointer()) + 
                                         " " + newLayerDef.TableName.Value + " With Metadata";
                                     
                                     automatedThemeCount ++;
@@ -1343,8 +1336,7 @@ namespace TeltaTro.MelsaNex.Controllers
         public virtual void UpdateLabelPriorityButton()
         {
             bool bEnabled = false;
-            UIntPtr a_windowid = _lcView.ActiveWindowID;
-            if (InteropUtility.IsValidDocumentWindowId(a_windowid.ToPointer()))
+            if (InteropUtility.IsValidDocumentWindowId(_lcView.ActiveWindowID.ToPointer()))
             {
                 if (InteropUtility.GetWindowType(_lcView.ActiveWindowID.ToPointer()) == 1)
                 {
@@ -1940,8 +1932,7 @@ namespace TeltaTro.MelsaNex.Controllers
             //simply update entire layers list if maps were opened
             if (AddMapItemForWindow(nWinID))
             {
-                UIntPtr activeWinID = (UIntPtr)nWinID;
-                _lcView.ActiveWindowID = activeWinID;
+                _lcView.ActiveWindowID = (UIntPtr)nWinID;
                 _lcView.IsAutomaticRedrawEnabled = true;
                 _lcView.ForceAutomaticRedrawOn();
             }
@@ -2092,8 +2083,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 }
                 else if (group != 0)
                 {
-                    UIntPtr winId = (UIntPtr)nWinID;
-                    _lcView.UngroupLayerItem(winId, layerID);
+                    _lcView.UngroupLayerItem((UIntPtr)nWinID, layerID);
                     SubscribeViewInfoDirtyChanged(false);
                     LcModelOps.RemoveLayerDefinition(mapDef, layerID, bIsGroup, true);
                     SubscribeViewInfoDirtyChanged(true);
@@ -2101,8 +2091,7 @@ namespace TeltaTro.MelsaNex.Controllers
                 }
                 else
                 {
-                    UIntPtr winId = (UIntPtr)nWinID;
-                    _lcView.RemoveLayerItem(winId, layerID, bIsGroup);
+                    _lcView.RemoveLayerItem((UIntPtr)nWinID, layerID, bIsGroup);
                     SubscribeViewInfoDirtyChanged(false);
                     LcModelOps.RemoveLayerDefinition(mapDef, layerID, bIsGroup, true);
                     SubscribeViewInfoDirtyChanged(true);
@@ -2200,8 +2189,7 @@ namespace TeltaTro.MelsaNex.Controllers
                     SubscribeViewInfoDirtyChanged(true);
                     _viewInfo.Reset();
 
-                    UIntPtr winId = mapDef.Id;
-                    _lcView.UpdateMapTitle(winId, mapDef.Title.Value);
+                    _lcView.UpdateMapTitle(mapDef.Id, mapDef.Title.Value);
                 }
             }
 
@@ -2438,8 +2426,7 @@ namespace TeltaTro.MelsaNex.Controllers
                     SubscribeViewInfoDirtyChanged(true);
                     _viewInfo.Reset();
 
-                    UIntPtr winId = mapDef.Id;
-                    _lcView.UpdateMapSelectableLabels(winId, mapDef.SelectableLabels.Value);
+                    _lcView.UpdateMapSelectableLabels(mapDef.Id, mapDef.SelectableLabels.Value);
                 }
             }
         }
@@ -2506,8 +2493,7 @@ namespace TeltaTro.MelsaNex.Controllers
                     _viewInfo.Maps.Remove(mapDef);
                     SubscribeViewInfoDirtyChanged(true);
                     _viewInfo.Reset();
-                    UIntPtr winId = (UIntPtr)win;
-                    _lcView.RemoveMapItem(winId);
+                    _lcView.RemoveMapItem((UIntPtr)win);
                     ((IDisposable)mapDef).Dispose();
 
                     if (_viewInfo.Maps.Count == 0)
@@ -2516,11 +2502,9 @@ namespace TeltaTro.MelsaNex.Controllers
                         _lcView.IsAutomaticRedrawEnabled = false;
                         _lcView.IsLabelPriorityEnabled = false;
                         InteropUtility.EnableMenu((int)e_menucmd.M_TABLE_LABEL_PRIORITY, 0);
-                        UIntPtr a_id = (UIntPtr)win;
-                        if (_lcView.ActiveWindowID == a_id)
+                        if (_lcView.ActiveWindowID == (UIntPtr)win)
                         {
-                            UIntPtr activeWinID = (UIntPtr)0;
-                            _lcView.ActiveWindowID = activeWinID;
+                            _lcView.ActiveWindowID = UIntPtr.Zero;
                         }
                     }
                     OnSelectionChanged(true);

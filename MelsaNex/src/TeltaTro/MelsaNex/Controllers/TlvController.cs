@@ -246,17 +246,14 @@ namespace TeltaTro.MelsaNex.Controllers
             switch (tableDef.Type)
             {
                 case enTableType.WFS:
-                    UIntPtr Ptr = tableDef.TableHandle;
-                    TlvModelOps.GetMBForWFSTableRefresh((uint)Ptr.ToPointer(), ref strMapBasic);
+                    TlvModelOps.GetMBForWFSTableRefresh((uint)tableDef.TableHandle.ToPointer(), ref strMapBasic);
                     break;
                 case enTableType.Linked:
                 case enTableType.DBMS:
-                    UIntPtr HTAB = tableDef.TableHandle;
-                    TlvModelOps.GetMBForLinkOrDBMSTableRefresh((uint)HTAB.ToPointer(), ref strMapBasic);
+                    TlvModelOps.GetMBForLinkOrDBMSTableRefresh((uint)tableDef.TableHandle.ToPointer(), ref strMapBasic);
                     break;
                 case enTableType.FME:
-                    UIntPtr handle = tableDef.TableHandle;
-                    TlvModelOps.GetMBForFMETableRefresh((uint)handle.ToPointer(), ref strMapBasic);
+                    TlvModelOps.GetMBForFMETableRefresh((uint)tableDef.TableHandle.ToPointer(), ref strMapBasic);
                     break;
                 // Types other than WFS, Linked, DBMS and FME run no command.
                 default:

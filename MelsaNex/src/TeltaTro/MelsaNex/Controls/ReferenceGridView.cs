@@ -32,8 +32,7 @@ namespace TeltaTro.MelsaNex.Controls
             bool constructed = false;
             try
             {
-                Color color = Color.Black;
-                this.m_pen = new Pen(color, 3f);
+                this.m_pen = new Pen(Color.Black, 3f);
                 constructed = true;
             }
             finally
@@ -147,8 +146,7 @@ namespace TeltaTro.MelsaNex.Controls
                 e.Graphics.DrawImage(this.m_bitmap, destRect, srcRect, GraphicsUnit.Pixel);
                 // The pen is shared, and the selected branch leaves it blue and 3 wide, so colour
                 // and width are reset for every cell.
-                Color color = Color.Black;
-                this.m_pen.Color = color;
+                this.m_pen.Color = Color.Black;
                 this.m_pen.Width = 1f;
                 e.Graphics.DrawRectangle(this.m_pen, destRect);
                 if ((e.State & DataGridViewElementStates.Selected) != DataGridViewElementStates.None)
@@ -158,8 +156,7 @@ namespace TeltaTro.MelsaNex.Controls
                     destRect.Y++;
                     destRect.Width -= 2;
                     destRect.Height -= 2;
-                    Color color2 = Color.Blue;
-                    this.m_pen.Color = color2;
+                    this.m_pen.Color = Color.Blue;
                     this.m_pen.Width = 3f;
                     e.Graphics.DrawRectangle(this.m_pen, destRect);
                 }

@@ -151,8 +151,7 @@ namespace TeltaTro.MelsaNex.Interop
             while (childLayer.ParentGroup == layerDefinition.Id)
             {
               bool childIsGroup = childLayer.Type == LayerType.Group;
-              int childId = childLayer.Id;
-              LcModelOps.RemoveLayerOrOverrideDefinition(mapDef, childId, -1, -1, childIsGroup, false);
+              LcModelOps.RemoveLayerOrOverrideDefinition(mapDef, childLayer.Id, -1, -1, childIsGroup, false);
               if (childPosition >= mapDef.Layers.Count)
                 break;
               childLayer = mapDef.Layers[childPosition];
