@@ -71,8 +71,8 @@ namespace TeltaTro.MelsaNex.Interop
          {
             case Module1.lbThemeStringIndividuals:       // 4
             case Module1.lbThemeStringRanges:            // 3
-            case NativeMethods.BUCKET:                    // 2
-            case NativeMethods.NUMERIC_RANGE:             // 1 
+            case Module1.BUCKET:                    // 2
+            case Module1.NUMERIC_RANGE:             // 1 
                inRange = inRow + 1;
                break;
 
@@ -96,8 +96,8 @@ namespace TeltaTro.MelsaNex.Interop
          {
             case Module1.lbThemeStringIndividuals:       // 4
             case Module1.lbThemeStringRanges:            // 3
-            case NativeMethods.BUCKET:                          // 2
-            case NativeMethods.NUMERIC_RANGE:             // 1
+            case Module1.BUCKET:                          // 2
+            case Module1.NUMERIC_RANGE:             // 1
                return true;
 
             default:
