@@ -41,8 +41,6 @@ namespace TeltaTro.MelsaNex.Dialogs
         /// </summary>
         void SelectGroupMembers(MapDefinition mapDef, int groupId, int position, int count);
 
-        void ToggleGroupCollapse(MapDefinition mapDef, int groupId);
-
         void SetItemIsExpanded(ItemId itemId, bool isExpanded);
 
         /// <summary>

@@ -255,18 +255,6 @@ namespace TeltaTro.MelsaNex.Dialogs
             }
         }
 
-        public void ToggleGroupCollapse(MapDefinition mapDef, int groupId)
-        {
-            foreach (LayerDefinition layer in mapDef.Layers)
-            {
-                if (layer.Type == LayerType.Group && layer.Id == groupId)
-                {
-                    layer.IsExpanded = !layer.IsExpanded;
-                }
-            }
-            Fill(_maps);
-        }
-
         public void SetItemIsExpanded(ItemId itemId, bool isExpanded)
         {
             foreach (LcRow row in Items)
