@@ -93,5 +93,23 @@ namespace MelsaNex.Tests
             read.Load();
             Assert.Equal(new object[] { new DateTime(2020, 2, 29), true, null }, new[] { read[0], read[1], read[2] });
         }
+
+        [Fact]
+        public void RowsTheFullCachePurgesLetGoOfTheirBindings()
+        {
+            DataCache<TeltaTroRow> cache = new DataCache<TeltaTroRow>(null);
+            TeltaTroRow oldest = new TeltaTroRow(0, 1, new[] { 0, 1 }, Types);
+            int changes = 0;
+            oldest.PropertyChanged += (sender, e) => changes++;
+            cache.Add(0, oldest);
+            for (int i = 1; i <= 250; i++)
+            {
+                cache.Add(i, new TeltaTroRow(0, i + 1, new[] { 0, 1 }, Types));
+            }
+            Assert.Null(cache.GetValue(0));
+
+            oldest[1] = 5;
+            Assert.Equal(0, changes);
+        }
     }
 }

@@ -222,13 +222,14 @@ namespace TeltaTro.MelsaNex.Interop
 			// which is why this is so ugly.
 			LinkedListNode<CacheItem<int, T>> n = _cache.Last;
 			// Rows the observer reports as bound are skipped, so only unbound rows are evicted,
-			// oldest first. At most 100 rows go per call.
+			// oldest first, and disposed. At most 100 rows go per call.
 			int recycled = 0;
 			while (n != null && recycled < 100 && _cache.Count > _defaultSize - _defaultRecyclingCount)
 			{
 				if (_bindingStateObserver == null || !_bindingStateObserver.IsBound(n.Value.Value))
 				{
 					_cacheMap.Remove(n.Value.Key);
+					n.Value.Dispose();
 					// Previous is read before Remove, because a node that has been removed from
 					// its list no longer has a Previous.
 					LinkedListNode<CacheItem<int, T>> nn = n.Previous;
