@@ -89,6 +89,7 @@ namespace TeltaTro.MelsaNex.Controls
                 {
                     // Print Multi-"Page"
                     var paginator = new DataGridPaginator(clone.dataGrid, size, pt.PageMediaSize);
+                    paginator.PageSize = GetPageSize(pt, paginator.PageSize);
                     xpsdw.Write(paginator, pt);
 
                     status = true;
